@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members; it only marks an object.
+/// </summary>
+public class ClickableCouponsButton : MonoBehaviour 
+{
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class DontDestroyOnLoad : MonoBehaviour
+{
+    /// <summary>
+    /// Keeps this object, with its children, alive across scene loads.
+    /// </summary>
+    protected void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class KeepFixed : MonoBehaviour {
+	private float offset;
+
+	public void Start()
+	{
+		offset = transform.position.x;
+	}
+
+	public void Update()
+	{
+		//Calculate the new position with constant y and z
+		if (Camera.main != null ) {
+			float xVal = Camera.main.transform.position.x;
+			transform.position = new Vector3( xVal + offset, transform.position.y, transform.position.z);
+		}
+	}
+}

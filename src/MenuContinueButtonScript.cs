@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Removes the continue button when the "gameStarted" key has never been stored.
+/// </summary>
+public class MenuContinueButtonScript : MonoBehaviour
+{
+    void Start()
+    {
+        // simples hack to determine a user who hasn't played the game yet
+        // we're using PlayerPrefs because this will check both the android saved game and any locally saved game
+        // this hack will not work if we are going to introduce a Save/Load game menu
+        if(!PlayerPrefs.HasKey("gameStarted"))
+            Object.Destroy(this.gameObject);
+    }
+}
