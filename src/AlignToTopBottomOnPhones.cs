@@ -49,7 +49,7 @@ public class AlignToTopBottomOnPhones : MonoBehaviour
 			}
 		}
 		
-        if(Game.LAYOUT == Layout.PHONE)
+        if(Game.LAYOUT == LayoutType.PHONE)
 		    this.transform.position = new Vector3(this.transform.position.x, ((Camera.main.orthographicSize * (int)edge) - distFromEdge * (int)edge) + Camera.main.transform.position.y, this.transform.position.z);
 	}
 	

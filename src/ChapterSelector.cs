@@ -391,7 +391,7 @@ public class ChapterSelector : ClickableObject
 				restartButton.transform.localPosition = chapterRestartButtonPrefab.transform.localPosition;
 				ClickableStartChapter restartChapter = restartButton.gameObject.GetComponent<ClickableStartChapter>();
 				restartChapter.levelName = data[2];
-				restartChapter.gameTime = (data[3] == "past") ? WarpController.GameTime.PAST : WarpController.GameTime.PRESENT;
+				restartChapter.gameTime = (data[3] == "past") ? WarpController.GameTime.PAST : WarpController.GameTime.FUTURE;
 				restartChapter.chapterNumber = j+1;
 				ConsoleButton cb = restartButton.GetComponent<ConsoleButton>();
 				HelperFuncs.Assert(this, cb != null, "Missing ConsoleButton script on a start button!");
@@ -413,7 +413,7 @@ public class ChapterSelector : ClickableObject
 				playButtonGO.transform.localPosition = chapterStartButtonPrefab.transform.localPosition;
 				ClickableStartChapter startChapter = playButtonGO.gameObject.GetComponent<ClickableStartChapter>();
 				startChapter.levelName = data[2];
-				startChapter.gameTime = (data[3] == "past") ? WarpController.GameTime.PAST : WarpController.GameTime.PRESENT;
+				startChapter.gameTime = (data[3] == "past") ? WarpController.GameTime.PAST : WarpController.GameTime.FUTURE;
                 startChapter.chapterNumber = j+1;
                 ConsoleButton cb = playButtonGO.GetComponent<ConsoleButton>();
 

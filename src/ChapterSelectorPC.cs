@@ -22,7 +22,7 @@ public class ChapterSelectorPC : MonoBehaviour
         [NonSerialized] public string description = string.Empty;
         [NonSerialized] public Texture2D image = null;
         [NonSerialized] public string levelName = string.Empty;
-        [NonSerialized] public WarpController.GameTime gameTime = WarpController.GameTime.Past;
+        [NonSerialized] public WarpController.GameTime gameTime = WarpController.GameTime.PAST;
         /// <summary>
         /// Stays null when the chapter has no prefabParent; every reader checks for null before
         /// looping.
@@ -290,7 +290,7 @@ public class ChapterSelectorPC : MonoBehaviour
             chaptersData[i].image = Resources.Load(Game.PC_PREFIX + tokens[1]) as Texture2D;
             chaptersData[i].levelName = tokens[2];
             // Any value other than "past" becomes Present.
-            chaptersData[i].gameTime = tokens[3] == "past" ? WarpController.GameTime.Past : WarpController.GameTime.Present;
+            chaptersData[i].gameTime = tokens[3] == "past" ? WarpController.GameTime.PAST : WarpController.GameTime.FUTURE;
 
             if (chaptersData[i].prefabParent != null) {
                 GameObject sceneObject = Instantiate(chaptersData[i].prefabParent) as GameObject;

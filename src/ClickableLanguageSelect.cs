@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class ClickableLanguageSelect : ClickableObject {
 	[SerializeField]
-	private GameLanguage language = null;
+	private GameLanguage language;
 
 	public override bool Select() {
 		

@@ -387,7 +387,7 @@ public class ClickableObject : MonoBehaviour
 				}
 				break;
 			case "unlock":								// unlock a chapter
-				Game.UnlockChapter(Convert.ToInt32(paramArr[0]), unlockAll: false);
+				Game.UnlockChapter(Convert.ToInt32(paramArr[0]), alwaysSave: false);
 				break;
 			case "unlockepisode":
 				Episode episode = (Episode)Convert.ToInt32(paramArr[0]);
@@ -587,7 +587,7 @@ public class ClickableObject : MonoBehaviour
 				break;
 			
 			case "playdeviceanim":										// play the animation specific to PHONE.
-				if (Game.LAYOUT == DisplayLayout.PHONE)
+				if (Game.LAYOUT == LayoutType.PHONE)
 				{
 					// On phone layouts paramArr[1] must exist; with only an entity name this
 					// indexing throws before "playanim" runs.
@@ -1147,7 +1147,7 @@ public class ClickableObject : MonoBehaviour
 		
 		// Only the horizontal offset matters; an object exactly level with the hero on x counts as
 		// being to the right.
-		joeToObjDir = (transform.position.x - ConsoleController.Instance.HeroXPos < 0f) ? ConsoleWalkDirection.Left : ConsoleWalkDirection.Right;
+		joeToObjDir = (transform.position.x - ConsoleController.Instance.HeroXPos < 0f) ? ConsoleWalkDirection.LEFT : ConsoleWalkDirection.RIGHT;
 		
 		highlightRange = ConsoleController.Instance.HighlightDistances[consoleHighlightDistance];
 		distanceToHero = Mathf.Abs(transform.position.x - ConsoleController.Instance.HeroXPos);

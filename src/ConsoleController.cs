@@ -583,10 +583,10 @@ public class ConsoleController : MonoBehaviour {
                 CameraInput cameraInput = GameObject.FindObjectOfType<CameraInput>() as CameraInput;
                 if (cameraInput) {
                     if (timeMachine) {
-                        cameraInput.Click(Camera.main.WorldToScreenPoint(timeMachine.transform.position));
+                        cameraInput.Click(Camera.main.WorldToScreenPoint(timeMachine.transform.position), false);
                     }
                     else if (darkTimeMachine) {
-                        cameraInput.Click(Camera.main.WorldToScreenPoint(darkTimeMachine.transform.position));
+                        cameraInput.Click(Camera.main.WorldToScreenPoint(darkTimeMachine.transform.position), false);
                     }
                 }
             }

@@ -201,7 +201,7 @@ public class DialogController : MonoBehaviour
 	{
         // this one comes from old res 'gui object', this is the 1440x960 one
         // for portrait
-        if (Game.LAYOUT == Game.LayoutType.PORTRAIT)
+        if (Game.LAYOUT == LayoutType.PORTRAIT)
         {
             // HD
             LINE_HEIGHT = 2.87f;
@@ -254,7 +254,7 @@ public class DialogController : MonoBehaviour
 				break;
 			case "actionbox":
 				actionBox = child.gameObject;
-                if (Game.LAYOUT != Game.LayoutType.PORTRAIT) 
+                if (Game.LAYOUT != LayoutType.PORTRAIT) 
                 {
                     //portrait values come from old assets, where item z was not configurable
                     ACTION_Z_POSITION = actionBox.transform.localPosition.z;
@@ -262,7 +262,7 @@ public class DialogController : MonoBehaviour
                 actionBox.transform.localScale = new Vector3(actionBox.transform.localScale.x * FONT_HORIZONTAL_SCALE, actionBox.transform.localScale.y, actionBox.transform.localScale.z);
                 actionBox.GetComponent<TextMesh>().characterSize = fontSizeScale;
                 actionBox.GetComponent<TextMesh>().lineSpacing = Game.GetSelectedLanguageInfo().lineSpacing;
-                if (Game.LAYOUT == Game.LayoutType.PORTRAIT)
+                if (Game.LAYOUT == LayoutType.PORTRAIT)
                 {
                     // action box used to be positioned on x in editor,
                     // but was visibly off the screen (in portrait layout)

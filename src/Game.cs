@@ -3,13 +3,16 @@ using System;
 using System.Collections.Generic;
 
 public enum GameType {
-	FULL_GAME
+	FULL_GAME,
+	EPISODIC
 }
 
 public enum ChapterSelectionType {
 	MERGED,
 	MERGED_NUMBERS,
-	PC
+	PC,
+	MOBILE,
+	SEPERATED
 }
 
 public class Game : MonoBehaviour {

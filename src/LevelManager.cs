@@ -352,7 +352,7 @@ public class LevelManager : MonoBehaviour
             this.type = Type.USE_POS;
             this.levelPos = newPos;
             this.levelHeight = newHeight;
-            this.dir = isFacingRight ? HeroController.Direction.RIGHT : HeroController.Direction.LEFT;
+            this.dir = isFacingRight ? HeroController.Direction.Right : HeroController.Direction.Left;
         }
 
         public Destination(string levelName)

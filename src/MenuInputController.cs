@@ -43,7 +43,7 @@ public class MenuInputController : MonoBehaviour
     {
         lastMousePos = Input.mousePosition;
         
-        if (Game.LAYOUT == Game.Layout.PHONE)
+        if (Game.LAYOUT == LayoutType.PHONE)
         {
             Camera.main.orthographicSize = MENU_CAMERA_SIZE_PHONE;
         }
@@ -83,7 +83,7 @@ public class MenuInputController : MonoBehaviour
         //=As long as there is some input to UI (in this version ) we want the cursor on screen/will show the cursor if it's not shown yet//
         if(lastMousePos != Input.mousePosition) {
             newInput = true;
-            Game.CurrentUserInteraction = Input.touches.Length>0 ? UserInteractionType.TOUCH : UserInteractionType.PC;          
+            Game.CurrentUserInteraction = Input.touches.Length>0 ? UserInteractionType.TOUCH : UserInteractionType.MOUSE;          
             cursorController.Position2D = (Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition);
         }
         lastMousePos = Input.mousePosition;
@@ -206,7 +206,7 @@ public class MenuInputController : MonoBehaviour
         
         if (newInput)
         {
-            Game.CurrentUserInteraction = Input.touches.Length>0 ? UserInteractionType.TOUCH : UserInteractionType.PC;
+            Game.CurrentUserInteraction = Input.touches.Length>0 ? UserInteractionType.TOUCH : UserInteractionType.MOUSE;
         }
     }
     

@@ -56,9 +56,9 @@ public class ShowSplashImages : MonoBehaviour {
 	}
 
 	private void FadeChange(float fadePercent){
-		// Acts only on the first callback with percent exactly 1 after ABOUT_TO_FADE. That is
+		// Acts only on the first callback with percent exactly 1 after FADING_IN. That is
 		// where the image swaps.
-		if(lastState == FadeController.State.ABOUT_TO_FADE && fadePercent == 1.0f){
+		if(lastState == FadeController.State.FADING_IN && fadePercent == 1.0f){
 			// An index equal to Length means the last image has finished, so AssignNewImage is not
 			// called past the end.
 			if(imageIndex == imagesToShow.Length){

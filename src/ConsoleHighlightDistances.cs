@@ -1,0 +1,5 @@
+public enum ConsoleHighlightDistances {
+	NORMAL = 0,
+	FULL,
+	NEVER
+}

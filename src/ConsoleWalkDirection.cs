@@ -1,0 +1,6 @@
+public enum ConsoleWalkDirection {
+	NONE,
+	STOP,
+	LEFT,
+	RIGHT
+}

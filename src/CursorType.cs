@@ -1,0 +1,6 @@
+public enum CursorType {
+	HIDDEN,
+	WITHOUT_OBJECT,
+	WITH_OBJECT,
+	SHOWING_INVENTORY_ITEM
+}

@@ -1,0 +1,4 @@
+public enum EncryptionMode {
+	AES,
+	Rijndael
+}

@@ -1,0 +1,6 @@
+public enum LayoutType {
+	PHONE,
+	TABLET,
+	PORTRAIT,
+	RESOLUTION_LOW
+}

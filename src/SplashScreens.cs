@@ -1,0 +1,5 @@
+public enum SplashScreens {
+	RENRINEX,
+	RENRINEX_MERIDIAN,
+	PELLARA_RENRINEX_MERIDIAN
+}

@@ -1,0 +1,5 @@
+public enum UserInteractionType {
+	TOUCH,
+	MOUSE,
+	CONSOLE
+}

@@ -1,0 +1,15 @@
+public enum VersionType {
+	AMAZON,
+	ANDROID,
+	APPLE_TV,
+	BLACKBERRY,
+	IOS,
+	OUYA,
+	PC,
+	PLAYSTATION,
+	SOLRONIA,
+	THUMBSTAR,
+	WP8_PHONE,
+	WP8_STORE,
+	XBOX
+}
