@@ -79,7 +79,7 @@ public class SmartIAP
 
 	static SmartIAP()
 	{
-		Engine.EndOfFrame += () => { var now = pending.ToList(); pending.Clear(); foreach (Action a in now) a(); };
+		Engine.EndOfFrame += () => { var now = pending.ToList(); pending.Clear(); foreach (Action a in now) { try { a(); } catch (Exception e) { Debug.LogException(e); } } };
 		Engine.ResetHooks += () => { instance = null; paid.Clear(); pending.Clear(); UnpaidAnswer = Unpaid.FAILED; };
 	}
 

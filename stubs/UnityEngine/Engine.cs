@@ -361,6 +361,11 @@ namespace UnityEngine
 				Debug.LogException(e.InnerException);
 				return null;
 			}
+			catch (ArgumentException e)
+			{
+				Debug.LogError(m.DeclaringType + "." + m.Name + " can't take that argument: " + e.Message);
+				return null;
+			}
 		}
 
 		static object Default(Type t) { return t.IsValueType ? Activator.CreateInstance(t) : null; }

@@ -308,6 +308,18 @@ namespace UnityEngine
 		public Transform Find(string name)
 		{
 			Transform t = this;
+			if (name.StartsWith("/"))
+			{
+				// A leading '/' anchors the path at a root object of the scene.
+				string[] path = name.Substring(1).Split(new[] { '/' }, 2);
+				foreach (GameObject g in Engine.SceneObjects())
+				{
+					if (g.transform.parentTransform != null || g.name != path[0]) continue;
+					Transform found = path.Length == 1 ? g.transform : g.transform.Find(path[1]);
+					if (found != null) return found;
+				}
+				return null;
+			}
 			foreach (string part in name.Split('/'))
 			{
 				t = t.children.FirstOrDefault(c => !c.destroyed && c.go.name == part);
