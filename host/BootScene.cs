@@ -40,7 +40,7 @@ public static class BootScene {
 		Transform cursorParent = SceneTools.Make("cursorParent", cursor.transform).transform;
 		object cursors = SceneTools.New(typeof(CursorController), "Cursors");
 		foreach (string field in new[] { "noObjectPrefab", "hoveringPrefab", "withObjectPrefab", "touchPrefab" }) {
-			cursors.Set(field, SceneTools.Prefab("cursor_" + field));
+			cursors.Set(field, Highlight("cursor_" + field));
 		}
 		object pointers = SceneTools.New(typeof(CursorController), "Pointers");
 		foreach (string field in new[] { "noObjectPrefab", "withObjectPrefab", "touchPrefab", "touchDoublePrefab" }) {
@@ -51,14 +51,21 @@ public static class BootScene {
 		GameObject console = SceneTools.Make("console");
 		console.AddComponent<RewiredInputController>();
 		console.AddComponent<ConsoleController>()
-			.Set("highlightPrefab", SceneTools.Prefab("highlight"))
-			.Set("menuHighlightPrefab", SceneTools.Prefab("menuHighlight"))
-			.Set("menuEpisodeHighlightPrefab", SceneTools.Prefab("menuEpisodeHighlight"));
+			.Set("highlightPrefab", Highlight("highlight"))
+			.Set("menuHighlightPrefab", Highlight("menuHighlight"))
+			.Set("menuEpisodeHighlightPrefab", Highlight("menuEpisodeHighlight"));
 
 		GameObject voice = SceneTools.Make("voice");
 		voice.AddComponent<AudioSource>();
 		voice.AddComponent<VoiceController>();
 
 		SceneTools.Make("store").AddComponent<StoreController>();
+	}
+
+	// The cursor and highlight prefabs: a quad that fades and scales.
+	static GameObject Highlight(string name) {
+		GameObject prefab = SceneTools.Prefab(name);
+		prefab.AddComponent<ConsoleObjectHighlight>().Set("fadeSpeed", 4f);
+		return prefab;
 	}
 }
