@@ -24,6 +24,8 @@ public class PreOrderController : MonoBehaviour
 	[SerializeField] private Transform spinnerOrdering;
 	[SerializeField] private Transform spinnerStore;
 
+	[SerializeField] private float restoreTimeout = 10f;
+
 	#endregion
 	#region Clickable Objects
 
@@ -292,14 +294,49 @@ public class PreOrderController : MonoBehaviour
 
 	private void EnableRestorePurchasesButton()
 	{
+		if (Game.DEBUG_BUILD) Debug.Log("EnableRestorePurchasesButton()");
+
+		SetButtonVisible(restorePurchasesButton, true);
+		restorePurchasesButton.GetComponent<Collider>().enabled = true;
 	}
 
 	private void DisableRestorePurchasesButton()
 	{
+		if (Game.DEBUG_BUILD) Debug.Log("DisableRestorePurchasesButton()");
+
+		SetButtonVisible(restorePurchasesButton, false);
+		restorePurchasesButton.GetComponent<Collider>().enabled = false;
 	}
 
 	private void RestorePurchases()
 	{
+		if (Game.DEBUG_BUILD) Debug.Log("RestorePurchases()");
+
+		SmartIAP.Instance().RestoreCompletedTransactions();
+
+		StartCoroutine(WaitForRestorePurchases(restoreTimeout));
+	}
+
+	private IEnumerator WaitForRestorePurchases(float timeToWait)
+	{
+		if (Game.DEBUG_BUILD) Debug.Log("WaitForRestorePurchases(" + timeToWait + ")");
+
+		DisablePreOrderButton();
+		DisableRestorePurchasesButton();
+
+		DisplayPreOrderText();
+		SetStoreSpinnerVisible(true);
+
+		yield return new WaitForSeconds(timeToWait);
+
+		// A restored item shows the thank-you text instead
+		if (!Game.episodes[Episode.EPISODE_TWO].unlocked)
+		{
+			EnablePreOrderButton();
+			EnableRestorePurchasesButton();
+
+			SetStoreSpinnerVisible(false);
+		}
 	}
 
 	private IEnumerator EditorWaitAndInitStore(float timeToWait)

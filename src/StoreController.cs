@@ -152,6 +152,9 @@ public class StoreController : MonoBehaviour {
 		if (PurchaseController.Instance () != null) {
 			PurchaseController.Instance ().OnPurchaseSuccess();
 		}
+		if (PreOrderController.Instance () != null) {
+			PreOrderController.Instance ().OnOwnedItem();
+		}
 	}
 		    
 	private void OnPurchaseCompleted(SmartIAPReceipt receipt) {
@@ -174,6 +177,9 @@ public class StoreController : MonoBehaviour {
 		if (PurchaseController.Instance () != null) {
 			PurchaseController.Instance ().OnPurchaseSuccess();
 		}
+		if (PreOrderController.Instance () != null) {
+			PreOrderController.Instance ().OnPurchaseSuccess();
+		}
 	}
 	
 	private void OnPurchaseFailed(string sku, string err) {
@@ -183,6 +189,9 @@ public class StoreController : MonoBehaviour {
 		if (PurchaseController.Instance () != null) {
 			PurchaseController.Instance ().OnPurchaseFailed();
 		}
+		if (PreOrderController.Instance () != null) {
+			PreOrderController.Instance ().OnPurchaseFailed();
+		}
 	}
 	
 	private void OnPurchaseCancelled(string sku) {
@@ -191,6 +200,9 @@ public class StoreController : MonoBehaviour {
 		}
 		if (PurchaseController.Instance () != null) {
 			PurchaseController.Instance ().OnPurchaseCancelled();
+		}
+		if (PreOrderController.Instance () != null) {
+			PreOrderController.Instance ().OnPurchaseCancelled();
 		}
 	}
 		    
@@ -203,6 +215,9 @@ public class StoreController : MonoBehaviour {
 		if (PurchaseController.Instance () != null) {
 			PurchaseController.Instance ().OnPurchaseSuccess();
 		}
+		if (PreOrderController.Instance () != null) {
+			PreOrderController.Instance ().OnOwnedItem();
+		}
 	}
 		    
 	private void OnPurchaseCancelledByStore(string sku) {
@@ -211,6 +226,9 @@ public class StoreController : MonoBehaviour {
 		}
 		if (PurchaseController.Instance () != null) {
 			PurchaseController.Instance ().OnPurchaseCancelled();
+		}
+		if (PreOrderController.Instance () != null) {
+			PreOrderController.Instance ().OnPurchaseCancelled();
 		}
 	}
 		    

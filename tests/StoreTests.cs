@@ -91,6 +91,55 @@ public class StoreTests : GameTest {
 	}
 
 	[Fact]
+	public void PreOrderRestoreHidesItsButtonUntilTheTimeoutAndThanksForARestoredOrder() {
+		StoreScenes.Menu(StoreScenes.PreOrder);
+		Transform preorder = Find("preorder"), restore = Find("restore");
+		Renderer spinner = Find("spinnerStore").GetComponent<Renderer>();
+
+		StoreScenes.Click(restore);
+		Assert.True(spinner.enabled);
+		Assert.False(StoreScenes.Shown(restore) || restore.GetComponent<Collider>().enabled);
+		Engine.RunFor(10.5f);
+		Assert.False(spinner.enabled);
+		Assert.True(StoreScenes.Shown(restore) && restore.GetComponent<Collider>().enabled);
+		Assert.True(StoreScenes.Shown(preorder));
+
+		SmartIAP.MarkPaid(Game.PREORDER_SKU);
+		StoreScenes.Click(restore);
+		Assert.True(EpisodeTwoUnlocked);
+		Assert.True(Find("success").GetComponent<Renderer>().enabled);
+		Assert.False(spinner.enabled);
+		Engine.RunFor(10.5f);
+		Assert.False(StoreScenes.Shown(preorder));
+	}
+
+	[Fact]
+	public void PreOrderLeavesItsSpinnerOnFailedCancelledAndPaidAnswers() {
+		StoreScenes.Menu(StoreScenes.PreOrder);
+		Transform preorder = Find("preorder");
+		Renderer spinner = Find("spinnerOrdering").GetComponent<Renderer>();
+		Assert.Equal("4.99 USD", Find("price").GetComponent<TextMesh>().text);
+
+		StoreScenes.Click(preorder);
+		Assert.False(spinner.enabled);
+		Assert.True(Find("failed").GetComponent<Renderer>().enabled);
+		Assert.True(StoreScenes.Shown(preorder));
+
+		SmartIAP.UnpaidAnswer = SmartIAP.Unpaid.CANCELLED;
+		StoreScenes.Click(preorder);
+		Assert.False(spinner.enabled);
+		Assert.True(Find("text").GetComponent<Renderer>().enabled);
+		Assert.True(StoreScenes.Shown(preorder) && StoreScenes.Shown(Find("restore")));
+		Assert.False(EpisodeTwoUnlocked);
+
+		SmartIAP.MarkPaid(Game.PREORDER_SKU);
+		StoreScenes.Click(preorder);
+		Assert.False(spinner.enabled);
+		Assert.True(Find("success").GetComponent<Renderer>().enabled);
+		Assert.True(EpisodeTwoUnlocked);
+	}
+
+	[Fact]
 	public void LockedEpisodeTwoLeadsToTheMontageAndShowsLockedUntilBought() {
 		StoreScenes.Menu(Game.EPISODES_SCENE);
 		Assert.True(GameObject.Find("buyBanner"));
