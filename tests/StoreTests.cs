@@ -140,6 +140,22 @@ public class StoreTests : GameTest {
 	}
 
 	[Fact]
+	public void DonateBuysItsProductThroughTheStore() {
+		StoreScenes.Menu(StoreScenes.Donations);
+		Transform donate = Find("donate");
+
+		StoreScenes.Click(donate);
+		SmartIAP.UnpaidAnswer = SmartIAP.Unpaid.CANCELLED;
+		StoreScenes.Click(donate);
+		Assert.False(StoreController.skuToIsPurchased["tsa_e2_usd3"]);
+
+		SmartIAP.MarkPaid("tsa_e2_usd3");
+		StoreScenes.Click(donate);
+		Assert.True(StoreController.skuToIsPurchased["tsa_e2_usd3"]);
+		Assert.False(Logged("EXCEPTION"));
+	}
+
+	[Fact]
 	public void LockedEpisodeTwoLeadsToTheMontageAndShowsLockedUntilBought() {
 		StoreScenes.Menu(Game.EPISODES_SCENE);
 		Assert.True(GameObject.Find("buyBanner"));
