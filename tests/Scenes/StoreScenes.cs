@@ -21,11 +21,6 @@ public static class StoreScenes {
 		Engine.Build(() => {
 			SceneTools.Make("Game").AddComponent<Game>();
 			BootScene.PersistentControllers();
-			// The cursor shown from the prefab is a ConsoleObjectHighlight, which boot's prefabs lack.
-			object cursors = UnityEngine.Object.FindObjectOfType<CursorController>().Get("cursors");
-			foreach (string field in new[] { "noObjectPrefab", "hoveringPrefab", "withObjectPrefab", "touchPrefab" }) {
-				((GameObject)cursors.Get(field)).AddComponent<ConsoleObjectHighlight>();
-			}
 			GameObject cam = SceneTools.Make("camera", null, new Vector3(0, 0, -10));
 			cam.tag = "MainCamera";
 			cam.AddComponent<Camera>();
