@@ -32,20 +32,33 @@ public class GameCenterController : MonoBehaviour {
     }
 
     protected void Start() {
+        Login();
     }
     
 
     protected void OnAuthenticationDone(bool result)
     {
+        IsLoggedIn = result;
+        if (result)
+        {
+            Social.LoadAchievements(OnLoadAchievementsDone);
+        }
     }
 
 
     protected void OnLoadAchievementsDone(UnityEngine.SocialPlatforms.IAchievement[] achievements)
     {
+        userAchievements = new List<UnityEngine.SocialPlatforms.IAchievement>(achievements);
+        HasLoadedAchievements = true;
     }
 
     protected void OnReportAchievementDone(bool result)
     {
+        // The reported achievement is loaded back, so HasAchievement answers for it.
+        if (result)
+        {
+            Social.LoadAchievements(OnLoadAchievementsDone);
+        }
     }
     
     protected void OnLoadAchievementsDescriptionsDone(UnityEngine.SocialPlatforms.IAchievementDescription[] descriptions)
@@ -54,15 +67,23 @@ public class GameCenterController : MonoBehaviour {
     
     public void Login()
     {
+        Social.localUser.Authenticate(OnAuthenticationDone);
     }
     
     public bool HasAchievement(string ID)
     {
-        // Always false in this build, whatever the ID.
+        foreach (UnityEngine.SocialPlatforms.IAchievement achievement in userAchievements)
+        {
+            if (achievement.id == ID && achievement.completed)
+            {
+                return true;
+            }
+        }
         return false;
     }
     
     public void ReportAchievement(string achievementID)
     {
+        Social.ReportProgress(achievementID, 100.0, OnReportAchievementDone);
     }
 }
