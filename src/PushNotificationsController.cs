@@ -29,18 +29,22 @@ public class PushNotificationsController : MonoBehaviour {
 	
 	public static void SendTag(String key, String value)
 	{
+		OneSignal.SendTag(key, value);
 	}
 	
 	public static void SendTag(String key)
 	{
+		SendTag(key, TRUE_STRING);
 	}
 
     public static void SendPurchaseStatus(bool hasPurchased)
 	{
+		SendTag(PURCHASED_EP2, hasPurchased ? TRUE_STRING : FALSE_STRING);
     }
 	
 	public static void DeleteTag(String key)
 	{
+		OneSignal.DeleteTag(key);
 	}
 	
 	// iOS Only
