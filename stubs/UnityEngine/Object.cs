@@ -53,7 +53,14 @@ namespace UnityEngine
 			return Engine.FindObjects(type).FirstOrDefault();
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjects(type).ToArray(); }
+		// The array's element type is the type asked for, as in the engine, so `(T[])` casts work.
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			Object[] found = Engine.FindObjects(type).ToArray();
+			Array typed = Array.CreateInstance(type, found.Length);
+			found.CopyTo(typed, 0);
+			return (Object[])typed;
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindObjects(typeof(T)).Cast<T>().ToArray(); }
 
 		public static T Instantiate<T>(T original) where T : Object
