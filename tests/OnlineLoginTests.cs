@@ -1,0 +1,108 @@
+// Logging in to unlock episode two (LoginController, TextField) against a login server stand-in
+// that always refuses.
+using System;
+using System.Security.Cryptography;
+using System.Text;
+using UnityEngine;
+using Xunit;
+
+public class OnlineLoginTests : GameTest {
+	ClickableObject play;
+	TextField email, password;
+	ClickableGenericButton open, login;
+	Renderer failed, succeeded, spinner;
+
+	void LoginScene(string url) {
+		Engine.Build(() => {
+			OnlineScene.MainCamera();
+			play = OnlineScene.Clickable<ClickableObject>("play");
+			email = OnlineScene.Clickable<TextField>("email_textfield", true);
+			password = OnlineScene.Clickable<TextField>("password_textfield", true).Set("secure", true);
+			open = OnlineScene.Clickable<ClickableGenericButton>("login_open");
+			login = OnlineScene.Clickable<ClickableGenericButton>("login_button", true);
+			GameObject fail = SceneTools.Quad("login_failed"), success = SceneTools.Quad("login_success");
+			failed = fail.GetComponent<Renderer>();
+			succeeded = success.GetComponent<Renderer>();
+			spinner = SceneTools.Quad("login_spinner").GetComponent<Renderer>();
+			SceneTools.Make("login").AddComponent<LoginController>().Set("serverURL", url + "login?m=")
+				.Set("emailTitle", OnlineScene.Clickable<ClickableObject>("email_title", true)).Set("emailTextField", email)
+				.Set("passTitle", OnlineScene.Clickable<ClickableObject>("password_title", true)).Set("passTextField", password)
+				.Set("successTextMesh", success.AddComponent<TextMesh>()).Set("failTextMesh", fail.AddComponent<TextMesh>())
+				.Set("tintBackground", OnlineScene.Clickable<ClickableObject>("tint", true))
+				.Set("openPopupButton", open).Set("loginButton", login)
+				.Set("closePopupButton", OnlineScene.Clickable<ClickableGenericButton>("login_close", true))
+				.Set("objectsToDeactivateOnOpenPopup", new[] { play }).Set("loginSpinner", spinner.transform);
+		});
+		Engine.Frame();
+
+		open.Select();
+		email.Select();
+		Input.Type("Joe@Example.com");
+		Engine.Frame();
+		password.Select();
+		Input.Type("secret!!\b");
+		Engine.Frame();
+		login.Select();
+	}
+
+	// The message as the server reads it: AES with the shared secret, IV then ciphertext, each base64.
+	static string Decrypt(string target) {
+		int start = target.IndexOf("m=") + 2;
+		string message = Uri.UnescapeDataString(target.Substring(start, target.IndexOf("&bundle=") - start));
+		byte[] key = new byte[32], secret = Encoding.UTF8.GetBytes(Game.TOMATO);
+		Array.Copy(secret, key, Math.Min(32, secret.Length));
+		using (Aes aes = Aes.Create()) {
+			aes.Key = key;
+			byte[] iv = Convert.FromBase64String(message.Substring(0, 24));
+			return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(message.Substring(24)), iv));
+		}
+	}
+
+	void AssertFailedAndStillLocked() {
+		Assert.True(failed.enabled);
+		Assert.False(succeeded.enabled);
+		Assert.False(spinner.enabled);
+		Assert.False(login.disabled);
+		Assert.False(email.disabled);
+		Assert.True(play.disabled);
+		Assert.False(Game.IsEpisodeUnlocked(Episode.EPISODE_TWO));
+		Assert.False(PlayerPrefs.HasKey(PersistentData.EPISODE_TWO_UNLOCKED));
+		Assert.Empty(Engine.LoadedScenes);
+		Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("EXCEPTION"));
+	}
+
+	[Fact]
+	public void TypedLoginGoesEncryptedAndTheRefusalShowsTheFailedText() {
+		string sent = null;
+		using (var server = new LocalServer(target => {
+			sent = Decrypt(target);
+			string[] fields = sent.Split(';');
+			return LocalServer.Ok(WWW.EscapeURL(Convert.ToBase64String(Encoding.UTF8.GetBytes(fields[0] + ";" + fields[1] + ";2"))));
+		})) {
+			LoginScene(server.Url);
+			Assert.Equal("Joe@Example.com", email.GetComponent<TextMesh>().text);
+			Assert.Equal("*******", password.GetComponent<TextMesh>().text);
+
+			Assert.True(LocalServer.RunUntil(() => failed.enabled));
+			string[] fields = sent.Split(';');
+			Assert.Equal(new[] { "joe@example.com", fields[1], "secret!", SystemInfo.deviceModel, SystemInfo.deviceUniqueIdentifier }, fields);
+			Assert.EndsWith("&bundle=" + Game.bundleID, server.Requests[0]);
+			AssertFailedAndStillLocked();
+		}
+	}
+
+	[Fact]
+	public void NoAnswerWithinTheTimeoutShowsTheFailedText() {
+		using (var server = new LocalServer(target => null)) {
+			LoginScene(server.Url);
+			float sent = Time.time;
+			Assert.True(LocalServer.RunUntil(() => server.Requests.Length == 1));
+			Engine.RunFor(sent + 4.8f - Time.time);
+			Assert.False(failed.enabled);
+			Assert.True(spinner.enabled);
+
+			Engine.RunFor(0.5f);
+			AssertFailedAndStillLocked();
+		}
+	}
+}
