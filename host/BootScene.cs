@@ -34,7 +34,7 @@ public static class BootScene {
 		return fade.AddComponent<FadeController>();
 	}
 
-	// The controllers that live across scenes: cursor, controller input, voice and store.
+	// The controllers that live across scenes: cursor, controller input, voice, store and achievements.
 	public static void PersistentControllers() {
 		GameObject cursor = SceneTools.Make("cursor");
 		Transform cursorParent = SceneTools.Make("cursorParent", cursor.transform).transform;
@@ -60,6 +60,7 @@ public static class BootScene {
 		voice.AddComponent<VoiceController>();
 
 		SceneTools.Make("store").AddComponent<StoreController>();
+		SceneTools.Make("achievements").AddComponent<GameCenterController>();
 	}
 
 	// The cursor and highlight prefabs: a quad that fades and scales.
