@@ -40,7 +40,8 @@ public static class BootScene {
 		Transform cursorParent = SceneTools.Make("cursorParent", cursor.transform).transform;
 		object cursors = SceneTools.New(typeof(CursorController), "Cursors");
 		foreach (string field in new[] { "noObjectPrefab", "hoveringPrefab", "withObjectPrefab", "touchPrefab" }) {
-			cursors.Set(field, SceneTools.Prefab("cursor_" + field));
+			// The cursor is a highlight: CursorController drives it through ConsoleObjectHighlight.
+			cursors.Set(field, SceneTools.Prefab("cursor_" + field).AddComponent<ConsoleObjectHighlight>().gameObject);
 		}
 		object pointers = SceneTools.New(typeof(CursorController), "Pointers");
 		foreach (string field in new[] { "noObjectPrefab", "withObjectPrefab", "touchPrefab", "touchDoublePrefab" }) {

@@ -24,13 +24,14 @@ public abstract class GameTest : IDisposable {
 	}
 
 	// The game keeps state in statics for the life of the program; a test starts it anew.
-	static void ResetGameStatics() {
+	static unsafe void ResetGameStatics() {
 		foreach (Type t in typeof(Game).Assembly.GetTypes()) {
 			if (t.ContainsGenericParameters) continue;
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 			}
-			if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
+			// Invoking a type initializer that has run already does nothing, so its body is called.
+			if (t.TypeInitializer != null) ((delegate*<void>)t.TypeInitializer.MethodHandle.GetFunctionPointer())();
 		}
 	}
 
