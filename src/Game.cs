@@ -766,6 +766,7 @@ public class Game : MonoBehaviour {
 	**/
 	public static void SetSelectedLanguage(GameLanguage lang) {
 		LANGUAGE = lang;
+		hasSelectedALanguage = true;
 		PersistentData.SetString(PersistentData.LANGUAGE, lang.ToString().ToUpper());
 		// The comment parser is reset so that text is loaded again in the new language.
 		CommentsParser.Reset();

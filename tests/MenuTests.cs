@@ -33,4 +33,55 @@ public class MenuTests : GameTest {
 		Assert.Equal(new[] { "pc_title" }, Menus());
 		Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("EXCEPTION"));
 	}
+
+	[Fact]
+	public void ChoosingALanguageStoresItGoesOnToHeadphoneAndIsRestoredAtLaunch() {
+		MenuScenes.StartAtGameStart();
+		MenuScenes.Click("button_german");
+		Assert.Equal("GERMAN", PlayerPrefs.GetString("language"));
+		Assert.Equal("headphone", MenuScenes.Manager.GetCurLevel());
+		Assert.Null(GameObject.Find("button_german"));
+		Assert.True(GameObject.Find("level/headphone_text"));
+
+		Relaunch();
+		MenuScenes.Register();
+		MenuScenes.StartAtGameStart();
+		Assert.Equal(GameLanguage.GERMAN, Game.GetSelectedLanguage());
+		Assert.Equal(new[] { "pc_title" }, Menus());
+	}
+
+	[Fact]
+	public void ALanguageChosenThisRunCountsAtOnce() {
+		MenuScenes.StartAtGameStart();
+		MenuScenes.Click("button_english");
+		Assert.True(Game.HasSelectedALanguage());
+		// Back from a chapter, game_start opens the title, not language selection again.
+		Engine.LoadScene(MenuScenes.GameStart, false);
+		Engine.RunFor(0.5f);
+		Assert.Equal("pc_title", MenuScenes.Manager.GetCurLevel());
+	}
+
+	[Fact]
+	public void MenuTextComesFromTheStaticTextByObjectNameInTheLanguagesFont() {
+		MenuScenes.StartAtGameStart();
+		MenuScenes.Click("button_english");
+		TextMesh text = GameObject.Find("headphone_text").GetComponent<TextMesh>();
+		Assert.Equal("Best played with \nheadphones ", text.text);
+		Assert.Equal("font_helvetica_bold_large", text.font.name);
+		Assert.Equal("mat_helvetica_bold_large", text.GetComponent<Renderer>().material.name);
+		Assert.Equal(Game.HD_FONT_CHARACTER_SIZE, text.characterSize);
+		Assert.Equal("OK", GameObject.Find("button_ok/text").GetComponent<TextMesh>().text);
+
+		MenuScenes.Click("button_ok");
+		Assert.Equal("flag_en", GameObject.Find("button_language/flag").GetComponent<Renderer>().material.mainTexture.name);
+	}
+
+	[Fact]
+	public void ALanguageWithoutItsTextFileFallsBackToEnglish() {
+		MenuScenes.StartAtGameStart();
+		MenuScenes.Click("button_german");
+		Assert.True(Logged("Unable to locate the \"text_static\" file"));
+		Assert.True(Logged("Will fallback on English"));
+		Assert.Equal("OK", GameObject.Find("button_ok/text").GetComponent<TextMesh>().text);
+	}
 }

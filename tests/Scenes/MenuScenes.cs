@@ -16,7 +16,7 @@ public static class MenuScenes {
 		});
 		Engine.RegisterScene("headphone", () => {
 			Transform level = Level();
-			Text("headphone_text", level, new Vector3(0, 3, 0));
+			Text("headphone_text", level, new Vector3(0, 3, 0)).GetComponent<StaticTextRetriever>().Set("maxWidth", 0.1f);
 			Button<ClickableGotoLevel>("button_ok", level, new Vector3(0, -3, 0)).levelName = "pc_title";
 		});
 		Engine.RegisterScene("pc_title", () => {
