@@ -84,4 +84,25 @@ public class MenuTests : GameTest {
 		Assert.True(Logged("Will fallback on English"));
 		Assert.Equal("OK", GameObject.Find("button_ok/text").GetComponent<TextMesh>().text);
 	}
+
+	[Fact]
+	public void TitleButtonsOpenTheChapterListAndLanguageSelectAndBackReturns() {
+		PlayerPrefs.SetString("language", "ENGLISH");
+		MenuScenes.StartAtGameStart();
+		MenuScenes.Click("button_start", 0f);
+		// The change fades out first; the title stays until the screen is black.
+		Assert.Equal(FadeController.State.FADING_IN, GameObject.Find("fade").GetComponent<FadeController>().state);
+		Assert.True(GameObject.Find("level/button_start"));
+		Engine.RunFor(1.5f);
+		Assert.Equal("pc_chapters", MenuScenes.Manager.GetCurLevel());
+		Assert.Null(GameObject.Find("level/button_language"));
+
+		MenuScenes.Click("button_back");
+		Assert.Equal("pc_title", MenuScenes.Manager.GetCurLevel());
+		MenuScenes.Click("button_language");
+		Assert.Equal("language_select", MenuScenes.Manager.GetCurLevel());
+		// Chosen from the title, the language returns to the title instead of going to headphone.
+		MenuScenes.Click("button_english");
+		Assert.Equal(new[] { "pc_title", "pc_chapters", "pc_title", "language_select", "pc_title" }, Menus());
+	}
 }

@@ -53,6 +53,7 @@ public static class MenuScenes {
 		Input.SetMouseButton(0, true);
 		Engine.Frame();
 		Input.SetMouseButton(0, false);
+		Engine.Frame();
 		Engine.RunFor(wait);
 	}
 
