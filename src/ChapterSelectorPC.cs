@@ -283,8 +283,7 @@ public class ChapterSelectorPC : MonoBehaviour
 
         for (int i = 0; i < Game.MaxNumberOfChapters; i++) {
             string[] tokens = allLines[i].Trim().Split(';');
-            // This guard allows 3 tokens, yet tokens[3] and tokens[4] are read below.
-            if (tokens.Length < 3) continue;
+            if (tokens.Length < 5) continue;
 
             chaptersData[i].title = tokens[0];
             chaptersData[i].image = Resources.Load(Game.PC_PREFIX + tokens[1]) as Texture2D;

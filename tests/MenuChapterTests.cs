@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class MenuChapterTests : GameTest {
+	public MenuChapterTests() {
+		MenuScenes.Register();
+	}
+
+	// Opens pc_chapters straight from game_start, as on a return from a chapter.
+	static void OpenChapters(int unlocked, int current) {
+		PlayerPrefs.SetString("language", "ENGLISH");
+		PlayerPrefs.SetString("MenuScene", "pc_chapters");
+		PlayerPrefs.SetInt("UnlockedChapters", unlocked);
+		if (current > 0) PlayerPrefs.SetInt("CurrentChapter", current);
+		MenuScenes.StartAtGameStart();
+		Engine.RunFor(1.5f);
+	}
+
+	static string Shown(string name) {
+		return GameObject.Find("level/" + name).GetComponent<TextMesh>().text;
+	}
+
+	static Transform Row(int chapter) {
+		return GameObject.Find("overview/Chapter_" + chapter).transform;
+	}
+
+	[Fact]
+	public void TheChapterListShowsTenChaptersLockedOnesDimmedAndOpensTheClickedOne() {
+		OpenChapters(3, 2);
+		Assert.Equal(11, GameObject.Find("overview").transform.childCount);
+		Assert.Equal("The Bunker", Row(2).Find("title").GetComponent<TextMesh>().text);
+		Assert.Equal("Credits", GameObject.Find("overview").transform.GetChild(10).Find("title").GetComponent<TextMesh>().text);
+		Assert.Null(Row(4).Find("button").GetComponent<ClickableGenericButton>());
+		Assert.Equal(0.3f, Row(4).Find("number").GetComponent<Renderer>().material.color.a);
+
+		// The current chapter opens by itself, with its picture, title, wrapped text and objects.
+		Assert.Equal("2. The Bunker", Shown("title"));
+		Assert.Equal("Deep under the park an \nold door hides a room \nfull of clocks.", Shown("description"));
+		Assert.Equal("pc_chapter2", GameObject.Find("level/image").GetComponent<Renderer>().material.mainTexture.name);
+		Assert.False(GameObject.Find("scene_objects/chapter2_objects(Clone)/lamp").GetComponent<ClickableObject>().disabled);
+
+		MenuScenes.Click("Chapter_3/button");
+		Assert.Equal("3. Hidden Door", Shown("title"));
+		Assert.Equal("pc_chapter3", GameObject.Find("level/image").GetComponent<Renderer>().material.mainTexture.name);
+		Assert.Contains("chapter_sound3", GameObject.Find("selector").GetComponent<AudioSource>().played);
+		Assert.True(GameObject.Find("lamp").GetComponent<ClickableObject>().disabled);
+		// Rows below the open chapter make room for its start and continue buttons.
+		Assert.Equal(8f - 3 * 1.5f - 1.5f, Row(4).position.y, 3);
+		Assert.Equal(8f - 2 * 1.5f, Row(3).position.y, 3);
+
+		// A locked chapter does not open.
+		MenuScenes.Click("Chapter_5/button");
+		Assert.Equal("3. Hidden Door", Shown("title"));
+		Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("EXCEPTION"));
+	}
+
+	[Fact]
+	public void AChapterLineWithoutAllFiveFieldsIsSkipped() {
+		string folder = Path.Combine(Path.GetTempPath(), "res-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		foreach (string file in Directory.GetFiles(Resources.Folder)) File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+		string[] lines = File.ReadAllLines(Path.Combine(folder, "chapters_en.txt"));
+		lines[2] = "3. Hidden Door;chapter3;chapter3_room1;future";
+		File.WriteAllLines(Path.Combine(folder, "chapters_en.txt"), lines);
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES", folder);
+		try {
+			OpenChapters(10, 2);
+		} finally {
+			Environment.SetEnvironmentVariable("UNITY_RESOURCES", null);
+			Directory.Delete(folder, true);
+		}
+		Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("EXCEPTION"));
+		Assert.Equal("2. The Bunker", Shown("title"));
+		Assert.Equal("Cold Trail", Row(8).Find("title").GetComponent<TextMesh>().text);
+	}
+}
