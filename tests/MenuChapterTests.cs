@@ -75,4 +75,67 @@ public class MenuChapterTests : GameTest {
 		Assert.Equal("2. The Bunker", Shown("title"));
 		Assert.Equal("Cold Trail", Row(8).Find("title").GetComponent<TextMesh>().text);
 	}
+
+	static bool Arrived() {
+		return Engine.LoadedScenes.Contains(Game.GAME_ROOT_SCENE_NAME);
+	}
+
+	[Fact]
+	public void RestartingTheCurrentChapterAsksFirstThenResetsAndTheHeroWalksIntoIt() {
+		PlayerPrefs.SetString("InventoryItems", "key");
+		OpenChapters(3, 2);
+		Assert.Equal("Restart", GameObject.Find("Chapter_2/button_restart/text").GetComponent<TextMesh>().text);
+		MenuScenes.Click("Chapter_2/button_restart", 0.3f);
+		MenuScenes.Click("level/confirm(Clone)/button_no", 0.3f);
+		Assert.Null(GameObject.Find("button_no"));
+		Assert.True(GameObject.Find("selector").GetComponent<ChapterSelectorPC>().IsEnabled);
+
+		MenuScenes.Click("Chapter_2/button_restart", 0.3f);
+		MenuScenes.Click("button_yes", 0f);
+		Assert.Equal(2, PlayerPrefs.GetInt("CurrentChapter"));
+		Assert.Equal("chapter2_room1", PlayerPrefs.GetString("CurrentLevel"));
+		Assert.Equal(0, PlayerPrefs.GetInt("gameTime"));
+		Assert.False(PlayerPrefs.HasKey("InventoryItems"));
+		Assert.Equal("ENGLISH", PlayerPrefs.GetString("language"));
+		Transform hero = GameObject.Find("hero").transform;
+		Assert.True(Engine.RunUntil(() => hero.position.x < -11.5f, 3f));
+		Assert.False(Arrived());
+		Assert.True(Engine.RunUntil(Arrived, 3f));
+		Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("EXCEPTION"));
+	}
+
+	[Fact]
+	public void ANewPlayerStartsAChapterWithoutBeingAsked() {
+		OpenChapters(3, 0);
+		MenuScenes.Click("Chapter_3/button");
+		MenuScenes.Click("Chapter_3/button_start", 0f);
+		Assert.Equal(3, PlayerPrefs.GetInt("CurrentChapter"));
+		Assert.Equal("chapter3_room1", PlayerPrefs.GetString("CurrentLevel"));
+		Assert.Equal(1, PlayerPrefs.GetInt("gameTime"));
+		Assert.True(Engine.RunUntil(Arrived, 5f));
+	}
+
+	[Fact]
+	public void ContinueResumesTheCurrentChapterAsSaved() {
+		PlayerPrefs.SetFloat("PlayerPos", 5.5f);
+		OpenChapters(3, 2);
+		MenuScenes.Click("Chapter_2/button_continue", 0f);
+		Assert.True(Engine.RunUntil(Arrived, 5f));
+		Assert.Equal(5.5f, PlayerPrefs.GetFloat("PlayerPos"));
+		Assert.Equal(2, PlayerPrefs.GetInt("CurrentChapter"));
+	}
+
+	[Fact]
+	public void TheTitlesContinueButtonShowsOnlyOnceAChapterWasStarted() {
+		PlayerPrefs.SetString("language", "ENGLISH");
+		MenuScenes.StartAtGameStart();
+		Assert.Null(GameObject.Find("button_continue"));
+
+		PlayerPrefs.SetInt("CurrentChapter", 1);
+		Relaunch();
+		MenuScenes.Register();
+		MenuScenes.StartAtGameStart();
+		MenuScenes.Click("button_continue");
+		Assert.Equal("pc_chapters", MenuScenes.Manager.GetCurLevel());
+	}
 }

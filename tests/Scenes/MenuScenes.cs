@@ -171,6 +171,10 @@ public static class MenuScenes {
 		foreach (Component c in new Component[] { button, start, resume }) {
 			c.gameObject.AddComponent<ConsoleButton>();
 		}
+		ButtonAutoScale startScale = start.gameObject.AddComponent<ButtonAutoScale>().Set("buttonIcon", start.transform.Find("text"));
+		foreach (string part in new[] { "right", "middle", "left" }) {
+			startScale.Set(part, SceneTools.Make(part, start.transform).transform);
+		}
 		GameObject confirm = SceneTools.Prefab("confirm");
 		confirm.transform.position = new Vector3(-6, -4, 5);
 		Button<ClickableGenericButton>("button_yes", confirm.transform, new Vector3(2, 0, 0));
