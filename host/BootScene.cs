@@ -34,17 +34,22 @@ public static class BootScene {
 		return fade.AddComponent<FadeController>();
 	}
 
-	// The controllers that live across scenes: cursor, controller input, voice and store.
+	// The controllers that live across scenes: cursor (its cursor prefabs carry ConsoleObjectHighlight,
+	// its click markers Pointer), controller input, voice and store.
 	public static void PersistentControllers() {
 		GameObject cursor = SceneTools.Make("cursor");
 		Transform cursorParent = SceneTools.Make("cursorParent", cursor.transform).transform;
 		object cursors = SceneTools.New(typeof(CursorController), "Cursors");
 		foreach (string field in new[] { "noObjectPrefab", "hoveringPrefab", "withObjectPrefab", "touchPrefab" }) {
-			cursors.Set(field, SceneTools.Prefab("cursor_" + field));
+			GameObject prefab = SceneTools.Prefab("cursor_" + field);
+			prefab.AddComponent<ConsoleObjectHighlight>();
+			cursors.Set(field, prefab);
 		}
 		object pointers = SceneTools.New(typeof(CursorController), "Pointers");
 		foreach (string field in new[] { "noObjectPrefab", "withObjectPrefab", "touchPrefab", "touchDoublePrefab" }) {
-			pointers.Set(field, SceneTools.Prefab("pointer_" + field));
+			GameObject prefab = SceneTools.Prefab("pointer_" + field);
+			prefab.AddComponent<Pointer>();
+			pointers.Set(field, prefab);
 		}
 		cursor.AddComponent<CursorController>().Set("cursorParent", cursorParent).Set("cursors", cursors).Set("pointers", pointers);
 

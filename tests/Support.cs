@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -30,8 +31,20 @@ public abstract class GameTest : IDisposable {
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 				if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
 			}
-			if (t.TypeInitializer != null) t.TypeInitializer.Invoke(null, null);
+			if (t.TypeInitializer != null) RunAgain(t.TypeInitializer);
 		}
+	}
+
+	// Invoking a type initializer through reflection does nothing once it has run, so its code is
+	// called through its function pointer.
+	static void RunAgain(ConstructorInfo typeInitializer) {
+		var method = new DynamicMethod("cctor", typeof(void), Type.EmptyTypes, typeof(GameTest).Module, true);
+		ILGenerator il = method.GetILGenerator();
+		il.Emit(OpCodes.Ldc_I8, (long)typeInitializer.MethodHandle.GetFunctionPointer());
+		il.Emit(OpCodes.Conv_I);
+		il.EmitCalli(OpCodes.Calli, CallingConventions.Standard, typeof(void), Type.EmptyTypes, null);
+		il.Emit(OpCodes.Ret);
+		method.Invoke(null, null);
 	}
 
 	// Restarts the program: what was saved stays in the PlayerPrefs file.

@@ -53,7 +53,14 @@ namespace UnityEngine
 			return Engine.FindObjects(type).FirstOrDefault();
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static Object[] FindObjectsOfType(Type type) { return Engine.FindObjects(type).ToArray(); }
+		// The array is of the type asked for, so "FindObjectsOfType(typeof(T)) as T[]" works as in the engine.
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			Object[] found = Engine.FindObjects(type).ToArray();
+			var typed = (Object[])Array.CreateInstance(type, found.Length);
+			Array.Copy(found, typed, found.Length);
+			return typed;
+		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindObjects(typeof(T)).Cast<T>().ToArray(); }
 
 		public static T Instantiate<T>(T original) where T : Object
