@@ -2,6 +2,7 @@
 // (camera rig, buttons, dialog, fade, flash, the persistent controllers and Game), the hero
 // prefab, and the two rooms of chapter 1, whose doors lead to each other. World x grows to the
 // left on screen: the camera is turned 180 degrees about y and looks toward -z from z = 50.
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -158,7 +159,8 @@ public static class RoomScenes {
 		foreach (string name in names) anim.AddClip(new AnimationClip(name, length), name);
 	}
 
-	// Room 1: door to room 2, spawn point, poster, lamp, key, note, box, guard. Room 2: door back,
+	// Room 1: door to room 2, spawn point, poster, lamp, key, note, box, guard (with an Animation and
+	// a skinned body), a past-time HeroTinter. Room 2: door back,
 	// spawn point, plant, coin.
 	static void BuildRoom(int n) {
 		Transform level = SceneTools.Make("level").transform;
@@ -185,6 +187,13 @@ public static class RoomScenes {
 			WalkTo("note", level, -15, -15, 2, ClickableWalkTo.InteractionType.GRAB_LOW);
 			WalkTo("box", level, 17, -14, -3, ClickableWalkTo.InteractionType.INTERACT_LOW);
 			WalkTo("npc", level, 22, 0, -4, ClickableWalkTo.InteractionType.TALK);
+			Transform npc = level.Find("npc");
+			Clips(npc.gameObject.AddComponent<Animation>(), 1f, "idle", "wave");
+			SceneTools.Make("npc_body", npc).AddComponent<SkinnedMeshRenderer>();
+			GameObject tinter = SceneTools.Make("tinter_past", level);
+			tinter.layer = 8;
+			tinter.AddComponent<HeroTinter>().Set("materialsToDim", new List<Material> { Resources.Load("joeTextureMap", typeof(Material)) as Material })
+				.Set("markers", new List<HeroTinter.Marker> { new HeroTinter.Marker { name = "window", xPosition = 20 }, new HeroTinter.Marker { name = "corner", xPosition = -20 } });
 		} else {
 			Add<ClickableObject>("plant", level, -10, 5, 4, 4);
 			WalkTo("coin", level, 5, -15, 2, ClickableWalkTo.InteractionType.GRAB_LOW);
