@@ -314,9 +314,7 @@ public class ButtonsController : MonoBehaviour
 
     public void AddItem(string itemName, bool isLoading = false)
 	{
-		// Guard uses greater-than, so a count equal to MAX_ITEMS still passes and the array write
-		// below relies on callers never adding an eighth item.
-		if( numItems > MAX_ITEMS )
+		if( numItems >= MAX_ITEMS )
 		{
 			if (Game.DEBUG_BUILD)
 			{
