@@ -312,9 +312,18 @@ namespace UnityEngine
 		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 		public bool IsChildOf(Transform other) { for (Transform t = this; t != null; t = t.parentTransform) if (t == other) return true; return false; }
 
+		// A leading '/' starts at the root of this hierarchy, whose name comes first in the path.
 		public Transform Find(string name)
 		{
 			Transform t = this;
+			if (name.StartsWith("/"))
+			{
+				string[] parts = name.Substring(1).Split(new[] { '/' }, 2);
+				if (root.go.name != parts[0]) return null;
+				t = root;
+				if (parts.Length == 1) return t;
+				name = parts[1];
+			}
 			foreach (string part in name.Split('/'))
 			{
 				t = t.children.FirstOrDefault(c => !c.destroyed && c.go.name == part);
