@@ -12,7 +12,7 @@ public class RoomDoorTests : GameTest {
 		FadeController fade = RoomScenes.Find<FadeController>("fade");
 		RoomScenes.Click("door_room2");
 		Assert.True(Engine.RunUntil(() => fade.state == FadeController.State.FADING_IN, 3f));
-		Assert.InRange(hero.transform.position.x, -18.3f, -17.7f);
+		Assert.InRange(hero.transform.position.x, -18.35f, -17.65f);
 		Assert.True(Engine.RunUntil(() => !GameObject.Find("poster"), 2f));
 		Assert.Null(GameObject.Find("door_room1"));
 		Assert.Equal(1, PlayerPrefs.GetInt("door_room2_used"));

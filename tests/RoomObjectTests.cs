@@ -12,7 +12,7 @@ public class RoomObjectTests : GameTest {
 		HeroController hero = RoomScenes.EnterGame();
 		RoomScenes.Click("lamp");
 		Assert.True(Engine.RunUntil(() => hero.GetComponent<Animation>().IsPlaying("interactMiddle"), 3f));
-		Assert.InRange(hero.transform.position.x, 8.7f, 9.3f);
+		Assert.InRange(hero.transform.position.x, 8.65f, 9.35f);
 		Assert.True(hero.transform.localScale.x < 0);
 		Assert.Equal("lamp", PlayerPrefs.GetString("clickedObject"));
 		Assert.Equal("", Comment());

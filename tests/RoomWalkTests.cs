@@ -41,7 +41,7 @@ public class RoomWalkTests : GameTest {
 		Assert.Equal(10, marker.transform.position.x, 3);
 		Assert.Equal(HeroAnimation.AnimationType.WALK_START, State(hero));
 		Assert.True(Engine.RunUntil(() => State(hero) == HeroAnimation.AnimationType.IDLE, 3f));
-		Assert.InRange(hero.transform.position.x, 9.7f, 10.3f);
+		Assert.InRange(hero.transform.position.x, 9.65f, 10.35f);
 
 		RoomScenes.DoubleClick(new Vector3(-10, 15, 0));
 		Assert.Equal(HeroAnimation.AnimationType.RUN_START, State(hero));

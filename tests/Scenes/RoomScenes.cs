@@ -148,8 +148,8 @@ public static class RoomScenes {
 		Clips(anim, 0.5f, HeroClips);
 		Clips(anim, 0.2f, "walkStart", "runStart");
 		HeroController controller = hero.AddComponent<HeroController>();
-		controller.walkSpeed = 0.3f;
-		controller.runSpeed = 0.6f;
+		controller.walkSpeed = 0.32f;
+		controller.runSpeed = 0.64f;
 		controller.sickWalkSpeed = 0.15f;
 		hero.AddComponent<HeroIdleAnimationsController>();
 		return hero;
