@@ -34,7 +34,8 @@ public static class BootScene {
 		return fade.AddComponent<FadeController>();
 	}
 
-	// The controllers that live across scenes: cursor, controller input, voice, store and achievements.
+	// The controllers that live across scenes: cursor (its click markers are Pointers), controller
+	// input, voice, store and achievements.
 	public static void PersistentControllers() {
 		GameObject cursor = SceneTools.Make("cursor");
 		Transform cursorParent = SceneTools.Make("cursorParent", cursor.transform).transform;
@@ -44,7 +45,9 @@ public static class BootScene {
 		}
 		object pointers = SceneTools.New(typeof(CursorController), "Pointers");
 		foreach (string field in new[] { "noObjectPrefab", "withObjectPrefab", "touchPrefab", "touchDoublePrefab" }) {
-			pointers.Set(field, SceneTools.Prefab("pointer_" + field));
+			GameObject prefab = SceneTools.Prefab("pointer_" + field);
+			prefab.AddComponent<Pointer>();
+			pointers.Set(field, prefab);
 		}
 		cursor.AddComponent<CursorController>().Set("cursorParent", cursorParent).Set("cursors", cursors).Set("pointers", pointers);
 
