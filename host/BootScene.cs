@@ -60,7 +60,8 @@ public static class BootScene {
 
 		GameObject voice = SceneTools.Make("voice");
 		voice.AddComponent<AudioSource>();
-		voice.AddComponent<VoiceController>();
+		AudioSource emotions = SceneTools.Make("emotions", voice.transform).AddComponent<AudioSource>();
+		voice.AddComponent<VoiceController>().Set("emotionAudioSource", emotions);
 
 		SceneTools.Make("store").AddComponent<StoreController>();
 		SceneTools.Make("achievements").AddComponent<GameCenterController>();

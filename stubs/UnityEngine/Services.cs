@@ -247,6 +247,7 @@ namespace UnityEngine
 			{ ".mat", typeof(Material) }, { ".ttf", typeof(Font) }
 		};
 		static readonly Dictionary<string, Object> placeholders = new Dictionary<string, Object>();
+		static Resources() { Engine.ResetHooks += placeholders.Clear; }
 
 		public static Object Load(string path) { return Load(path, null); }
 		public static Object Load(string path, Type systemTypeInstance)
