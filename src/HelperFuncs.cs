@@ -143,11 +143,18 @@ public static class HelperFuncs
 	
 	public static string LineSplit(this string s, int maxWidth)
 	{
-		// Greedy wrap by character count: after maxWidth chars, step back to the last space before
-		// i and insert a newline after it, then jump maxWidth+1 ahead to count past the inserted
-		// newline. A word longer than maxWidth with no earlier space makes LastIndexOf return -1,
-		// so the newline lands at index 0.
-		for (int i = maxWidth; i < s.Length; i = s.LastIndexOf(' ', i), s = s.Insert(i+1, "\n"), i += maxWidth + 1);
+		// Greedy wrap by character count: after maxWidth chars, step back to the last space on the
+		// current line and insert a newline after it, then jump maxWidth+1 ahead to count past the
+		// inserted newline. A word longer than maxWidth has no space on its line, so the break goes
+		// after that word instead, and the word keeps a line of its own.
+		for (int i = maxWidth, lineStart = 0; i < s.Length; i += maxWidth + 1)
+		{
+			i = s.LastIndexOf(' ', i) >= lineStart ? s.LastIndexOf(' ', i) : s.IndexOf(' ', i);
+			if (i < 0)
+				break;
+			s = s.Insert(i+1, "\n");
+			lineStart = i + 2;
+		}
 		return s;
 	}
 
