@@ -185,13 +185,15 @@ public class DialogController : MonoBehaviour
 		}
 		else 
 		{
-            // This branch uses dialogController without a null check, unlike the branch above.
             VoiceController.Stop();
             // When voices are muted, the current line falls back to its text-only timer,
-            // restarting at the full duration.
-            dialogController.messageTimeLeft = dialogController.messageTime;
-            dialogController.isWaitingOnVoiceFile = false;
-            dialogController.shouldDoActionOnMessageGone = true;
+            // restarting at the full duration. In the menus there is no dialog controller.
+            if (dialogController)
+            {
+                dialogController.messageTimeLeft = dialogController.messageTime;
+                dialogController.isWaitingOnVoiceFile = false;
+                dialogController.shouldDoActionOnMessageGone = true;
+            }
 		}
 	}
 

@@ -55,4 +55,54 @@ public class MenuBackResetTests : GameTest {
 		Engine.Frame();
 		Assert.True(Engine.QuitRequested);
 	}
+
+	static ClickableDisableVoiceSoundsButton VoiceButton(Transform level) {
+		return Button<ClickableDisableVoiceSoundsButton>("button_voice", level)
+			.Set("voiceEnabled", new Texture2D { name = "voice_on" }).Set("voiceDisabled", new Texture2D { name = "voice_off" });
+	}
+
+	[Fact]
+	public void VoiceButtonMutesAndUnmutesAndTheChoiceOutlivesARestart() {
+		Menu("pc_title", l => VoiceButton(l));
+		Start("pc_title");
+		ClickableDisableVoiceSoundsButton voice = Find<ClickableDisableVoiceSoundsButton>();
+		Assert.Equal("voice_on", voice.GetComponent<Renderer>().material.mainTexture.name);
+		Click(voice);
+		Assert.True(Game.DISABLE_VOICE_SOUNDS);
+		Assert.Equal(1, PlayerPrefs.GetInt("VoiceSoundsDisabled"));
+		Assert.Equal("voice_off", voice.GetComponent<Renderer>().material.mainTexture.name);
+		Assert.False(Logged("EXCEPTION"));
+
+		Relaunch();
+		Menu("pc_title", l => VoiceButton(l));
+		Start("pc_title");
+		voice = Find<ClickableDisableVoiceSoundsButton>();
+		Assert.True(Game.DISABLE_VOICE_SOUNDS);
+		Assert.Equal("voice_off", voice.GetComponent<Renderer>().material.mainTexture.name);
+		Click(voice);
+		Assert.False(Game.DISABLE_VOICE_SOUNDS);
+		Assert.Equal(0, PlayerPrefs.GetInt("VoiceSoundsDisabled"));
+		Assert.Equal("voice_on", voice.GetComponent<Renderer>().material.mainTexture.name);
+		Assert.False(Logged("EXCEPTION"));
+	}
+
+	[Fact]
+	public void TheResetSceneAndTheClearProgressCommandWipeProgressButKeepTheLanguage() {
+		PlayerPrefs.SetString("language", "GERMAN");
+		Menu("pc_title");
+		Menu("reset", l => l.gameObject.AddComponent<ResetLevelProgress>());
+		Start("pc_title");
+		PlayerPrefs.SetInt("CurrentChapter", 3);
+		PlayerPrefs.SetString("InventoryItems", "inv_key");
+		Camera.main.GetComponent<MenuLevelManager>().LoadNewLevel("reset");
+		Settle("reset");
+		Assert.False(PlayerPrefs.HasKey("CurrentChapter"));
+		Assert.False(PlayerPrefs.HasKey("InventoryItems"));
+		Assert.Equal("GERMAN", PlayerPrefs.GetString("language"));
+
+		PlayerPrefs.SetInt("CurrentChapter", 3);
+		ClickableObject.ExecuteCommands("clearprogress");
+		Assert.False(PlayerPrefs.HasKey("CurrentChapter"));
+		Assert.Equal("GERMAN", PlayerPrefs.GetString("language"));
+	}
 }
