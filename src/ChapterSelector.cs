@@ -345,7 +345,7 @@ public class ChapterSelector : ClickableObject
 			// Split the chapter data into number i
 			string[] data = splittedChapter[j].Trim().Split(';');
 			
-			if(data.Length < 3)
+			if(data.Length < 5)
 				continue;
 			chapters.Insert(i, (GameObject)Instantiate(chapterPrefab));
 			chapters[i].transform.parent = transform;

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -79,13 +78,7 @@ public class MenuCreditsHelpTests : GameTest {
 
 	[Fact]
 	public void AMissingCreditsFileSkipsOnlyItsSection() {
-		string folder = Path.Combine(Path.GetTempPath(), "res-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		foreach (string f in new[] { "credits_merged_en", "credits_veltatec_en" }) {
-			File.Copy(Path.Combine(Resources.Folder, f + ".txt"), Path.Combine(folder, f + ".txt"));
-		}
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES", folder);
-		try {
+		WithResources(folder => File.Delete(Path.Combine(folder, "credits_meridian_en.txt")), () => {
 			Menu("credits", l => Credits(l, true));
 			Start("credits");
 			CreditsPC credits = Object.FindObjectOfType<CreditsPC>();
@@ -93,10 +86,7 @@ public class MenuCreditsHelpTests : GameTest {
 			Assert.True(Logged("Unable to find the credits text in English"));
 			Assert.Null(GameObject.Find("meridianLogo(Clone)"));
 			Assert.True(GameObject.Find("copyright(Clone)"));
-		} finally {
-			Environment.SetEnvironmentVariable("UNITY_RESOURCES", null);
-			Directory.Delete(folder, true);
-		}
+		});
 	}
 
 	[Fact]

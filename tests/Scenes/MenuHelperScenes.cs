@@ -9,7 +9,7 @@ public static class MenuHelperScenes {
 	public const string Root = "game_start";
 
 	// Game and the persistent controllers, then game_start opening firstMenu through "MenuScene".
-	public static void Start(string firstMenu) {
+	public static void Start(string firstMenu, bool settle = true) {
 		Engine.Build(() => {
 			SceneTools.Make("Game").AddComponent<Game>();
 			BootScene.PersistentControllers();
@@ -19,6 +19,7 @@ public static class MenuHelperScenes {
 				((GameObject)cursors.Get(field)).AddComponent<ConsoleObjectHighlight>();
 			}
 		});
+		Engine.Frame();
 		Engine.RegisterScene(Root, () => {
 			GameObject cam = SceneTools.Make("camera", null, new Vector3(0, 0, -10));
 			cam.tag = "MainCamera";
@@ -31,7 +32,7 @@ public static class MenuHelperScenes {
 		});
 		PlayerPrefs.SetString("MenuScene", firstMenu);
 		Engine.LoadScene(Root, false);
-		Settle(firstMenu);
+		if (settle) Settle(firstMenu);
 	}
 
 	// A menu scene: a root "level" that content fills.
@@ -94,6 +95,61 @@ public static class MenuHelperScenes {
 		HelpSelector help = go.AddComponent<HelpSelector>();
 		help.iconPrefab = card;
 		return help;
+	}
+
+	// The mobile chapter carousel of one episode: chapter cards, episode cards and their buttons.
+	public static ChapterSelector Carousel(Transform level, Episode episode) {
+		GameObject chapter = SceneTools.Prefab("chapter_card");
+		SceneTools.Quad("image", chapter.transform);
+		SceneTools.Make("card", chapter.transform);
+		Text("title", chapter.transform);
+		Text("description", chapter.transform);
+		GameObject episodeCard = SceneTools.Prefab("episode_card");
+		Text("title", episodeCard.transform);
+		Text("description", episodeCard.transform);
+		Button<ClickableEpisodeSelect>("button_episode_card", episodeCard.transform, 0, -2);
+		GameObject go = SceneTools.Make("chapter_selector", level, new Vector3(0, 0, 1));
+		go.AddComponent<BoxCollider>().Set("center", new Vector3(0, 0, 1)).Set("size", new Vector3(14, 10, 1));
+		ChapterSelector selector = go.AddComponent<ChapterSelector>();
+		selector.chapterPrefab = chapter;
+		selector.chapterEpisodePrefab = episodeCard;
+		selector.chapterStartButtonPrefab = CardButton<ClickableStartChapter>("button_start");
+		selector.chapterRestartButtonPrefab = CardButton<ClickableStartChapter>("button_restart");
+		selector.chapterContinueButtonPrefab = CardButton<ClickableGenericButton>("button_continue");
+		selector.episode = episode;
+		return selector;
+	}
+
+	static GameObject CardButton<T>(string name) where T : ClickableObject {
+		GameObject prefab = Button<T>(name, null, 0, -2).gameObject;
+		prefab.AddComponent<ConsoleButton>();
+		return Engine.Prefab(prefab);
+	}
+
+	// A ParameterChecker on go with its condition and action (private enums, set by name).
+	public static ParameterChecker Checker(GameObject go, string parameter, string action) {
+		Type t = typeof(ParameterChecker);
+		System.Reflection.BindingFlags nested = System.Reflection.BindingFlags.NonPublic;
+		return go.AddComponent<ParameterChecker>()
+			.Set("parameterToCheck", Enum.Parse(t.GetNestedType("ParameterOption", nested), parameter))
+			.Set("actionToTake", Enum.Parse(t.GetNestedType("ActionOptions", nested), action));
+	}
+
+	// Runs with Resources read from a copy of the data folder that fill changes.
+	public static void WithResources(Action<string> fill, Action run) {
+		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "res-" + Guid.NewGuid().ToString("N"));
+		System.IO.Directory.CreateDirectory(folder);
+		foreach (string file in System.IO.Directory.GetFiles(Resources.Folder)) {
+			System.IO.File.Copy(file, System.IO.Path.Combine(folder, System.IO.Path.GetFileName(file)));
+		}
+		fill(folder);
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES", folder);
+		try {
+			run();
+		} finally {
+			Environment.SetEnvironmentVariable("UNITY_RESOURCES", null);
+			System.IO.Directory.Delete(folder, true);
+		}
 	}
 
 	// Press and release the mouse over an object.

@@ -1,0 +1,94 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using static MenuHelperScenes;
+using Object = UnityEngine.Object;
+
+public class MenuEpisodeTests : GameTest {
+	static T Find<T>() where T : Object {
+		return (T)Object.FindObjectOfType(typeof(T));
+	}
+
+	[Fact]
+	public void SeparatedChapterSelectionShowsTheEpisodeCarouselWhoseLastCardLeadsToTheLockedEpisodeTwo() {
+		Game.CHAPTER_SELECTION_TYPE = ChapterSelectionType.SEPERATED;
+		PlayerPrefs.SetInt("UnlockedChapters", 3);
+		PlayerPrefs.SetInt("CurrentChapter", 2);
+		Menu("ep1_title", l => Button<ClickableLoadChaptersScene>("button_chapters", l));
+		Menu("ep1_chapters", l => Carousel(l, Episode.EPISODE_ONE));
+		Menu("ep2_montage");
+		Start("ep1_title");
+		Click(Find<ClickableLoadChaptersScene>());
+		Settle("ep1_chapters");
+
+		// Three unlocked chapters, the current one with restart and continue, then the episode-two card.
+		Transform[] cards = Find<ChapterSelector>().transform.Cast<Transform>().ToArray();
+		string[] lines = ((TextAsset)Resources.Load("chapters_en")).text.Split('\n');
+		Assert.Equal(new[] { "chapter_card(Clone)", "chapter_card(Clone)", "chapter_card(Clone)", "episode_card(Clone)" }, cards.Select(c => c.name).ToArray());
+		for (int i = 0; i < 3; i++) {
+			Assert.Equal(lines[i].Split(';')[0], cards[i].Find("title").GetComponent<TextMesh>().text);
+			ClickableStartChapter start = cards[i].GetComponentInChildren<ClickableStartChapter>();
+			Assert.Equal(i == 1 ? "button_restart" : "button_start(Clone)", start.name);
+			Assert.Equal(i + 1, start.chapterNumber);
+			Assert.Equal("chapter" + (i + 1) + "_room1", start.levelName);
+		}
+		Assert.True(cards[1].Find("button_continue(Clone)"));
+		Assert.Equal("Episode Two", cards[3].Find("title").GetComponent<TextMesh>().text);
+		Assert.Equal(0f, cards[1].localPosition.x, 2);
+
+		// Dragging the carousel left past its end centres the episode card; its button opens the montage.
+		Drag(new Vector2(512, 384), new Vector2(-800, 0), 10);
+		Engine.RunFor(2f);
+		Assert.Equal(0f, cards[3].localPosition.x, 2);
+		Click(cards[3].GetComponentInChildren<ClickableEpisodeSelect>());
+		Settle("ep2_montage");
+		Assert.Equal("ep2_montage", Current);
+		Assert.False(Logged("EXCEPTION"));
+	}
+
+	[Fact]
+	public void EpisodeTwoOpensItsMontageUntilBoughtAndItsTitleAfterwards() {
+		Game.CHAPTER_SELECTION_TYPE = ChapterSelectionType.MOBILE;
+		Menu("pc_title", l => Checker(l.gameObject, "CHAPTER_SELECT_MOBILE", "GO_TO_EPISODE_SCENE"));
+		Menu("episodes", l => {
+			Button<ClickableEpisodeSelect>("button_ep1", l, -3).episodeToLoad = Episode.EPISODE_ONE;
+			Button<ClickableEpisodeSelect>("button_ep2", l, 3).episodeToLoad = Episode.EPISODE_TWO;
+		});
+		foreach (string menu in new[] { "ep1_title", "ep2_title", "ep2_montage" }) Menu(menu);
+		Start("pc_title", false);
+		Settle("episodes");
+		Click(GameObject.Find("button_ep2").transform);
+		Settle("ep2_montage");
+		Input.PressKey(KeyCode.Escape);
+		Settle("episodes");
+
+		SmartIAP.MarkPaid("tsa_e2_purchase");
+		SmartIAP.Instance().Purchase("tsa_e2_purchase");
+		Engine.Frame();
+		Click(GameObject.Find("button_ep2").transform);
+		Settle("ep2_title");
+		Input.PressKey(KeyCode.Escape);
+		Settle("episodes");
+		Click(GameObject.Find("button_ep1").transform);
+		Settle("ep1_title");
+		Assert.Equal(new[] { "ep2_montage", "episodes", "ep2_title", "episodes", "ep1_title" }, Engine.LoadedScenes.Skip(3).ToArray());
+	}
+
+	[Fact]
+	public void ACarouselChapterLineWithTooFewFieldsIsSkipped() {
+		WithResources(folder => {
+			string file = Path.Combine(folder, "chapters_en.txt");
+			string[] lines = File.ReadAllLines(file);
+			lines[1] = "2. Chapter 2;chapter2;chapter2_room1";
+			File.WriteAllLines(file, lines);
+		}, () => {
+			PlayerPrefs.SetInt("UnlockedChapters", 2);
+			Game.CHAPTER_SELECTION_TYPE = ChapterSelectionType.SEPERATED;
+			Menu("ep1_chapters", l => Carousel(l, Episode.EPISODE_ONE));
+			Start("ep1_chapters");
+			Assert.Equal(new[] { "chapter_card(Clone)", "episode_card(Clone)" }, Find<ChapterSelector>().transform.Cast<Transform>().Select(c => c.name).ToArray());
+			Assert.False(Logged("EXCEPTION"));
+		});
+	}
+}
