@@ -45,7 +45,7 @@ public static class MenuHelperScenes {
 
 	// Runs until the menu is loaded and the fade no longer blocks clicks.
 	public static void Settle(string menu) {
-		Engine.RunUntil(() => Current == menu && GameObject.Find("fade").transform.GetChild(0).localScale.x == 0, 10f);
+		Xunit.Assert.True(Engine.RunUntil(() => Current == menu && GameObject.Find("fade").transform.GetChild(0).localScale.x == 0, 10f), "never settled on " + menu);
 	}
 
 	public static string Current {
