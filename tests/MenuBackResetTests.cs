@@ -3,10 +3,6 @@ using Xunit;
 using static MenuHelperScenes;
 
 public class MenuBackResetTests : GameTest {
-	static T Find<T>() where T : Object {
-		return (T)Object.FindObjectOfType(typeof(T));
-	}
-
 	static void TitleAndChapters() {
 		Menu("pc_title", l => {
 			Button<ClickableLoadChaptersScene>("button_chapters", l, -3);

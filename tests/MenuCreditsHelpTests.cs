@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static MenuHelperScenes;
-using Object = UnityEngine.Object;
 
 public class MenuCreditsHelpTests : GameTest {
 	static readonly string[] Sections = { "credits_merged_en", "credits_meridian_en", "credits_veltatec_en" };
@@ -27,12 +26,12 @@ public class MenuCreditsHelpTests : GameTest {
 		});
 		Menu("credits", l => Credits(l, true));
 		Start("outro");
-		Click(Object.FindObjectOfType<ClickableGotoLevel>());
+		Click(Find<ClickableGotoLevel>());
 		Settle("credits");
 		Assert.Equal(new[] { Root, "outro", Root, "credits" }, Engine.LoadedScenes.ToArray());
 		Assert.Equal("", PlayerPrefs.GetString("MenuScene"));
 
-		CreditsPC credits = Object.FindObjectOfType<CreditsPC>();
+		CreditsPC credits = Find<CreditsPC>();
 		Assert.Equal(FileLines(true, Sections), Texts(credits, "heading"));
 		Assert.Equal(FileLines(false, Sections), Texts(credits, "name"));
 		Transform heading = credits.transform.GetChild(0), firstName = credits.transform.GetChild(1);
@@ -55,7 +54,7 @@ public class MenuCreditsHelpTests : GameTest {
 	public void CreditsMusicFadesInWhenShownAndOutWhenHidden() {
 		Menu("pc_chapters", l => Credits(l, false));
 		Start("pc_chapters");
-		CreditsPC credits = Object.FindObjectOfType<CreditsPC>();
+		CreditsPC credits = Find<CreditsPC>();
 		AudioSource music = credits.GetComponent<AudioSource>();
 		Vector3 start = credits.transform.position;
 		Assert.False(music.isPlaying);
@@ -81,7 +80,7 @@ public class MenuCreditsHelpTests : GameTest {
 		WithResources(folder => File.Delete(Path.Combine(folder, "credits_meridian_en.txt")), () => {
 			Menu("credits", l => Credits(l, true));
 			Start("credits");
-			CreditsPC credits = Object.FindObjectOfType<CreditsPC>();
+			CreditsPC credits = Find<CreditsPC>();
 			Assert.Equal(FileLines(true, Sections[0], Sections[2]), Texts(credits, "heading"));
 			Assert.True(Logged("Unable to find the credits text in English"));
 			Assert.Null(GameObject.Find("meridianLogo(Clone)"));
@@ -93,7 +92,7 @@ public class MenuCreditsHelpTests : GameTest {
 	public void HelpCardsComeFromTheFileAndSnapToTheCardDraggedTo() {
 		Menu("help", l => Help(l));
 		Start("help");
-		HelpSelector help = Object.FindObjectOfType<HelpSelector>();
+		HelpSelector help = Find<HelpSelector>();
 		Transform[] cards = help.transform.Cast<Transform>().ToArray();
 		string[][] lines = ((TextAsset)Resources.Load("help_icons_en")).text.Split('\n').Select(l => l.Trim().Split(';')).ToArray();
 		Assert.Equal(lines.Length, cards.Length);

@@ -3,13 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static MenuHelperScenes;
-using Object = UnityEngine.Object;
 
 public class MenuEpisodeTests : GameTest {
-	static T Find<T>() where T : Object {
-		return (T)Object.FindObjectOfType(typeof(T));
-	}
-
 	[Fact]
 	public void SeparatedChapterSelectionShowsTheEpisodeCarouselWhoseLastCardLeadsToTheLockedEpisodeTwo() {
 		Game.CHAPTER_SELECTION_TYPE = ChapterSelectionType.SEPERATED;

@@ -52,6 +52,10 @@ public static class MenuHelperScenes {
 		get { return Camera.main.GetComponent<MenuLevelManager>().GetCurLevel(); }
 	}
 
+	public static T Find<T>() where T : Object {
+		return (T)Object.FindObjectOfType(typeof(T));
+	}
+
 	// A clickable button: a quad with a box collider and the given ClickableObject.
 	public static T Button<T>(string name, Transform parent, float x = 0, float y = 0) where T : ClickableObject {
 		GameObject go = SceneTools.Quad(name, parent, new Vector3(x, y, 0));
