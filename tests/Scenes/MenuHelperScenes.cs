@@ -13,11 +13,6 @@ public static class MenuHelperScenes {
 		Engine.Build(() => {
 			SceneTools.Make("Game").AddComponent<Game>();
 			BootScene.PersistentControllers();
-			// The cursor is shown through the highlight on its prefab.
-			object cursors = Object.FindObjectOfType<CursorController>().Get("cursors");
-			foreach (string field in new[] { "noObjectPrefab", "hoveringPrefab", "withObjectPrefab", "touchPrefab" }) {
-				((GameObject)cursors.Get(field)).AddComponent<ConsoleObjectHighlight>();
-			}
 		});
 		Engine.Frame();
 		Engine.RegisterScene(Root, () => {
