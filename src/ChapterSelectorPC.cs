@@ -288,7 +288,7 @@ public class ChapterSelectorPC : MonoBehaviour
             chaptersData[i].title = tokens[0];
             chaptersData[i].image = Resources.Load(Game.PC_PREFIX + tokens[1]) as Texture2D;
             chaptersData[i].levelName = tokens[2];
-            // Any value other than "past" becomes Present.
+            // Any value other than "past" becomes FUTURE.
             chaptersData[i].gameTime = tokens[3] == "past" ? WarpController.GameTime.PAST : WarpController.GameTime.FUTURE;
 
             if (chaptersData[i].prefabParent != null) {
