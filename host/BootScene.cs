@@ -34,16 +34,14 @@ public static class BootScene {
 		return fade.AddComponent<FadeController>();
 	}
 
-	// The controllers that live across scenes: cursor (its cursor prefabs carry ConsoleObjectHighlight,
-	// its click markers Pointer), controller input, voice and store.
+	// The controllers that live across scenes: cursor (its click markers are Pointers), controller
+	// input, voice and store.
 	public static void PersistentControllers() {
 		GameObject cursor = SceneTools.Make("cursor");
 		Transform cursorParent = SceneTools.Make("cursorParent", cursor.transform).transform;
 		object cursors = SceneTools.New(typeof(CursorController), "Cursors");
 		foreach (string field in new[] { "noObjectPrefab", "hoveringPrefab", "withObjectPrefab", "touchPrefab" }) {
-			GameObject prefab = SceneTools.Prefab("cursor_" + field);
-			prefab.AddComponent<ConsoleObjectHighlight>();
-			cursors.Set(field, prefab);
+			cursors.Set(field, Highlight("cursor_" + field));
 		}
 		object pointers = SceneTools.New(typeof(CursorController), "Pointers");
 		foreach (string field in new[] { "noObjectPrefab", "withObjectPrefab", "touchPrefab", "touchDoublePrefab" }) {
@@ -56,14 +54,21 @@ public static class BootScene {
 		GameObject console = SceneTools.Make("console");
 		console.AddComponent<RewiredInputController>();
 		console.AddComponent<ConsoleController>()
-			.Set("highlightPrefab", SceneTools.Prefab("highlight"))
-			.Set("menuHighlightPrefab", SceneTools.Prefab("menuHighlight"))
-			.Set("menuEpisodeHighlightPrefab", SceneTools.Prefab("menuEpisodeHighlight"));
+			.Set("highlightPrefab", Highlight("highlight"))
+			.Set("menuHighlightPrefab", Highlight("menuHighlight"))
+			.Set("menuEpisodeHighlightPrefab", Highlight("menuEpisodeHighlight"));
 
 		GameObject voice = SceneTools.Make("voice");
 		voice.AddComponent<AudioSource>();
 		voice.AddComponent<VoiceController>();
 
 		SceneTools.Make("store").AddComponent<StoreController>();
+	}
+
+	// The cursor and highlight prefabs: a quad that fades and scales.
+	static GameObject Highlight(string name) {
+		GameObject prefab = SceneTools.Prefab(name);
+		prefab.AddComponent<ConsoleObjectHighlight>().Set("fadeSpeed", 4f);
+		return prefab;
 	}
 }
