@@ -133,7 +133,7 @@ public class MusicController : MonoBehaviour {
         }
     }
 
-    void Warp(WarpController.GameTime newGameTime) {
+    public void Warp(WarpController.GameTime newGameTime) {
 		gameTime = newGameTime;
 		// Keeps the ambience position across the warp, and restores full volume after the fade
 		// dimmed it.

@@ -56,6 +56,7 @@ public class WarpController : MonoBehaviour
         DialogController.Reset();
         // 1 minus the value flips 0 and 1.
         gameTime = (GameTime)(1 - (int)gameTime);
+        GetComponent<MusicController>().Warp(gameTime);
 
         //If we're instantaneous, heros and colliders may not be able to update in time to displace on load
         if(!instantaneous)

@@ -247,6 +247,8 @@ namespace UnityEngine
 			{ ".mat", typeof(Material) }, { ".ttf", typeof(Font) }
 		};
 		static readonly Dictionary<string, Object> placeholders = new Dictionary<string, Object>();
+		// A new run of the program starts with fresh assets, not the ones the last run changed.
+		static Resources() { Engine.ResetHooks += placeholders.Clear; }
 
 		public static Object Load(string path) { return Load(path, null); }
 		public static Object Load(string path, Type systemTypeInstance)
