@@ -45,6 +45,7 @@ public class PersistentData{
 	public static readonly string HERO_LAST_ANIMATION  = "heroLastAnimation";
 
 	public static readonly string TEXTURE_MAP          = "TextureMap";
+	public static readonly string COLOR                = "Color";
 
 	public static readonly string CHARACTERS_LAST_SINGLE_ANIMATION = "CharactersLastSingleAnimation";
 	public static readonly string CHARACTERS_LAST_LOOP_ANIMATION   = "CharactersLastLoopAnimation";
@@ -90,7 +91,7 @@ public class PersistentData{
 			int b = Convert.ToInt16(c.b * 255);
 			int a = Convert.ToInt16(c.a * 255);
 			
-			PlayerPrefs.SetString(objName, (r+","+g+","+b+","+a));
+			PlayerPrefs.SetString(objName + COLOR, (r+","+g+","+b+","+a));
 		}
 	}
 	
@@ -120,7 +121,7 @@ public class PersistentData{
 	/// A missing key reads as an empty string, so a color that was never stored reports false.
 	/// </summary>
 	public static bool HasColor(string objName){
-		return PlayerPrefs.GetString(objName) != string.Empty;
+		return PlayerPrefs.GetString(objName + COLOR) != string.Empty;
 	}
 	
 	/// <summary>
@@ -129,7 +130,7 @@ public class PersistentData{
 	/// </summary>
 	public static Color GetColor(string objName){
 		Color c = Color.white;
-		string color = PlayerPrefs.GetString(objName);
+		string color = PlayerPrefs.GetString(objName + COLOR);
 		if(color != string.Empty){
 			string[] values = color.Split(new char[]{','});
 			// The round trip is within 1/255, not exact: 0.5 is stored as 128 and reads back as

@@ -19,7 +19,7 @@ public class RoomObjectTests : GameTest {
 
 		Assert.True(Engine.RunUntil(() => Comment() == "It is warm.", 2f));
 		Assert.True(GameObject.Find("newcam/camera/dialog/commentBoxContainer"));
-		Assert.Equal("255,200,100,255", PlayerPrefs.GetString("lamp"));
+		Assert.Equal("255,200,100,255", PlayerPrefs.GetString("lampColor"));
 		Assert.Equal(new Color(1, 200 / 255f, 100 / 255f), GameObject.Find("lamp").GetComponent<Renderer>().sharedMaterial.color);
 		Assert.Equal("", PlayerPrefs.GetString("clickedObject"));
 		Assert.True(Engine.RunUntil(() => hero.GetComponent<Animation>().IsPlaying("idleNormal") && !hero.GetComponent<Animation>().IsPlaying("interactMiddleReturn"), 2f));
