@@ -34,4 +34,41 @@ public class RoomStateResumeTests : GameTest {
 		Assert.Equal("crate_rusty", Mat("crate").name);
 		Assert.False(Logged("EXCEPTION"));
 	}
+
+	static bool AtMenu() { return Engine.LoadedScenes[Engine.LoadedScenes.Count - 1] == "game_start"; }
+
+	[Fact]
+	public void EscapeSavesAndGoesToTheMenuAndEnteringAgainRestoresRoomHeroTimeInventoryObjectsTimerAndComment() {
+		HeroController hero = RoomLab.Enter();
+		RoomLab.Walk(-8);
+		float facing = hero.transform.localScale.x;
+		Camera.main.GetComponent<WarpController>().Warp();
+		ClickableObject.ExecuteCommands("show=inv_key|remove=vase");
+		Engine.RunFor(1f);
+		RoomScenes.Click("chair_future");
+		Assert.Equal("A chair, rusted.", RoomLab.Comment());
+		Input.PressKey(KeyCode.Escape);
+		Assert.True(Engine.RunUntil(AtMenu, 2f));
+		Assert.Equal("pc_chapters", PlayerPrefs.GetString("MenuScene"));
+		Assert.Null(GameObject.Find("level"));
+
+		hero = RoomLab.Enter(null);
+		Assert.Equal(new[] { RoomScenes.Root, RoomLab.Name }, Engine.LoadedScenes.GetRange(Engine.LoadedScenes.Count - 2, 2));
+		Assert.Equal(-8, hero.transform.position.x, 0);
+		Assert.Equal(facing, hero.transform.localScale.x);
+		Assert.Equal(WarpController.GameTime.FUTURE, Camera.main.GetComponent<WarpController>().GetGameTime());
+		Assert.NotNull(GameObject.Find("newcam/camera/buttons/inv_key"));
+		Assert.False(Shown("vase"));
+		Assert.Equal("A chair, rusted.", RoomLab.Comment());
+		Assert.InRange(GameObject.Find("timer_future").GetComponent<TriggerTimer>().duration, 2.1f, 2.5f);
+		Assert.True(Engine.RunUntil(() => PlayerPrefs.GetInt("timer_rang") == 1, 1f));
+
+		GameObject pause = SceneTools.Quad("pause_button", null, new Vector3(-45, 15, 5));
+		pause.AddComponent<BoxCollider>();
+		pause.AddComponent<ClickablePauseButton>();
+		Engine.Frame();
+		RoomScenes.Click("pause_button");
+		Assert.True(Engine.RunUntil(AtMenu, 2f));
+		Assert.False(Logged("EXCEPTION"));
+	}
 }
