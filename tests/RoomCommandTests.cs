@@ -30,8 +30,8 @@ public class RoomCommandTests : GameTest {
 		Assert.False(Get<ClickableObject>("poster").disabled);
 
 		Run("setcolor=poster,0,255,0|setcolor=lamp,10,20,30,40|settexturemap=poster,mat_poster_torn");
-		Assert.Equal("0,255,0,255", PlayerPrefs.GetString("poster"));
-		Assert.Equal("10,20,30,40", PlayerPrefs.GetString("lamp"));
+		Assert.Equal("0,255,0,255", PlayerPrefs.GetString("posterColor"));
+		Assert.Equal("10,20,30,40", PlayerPrefs.GetString("lampColor"));
 		Assert.Equal(30 / 255f, Get<Renderer>("lamp").sharedMaterial.color.b);
 		Assert.Equal("mat_poster_torn", Get<Renderer>("poster").material.name);
 		Assert.Equal("mat_poster_torn", PlayerPrefs.GetString("posterTextureMap"));
@@ -105,7 +105,7 @@ public class RoomCommandTests : GameTest {
 		Assert.Equal(0.5f, PlayerPrefs.GetFloat("heroSick"));
 		Assert.Equal("tex_joe_wet", PlayerPrefs.GetString("heroTextureMap"));
 		Assert.Equal("tex_joe_wet", hero.GetComponent<Renderer>().sharedMaterial.mainTexture.name);
-		Assert.Equal("255,0,0,128", PlayerPrefs.GetString("markerColor_window"));
+		Assert.Equal("255,0,0,128", PlayerPrefs.GetString("markerColor_windowColor"));
 		Assert.Equal(HeroAnimation.AnimationType.CROUCHING, hero.GetComponent<HeroAnimation>().GetAnimation());
 
 		Run("stopsound|stopmusic|unfreezecontroller|playsfx=randompianonote|clearprogress");
