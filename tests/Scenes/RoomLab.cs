@@ -33,7 +33,7 @@ public static class RoomLab {
 	}
 
 	static void Build() {
-		Transform level = SceneTools.Make("level").transform;
+		Transform level = RoomScenes.Level(3);
 		LevelParameters parameters = level.gameObject.AddComponent<LevelParameters>();
 		parameters.footstepPast = new AudioClip("step_past", 0.3f);
 		parameters.footstepFuture = new AudioClip("step_future", 0.3f);
@@ -41,16 +41,6 @@ public static class RoomLab {
 		LevelAmbience ambience = level.gameObject.AddComponent<LevelAmbience>();
 		ambience.ambiencePast = new AudioClip("ambience_past", 20f);
 		ambience.ambienceFuture = new AudioClip("ambience_future", 20f);
-		GameObject bg = SceneTools.Quad("background_room3", level);
-		bg.tag = "BACKGROUND";
-		bg.transform.localScale = new Vector3(100, 40, 1);
-		bg.AddComponent<BoxCollider>();
-		GameObject parser = SceneTools.Make("comments", level);
-		parser.tag = "COMMENT_PARSER";
-		parser.AddComponent<CommentsParser>().Set("levelNumber", "1");
-		GameObject spawn = SceneTools.Make("spawn_room3", level, new Vector3(0, 0, 5));
-		spawn.tag = "SPAWN_POINT";
-		spawn.AddComponent<SpawnPoint>();
 		ClickableDoor door = Clickable<ClickableDoor>("door_lab_exit", SceneTools.Make("doors", level).transform, 45, 0, 0, true);
 		door.levelName = RoomScenes.Room1;
 		door.walkToPoint = -4;

@@ -159,10 +159,8 @@ public static class RoomScenes {
 		foreach (string name in names) anim.AddClip(new AnimationClip(name, length), name);
 	}
 
-	// Room 1: door to room 2, spawn point, poster, lamp, key, note, box, guard (with an Animation and
-	// a skinned body), a past-time HeroTinter. Room 2: door back,
-	// spawn point, plant, coin.
-	static void BuildRoom(int n) {
+	// A room's root "level" with its background, comment parser (level 1 data) and spawn point.
+	public static Transform Level(int n) {
 		Transform level = SceneTools.Make("level").transform;
 		GameObject bg = SceneTools.Quad("background_room" + n, level);
 		bg.tag = "BACKGROUND";
@@ -174,6 +172,14 @@ public static class RoomScenes {
 		GameObject spawn = SceneTools.Make("spawn_room" + n, level, new Vector3(0, 0, 5));
 		spawn.tag = "SPAWN_POINT";
 		spawn.AddComponent<SpawnPoint>();
+		return level;
+	}
+
+	// Room 1: door to room 2, spawn point, poster, lamp, key, note, box, guard (with an Animation and
+	// a skinned body), a past-time HeroTinter. Room 2: door back,
+	// spawn point, plant, coin.
+	static void BuildRoom(int n) {
+		Transform level = Level(n);
 		Transform doors = SceneTools.Make("doors", level).transform;
 		ClickableDoor door = Add<ClickableDoor>(n == 1 ? "door_room2" : "door_room1", doors, n == 1 ? -22 : 20, 0, 6, 20);
 		door.levelName = n == 1 ? Room2 : Room1;
