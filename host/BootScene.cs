@@ -35,7 +35,7 @@ public static class BootScene {
 	}
 
 	// The controllers that live across scenes: cursor (its click markers are Pointers), controller
-	// input, voice and store.
+	// input, voice, store and achievements.
 	public static void PersistentControllers() {
 		GameObject cursor = SceneTools.Make("cursor");
 		Transform cursorParent = SceneTools.Make("cursorParent", cursor.transform).transform;
@@ -63,6 +63,7 @@ public static class BootScene {
 		voice.AddComponent<VoiceController>();
 
 		SceneTools.Make("store").AddComponent<StoreController>();
+		SceneTools.Make("achievements").AddComponent<GameCenterController>();
 	}
 
 	// The cursor and highlight prefabs: a quad that fades and scales.

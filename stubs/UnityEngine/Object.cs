@@ -53,13 +53,13 @@ namespace UnityEngine
 			return Engine.FindObjects(type).FirstOrDefault();
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		// The array is of the type asked for, so "FindObjectsOfType(typeof(T)) as T[]" works as in the engine.
+		// The array's element type is the type asked for, as in the engine, so `(T[])` casts work.
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			Object[] found = Engine.FindObjects(type).ToArray();
-			var typed = (Object[])Array.CreateInstance(type, found.Length);
-			Array.Copy(found, typed, found.Length);
-			return typed;
+			Array typed = Array.CreateInstance(type, found.Length);
+			found.CopyTo(typed, 0);
+			return (Object[])typed;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return Engine.FindObjects(typeof(T)).Cast<T>().ToArray(); }
 
