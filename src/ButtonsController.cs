@@ -223,6 +223,8 @@ public class ButtonsController : MonoBehaviour
 
         if (selectedItem != itemToSelect)
         {
+            // The held item is dropped first, so the next one is selected rather than used on it.
+            Select(string.Empty);
             selectedItem = itemToSelect;
             selectedItem.Select();
         }
@@ -263,6 +265,8 @@ public class ButtonsController : MonoBehaviour
 
         if (selectedItem != itemToSelect)
         {
+            // The held item is dropped first, so the next one is selected rather than used on it.
+            Select(string.Empty);
             selectedItem = itemToSelect;
             selectedItem.Select();
         }

@@ -1,0 +1,122 @@
+// Job 2 of the controller issue: in a room the stick walks the hero, the right stick moves the
+// cursor and the buttons click, cycle the inventory, warp, pause and advance dialogues.
+using UnityEngine;
+using Xunit;
+using static HeroAnimation.AnimationType;
+
+public class ControllerRoomTests : GameTest {
+	static HeroAnimation.AnimationType State(HeroController hero) { return hero.GetComponent<HeroAnimation>().GetAnimation(); }
+	static Vector2 Cursor { get { return CursorController.Instance.Position2D; } }
+
+	[Fact]
+	public void TheSticksWalkAndMoveTheCursorAndClickClicksAtTheCursor() {
+		HeroController hero = RoomScenes.EnterGame();
+		RoomScenes.Hover(new Vector3(0, 15, 0));
+		Engine.Frame();
+		// Left on the stick walks left on screen, toward growing world x; releasing stops him.
+		Pad.Axis(ConsoleAxis.HORIZONTAL, -1f);
+		Engine.RunFor(1f);
+		Assert.Equal(WALK, State(hero));
+		Assert.InRange(hero.transform.position.x, 10f, 20f);
+		Pad.Axis(ConsoleAxis.HORIZONTAL, 0f);
+		Engine.Frame();
+		Assert.Equal(IDLE, State(hero));
+		float x = hero.transform.position.x;
+		Engine.RunFor(0.5f);
+		Assert.Equal(x, hero.transform.position.x);
+
+		// The d-pad with a run button held runs.
+		Pad.Hold(ConsoleButtons.DPAD_RIGHT, true);
+		Pad.Hold(ConsoleButtons.RUN_RIGHT, true);
+		Engine.RunFor(0.5f);
+		Assert.Equal(RUN, State(hero));
+		Assert.True(hero.transform.position.x < x - 10);
+		Pad.Hold(ConsoleButtons.DPAD_RIGHT, false);
+		Pad.Hold(ConsoleButtons.RUN_RIGHT, false);
+		Assert.True(RoomScenes.WaitUntilStanding());
+
+		// The right stick moves the cursor 80 units a second (to the right: world x falls), up to
+		// the edge of the view.
+		float start = Time.time, cursorX = Cursor.x;
+		Pad.Axis(ConsoleAxis.CURSOR_HORIZONTAL, 1f);
+		Engine.RunFor(0.1f);
+		Assert.Equal(cursorX - 80 * (Time.time - start), Cursor.x, 2);
+		Engine.RunFor(1f);
+		Assert.Equal(Camera.main.ViewportToWorldPoint(Vector3.one).x, Cursor.x, 3);
+		Assert.Equal(15, Cursor.y, 3);
+		Pad.Axis(ConsoleAxis.CURSOR_HORIZONTAL, 0f);
+
+		// Click clicks the floor at the cursor as the mouse would: a marker and a walk there. A
+		// press after the double-click time walks again; a second within it runs.
+		Pad.Press(ConsoleButtons.CLICK);
+		Engine.Frame();
+		Assert.Equal(WALK_START, State(hero));
+		Assert.Equal(Cursor.x, GameObject.Find("pointer_noObjectPrefab(Clone)").transform.position.x, 3);
+		Engine.RunFor(0.5f);
+		Pad.Press(ConsoleButtons.CLICK);
+		Engine.Frame();
+		Assert.Equal(WALK, State(hero));
+		Pad.Press(ConsoleButtons.CLICK);
+		Engine.Frame();
+		Assert.Equal(RUN, State(hero));
+		Assert.True(RoomScenes.WaitUntilStanding());
+		Assert.InRange(hero.transform.position.x, Cursor.x - 1, Cursor.x + 1);
+		Assert.False(Logged("EXCEPTION"));
+	}
+
+	static string Monologue() { return RoomScenes.DialogText("monologBoxContainer/monologbox").Trim(); }
+
+	[Fact]
+	public void ButtonsCycleAndDropItemsWarpAdvanceADialogueAndPause() {
+		MenuScenes.Register();
+		RoomScenes.EnterGame();
+		Pad.PauseButton();
+		ButtonsController inventory = RoomScenes.Find<ButtonsController>("buttons");
+		ClickableObject.ExecuteCommands("show=inv_key,inv_time_machine_on,inv_note");
+		Engine.RunFor(1.1f);
+		// Next and previous cycle the held item, past the time machine, without using one on the
+		// other; Cancel drops it.
+		Pad.Press(ConsoleButtons.NEXT_INVENTORY);
+		Assert.Equal("inv_key", inventory.GetSelectedItem().name);
+		Assert.True(GameObject.Find("inventory_circle"));
+		Pad.Press(ConsoleButtons.NEXT_INVENTORY);
+		Assert.Equal("inv_note", inventory.GetSelectedItem().name);
+		Assert.Equal(3, inventory.NumberOfItems);
+		Pad.Press(ConsoleButtons.PREV_INVENTORY);
+		Assert.Equal("inv_key", inventory.GetSelectedItem().name);
+		Pad.Press(ConsoleButtons.CANCEL);
+		Assert.Null(inventory.GetSelectedItem());
+		Assert.Null(GameObject.Find("inventory_circle"));
+
+		// TimeMachine clicks the time machine: a warp to the future.
+		Pad.Press(ConsoleButtons.TIME_MACHINE);
+		Assert.Equal(WarpController.GameTime.FUTURE, Camera.main.GetComponent<WarpController>().GetGameTime());
+		Assert.Equal(1, PlayerPrefs.GetInt("gameTime"));
+
+		// During a dialogue Click advances it and the other buttons are ignored.
+		ClickableObject.ExecuteCommands("click=npc");
+		Assert.True(Engine.RunUntil(() => DialogController.IsDialogueWindowOnScreen(), 3f));
+		Assert.True(Engine.RunUntil(() => !DialogController.IsDialogueWindowOnScreen(), 5f));
+		ClickableObject.ExecuteCommands("click=npc");
+		Assert.True(Engine.RunUntil(() => DialogController.IsDialogueWindowOnScreen(), 3f));
+		Pad.Press(ConsoleButtons.START);
+		Assert.False(ConsoleController.Instance.HasClickedPause);
+		Assert.Equal("I should look around.", Monologue());
+		Pad.Press(ConsoleButtons.CLICK);
+		Assert.Equal("Maybe the box opens.", Monologue());
+		Pad.Press(ConsoleButtons.CLICK);
+		Assert.False(DialogController.IsDialogueWindowOnScreen());
+
+		// Start hides the cursor the stick brought back and presses the pause button, which returns
+		// to the menus.
+		Pad.Axis(ConsoleAxis.CURSOR_VERTICAL, 1f);
+		Engine.RunFor(0.5f);
+		Pad.Axis(ConsoleAxis.CURSOR_VERTICAL, 0f);
+		Assert.False(CursorController.Instance.IsHidden);
+		Pad.Press(ConsoleButtons.START);
+		Engine.RunFor(0.5f);
+		Assert.True(CursorController.Instance.IsHidden);
+		Assert.True(Engine.RunUntil(() => Engine.LoadedScenes.Contains(MenuScenes.GameStart), 3f));
+		Assert.False(Logged("EXCEPTION"));
+	}
+}
