@@ -119,4 +119,62 @@ public class ControllerRoomTests : GameTest {
 		Assert.True(Engine.RunUntil(() => Engine.LoadedScenes.Contains(MenuScenes.GameStart), 3f));
 		Assert.False(Logged("EXCEPTION"));
 	}
+
+	[Fact]
+	public void AWallStopsTheHeroAtItsEdgeAndFreezesWhatItSaysWhileHeIsInsideAndSkipButtonsTakeAClick() {
+		HeroController hero = RoomScenes.EnterGame();
+		RoomScenes.Hover(new Vector3(0, 15, 0));
+		Engine.Frame();
+		ClickableWall wall = null;
+		Engine.Build(() => {
+			GameObject go = SceneTools.Make("wall", GameObject.Find("level").transform, new Vector3(10, 0, 5));
+			go.AddComponent<BoxCollider>().size = new Vector3(10, 40, 1);
+			wall = go.AddComponent<ClickableWall>();
+		});
+		// Walking into the wall (x 5 to 15), he stops inside its edge.
+		Pad.Axis(ConsoleAxis.HORIZONTAL, -1f);
+		Engine.RunFor(1.5f);
+		Assert.Equal(IDLE, State(hero));
+		float x = hero.transform.position.x;
+		Assert.InRange(x, 5f, 6f);
+		Pad.Axis(ConsoleAxis.HORIZONTAL, 0f);
+
+		// A wall that freezes movement, clicks or the cursor does so while he stands inside it; a
+		// plain one lets him walk back out.
+		wall.Set("disableConsoleMovement", true);
+		Pad.Axis(ConsoleAxis.HORIZONTAL, 1f);
+		Engine.RunFor(0.5f);
+		Pad.Axis(ConsoleAxis.HORIZONTAL, 0f);
+		Assert.Equal(x, hero.transform.position.x);
+		wall.Set("disableConsoleMovement", false).Set("disableConsoleClicking", true);
+		Pad.Press(ConsoleButtons.CLICK);
+		Engine.RunFor(0.5f);
+		Assert.Equal(x, hero.transform.position.x);
+		Assert.Null(GameObject.Find("pointer_noObjectPrefab(Clone)"));
+		wall.Set("disableConsoleClicking", false).Set("disableConsoleCursor", true);
+		Pad.Axis(ConsoleAxis.CURSOR_HORIZONTAL, 1f);
+		Engine.RunFor(0.5f);
+		Pad.Axis(ConsoleAxis.CURSOR_HORIZONTAL, 0f);
+		Assert.Equal(0, Cursor.x, 3);
+		Assert.True(CursorController.Instance.IsHidden);
+		wall.Set("disableConsoleCursor", false);
+		Pad.Axis(ConsoleAxis.HORIZONTAL, 1f);
+		Engine.Frames(2);
+		Pad.Axis(ConsoleAxis.HORIZONTAL, 0f);
+		Assert.True(RoomScenes.WaitUntilStanding());
+		Assert.True(hero.transform.position.x < x);
+		x = hero.transform.position.x;
+
+		// A skip button on screen takes Click instead of the cursor, once.
+		int skipped = 0;
+		ClickableGenericButton skip = null;
+		Engine.Build(() => skip = SceneTools.Quad("skip_button").AddComponent<ClickableGenericButton>());
+		skip.onClickedCallback = () => skipped++;
+		Pad.Press(ConsoleButtons.CLICK);
+		Pad.Press(ConsoleButtons.CLICK);
+		Engine.RunFor(0.5f);
+		Assert.Equal(1, skipped);
+		Assert.Equal(x, hero.transform.position.x);
+		Assert.False(Logged("EXCEPTION"));
+	}
 }
