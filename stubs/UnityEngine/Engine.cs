@@ -91,8 +91,9 @@ namespace UnityEngine
 			foreach (Component c in components.ToArray())
 				if (!c.destroyed && c.go.activeInHierarchy && !c.go.IsAsset && (!(c is Behaviour b) || b.enabled)) c.Tick(dt);
 			Lifecycle.Call("LateUpdate");
-			Coroutines.Step(true);
+			// As in Unity, objects are destroyed after the update loop, before the end of the frame.
 			FlushDestroys();
+			Coroutines.Step(true);
 			while (loadQueue.Count > 0)
 			{
 				var load = loadQueue[0];

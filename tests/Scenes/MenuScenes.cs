@@ -28,6 +28,9 @@ public static class MenuScenes {
 			ClickableGotoLevel language = Button<ClickableGotoLevel>("button_language", level, new Vector3(0, -6, 0));
 			language.levelName = "language_select";
 			SceneTools.Quad("flag", language.transform, new Vector3(2, 0, 0)).AddComponent<LoadAndSetLanguageFlag>();
+			// Controller navigation: the three buttons, the start button highlighted first.
+			foreach (Transform button in level) button.gameObject.AddComponent<ConsoleButton>();
+			level.Find("button_start").GetComponent<ConsoleButton>().Set("shouldHighlightOnStart", true);
 		});
 		Engine.RegisterScene("pc_chapters", BuildChapters);
 		// The rooms build the real game root; here only its arrival is seen (Engine.LoadedScenes).
@@ -177,8 +180,8 @@ public static class MenuScenes {
 		}
 		GameObject confirm = SceneTools.Prefab("confirm");
 		confirm.transform.position = new Vector3(-6, -4, 5);
-		Button<ClickableGenericButton>("button_yes", confirm.transform, new Vector3(2, 0, 0));
-		Button<ClickableGenericButton>("button_no", confirm.transform, new Vector3(-2, 0, 0));
+		Button<ClickableGenericButton>("button_yes", confirm.transform, new Vector3(2, 0, 0)).gameObject.AddComponent<ConsoleButton>();
+		Button<ClickableGenericButton>("button_no", confirm.transform, new Vector3(-2, 0, 0)).gameObject.AddComponent<ConsoleButton>();
 		start.confirmWindowPrefabPC = confirm.transform;
 
 		row.AddComponent<ChapterSelectorButtonPC>().Set("levelNumberTM", row.transform.Find("number").GetComponent<TextMesh>())
