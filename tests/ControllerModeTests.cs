@@ -36,6 +36,7 @@ public class ControllerModeTests : GameTest {
 		Assert.Equal(1f, button.localScale.x, 3);
 		Assert.False(CursorController.Instance.IsHidden);
 
+		// A touch, which the engine also reports as mouse button 0.
 		Input.SetTouches(new Touch(0, TouchPhase.Began, Input.mousePosition));
 		Input.SetMouseButton(0, true);
 		Engine.Frame();

@@ -68,7 +68,7 @@ public class ControllerRoomTests : GameTest {
 
 	[Fact]
 	public void ButtonsCycleAndDropItemsWarpAdvanceADialogueAndPause() {
-		MenuScenes.Register();
+		MenuScenes.Register(); // the pause returns to game_start
 		RoomScenes.EnterGame();
 		Pad.PauseButton();
 		ButtonsController inventory = RoomScenes.Find<ButtonsController>("buttons");
