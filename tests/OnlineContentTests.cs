@@ -5,18 +5,10 @@ using UnityEngine;
 using Xunit;
 
 public class OnlineContentTests : GameTest {
-	// A 300x150 PNG.
-	static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAASwAAACWCAIAAADrOSKFAAAAmUlEQVR42u3BAQ0AAADCoPdPbQ8HFAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAAADwaRAMAAFJ3NLGAAAAAElFTkSuQmCC");
 	const string ImageQuery = "?content=image&platform=pc&language=en&version=2.1";
 
 	ClickableGenericButton image, close;
 	ClickableObject background;
-
-	static (int, byte[])? AdServer(string target) {
-		if (target == "/ads?content=id") return LocalServer.Ok("ad7");
-		if (target == "/ads" + ImageQuery) return (200, Png);
-		return (404, new byte[0]);
-	}
 
 	void AdScene(string url, Action more = null) {
 		Engine.Build(() => {
@@ -37,8 +29,7 @@ public class OnlineContentTests : GameTest {
 
 	[Fact]
 	public void NewsLineShowsTheFeedItemAtTheLeftEdgeAndOpensItsLink() {
-		using (var server = new LocalServer(target => LocalServer.Ok(
-			"<news> <item> <text> Episode two is out </text> <link>http://127.0.0.1/ep2</link> </item> </news>"))) {
+		using (var server = new NewsServer("Episode two is out", "http://127.0.0.1/ep2")) {
 			NewsReader news = null;
 			Engine.Build(() => {
 				OnlineScene.MainCamera();
@@ -48,7 +39,7 @@ public class OnlineContentTests : GameTest {
 				news.url = server.Url + "feed.php";
 			});
 
-			Assert.True(LocalServer.RunUntil(() => news.GetComponent<TextMesh>().text != string.Empty));
+			Assert.True(RunRealTime(() => news.GetComponent<TextMesh>().text != string.Empty));
 			Assert.Equal("Episode two is out", news.GetComponent<TextMesh>().text);
 			Assert.Equal(-Camera.main.orthographicSize * Camera.main.aspect + Camera.main.aspect, news.transform.position.x, 4);
 			Assert.NotNull(news.GetComponent<BoxCollider>());
@@ -59,7 +50,7 @@ public class OnlineContentTests : GameTest {
 
 	[Fact]
 	public void ANewAdIdShowsTheAdAndTheEpisodeTwoImage() {
-		using (var server = new LocalServer(AdServer)) {
+		using (var server = new AdServer("ad7", "http://127.0.0.1/ep2")) {
 			Renderer episodeImage = null;
 			AdScene(server.Url, () => {
 				episodeImage = SceneTools.Quad("ep2_image").GetComponent<Renderer>();
@@ -69,7 +60,7 @@ public class OnlineContentTests : GameTest {
 			Engine.Frame();
 			AssertAdHidden();
 
-			Assert.True(LocalServer.RunUntil(() => !image.disabled && episodeImage.material.mainTexture != null));
+			Assert.True(RunRealTime(() => !image.disabled && episodeImage.material.mainTexture != null));
 			Assert.Equal("ad7", PlayerPrefs.GetString(PersistentData.PROMOTION_LAST_ID));
 			Assert.True(image.GetComponent<Renderer>().enabled && !close.disabled && !background.disabled);
 			Assert.Equal(300, image.GetComponent<Renderer>().material.mainTexture.width);
@@ -89,10 +80,10 @@ public class OnlineContentTests : GameTest {
 	[Fact]
 	public void TheSameAdIdAgainShowsNothing() {
 		PlayerPrefs.SetString(PersistentData.PROMOTION_LAST_ID, "ad7");
-		using (var server = new LocalServer(AdServer)) {
+		using (var server = new AdServer("ad7", "http://127.0.0.1/ep2")) {
 			AdScene(server.Url);
-			Assert.True(LocalServer.RunUntil(() => server.Requests.Length == 1));
-			LocalServer.RunUntil(() => false, 0.5f);
+			Assert.True(RunRealTime(() => server.Requests.Length == 1));
+			RunRealTime(() => false, 0.5f);
 			Assert.Equal(new[] { "/ads?content=id" }, server.Requests);
 			AssertAdHidden();
 		}
@@ -102,8 +93,8 @@ public class OnlineContentTests : GameTest {
 	public void AFailedImageDownloadShowsNothingAndKeepsNoId() {
 		using (var server = new LocalServer(target => target.EndsWith("content=id") ? LocalServer.Ok("ad8") : (404, new byte[0]))) {
 			AdScene(server.Url);
-			Assert.True(LocalServer.RunUntil(() => server.Requests.Length == 2));
-			LocalServer.RunUntil(() => false, 0.5f);
+			Assert.True(RunRealTime(() => server.Requests.Length == 2));
+			RunRealTime(() => false, 0.5f);
 			Assert.Equal("/ads" + ImageQuery, server.Requests[1]);
 			AssertAdHidden();
 			Assert.False(PlayerPrefs.HasKey(PersistentData.PROMOTION_LAST_ID));

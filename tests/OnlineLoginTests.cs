@@ -1,8 +1,6 @@
 // Logging in to unlock episode two (LoginController, TextField) against a login server stand-in
 // that always refuses.
 using System;
-using System.Security.Cryptography;
-using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -45,19 +43,6 @@ public class OnlineLoginTests : GameTest {
 		login.Select();
 	}
 
-	// The message as the server reads it: AES with the shared secret, IV then ciphertext, each base64.
-	static string Decrypt(string target) {
-		int start = target.IndexOf("m=") + 2;
-		string message = Uri.UnescapeDataString(target.Substring(start, target.IndexOf("&bundle=") - start));
-		byte[] key = new byte[32], secret = Encoding.UTF8.GetBytes(Game.TOMATO);
-		Array.Copy(secret, key, Math.Min(32, secret.Length));
-		using (Aes aes = Aes.Create()) {
-			aes.Key = key;
-			byte[] iv = Convert.FromBase64String(message.Substring(0, 24));
-			return Encoding.UTF8.GetString(aes.DecryptCbc(Convert.FromBase64String(message.Substring(24)), iv));
-		}
-	}
-
 	void AssertFailedAndStillLocked() {
 		Assert.True(failed.enabled);
 		Assert.False(succeeded.enabled);
@@ -73,18 +58,13 @@ public class OnlineLoginTests : GameTest {
 
 	[Fact]
 	public void TypedLoginGoesEncryptedAndTheRefusalShowsTheFailedText() {
-		string sent = null;
-		using (var server = new LocalServer(target => {
-			sent = Decrypt(target);
-			string[] fields = sent.Split(';');
-			return LocalServer.Ok(WWW.EscapeURL(Convert.ToBase64String(Encoding.UTF8.GetBytes(fields[0] + ";" + fields[1] + ";2"))));
-		})) {
+		using (var server = new LoginServer(Game.TOMATO)) {
 			LoginScene(server.Url);
 			Assert.Equal("Joe@Example.com", email.GetComponent<TextMesh>().text);
 			Assert.Equal("*******", password.GetComponent<TextMesh>().text);
 
-			Assert.True(LocalServer.RunUntil(() => failed.enabled));
-			string[] fields = sent.Split(';');
+			Assert.True(RunRealTime(() => failed.enabled));
+			string[] fields = server.LastMessage.Split(';');
 			Assert.Equal(new[] { "joe@example.com", fields[1], "secret!", SystemInfo.deviceModel, SystemInfo.deviceUniqueIdentifier }, fields);
 			Assert.EndsWith("&bundle=" + Game.bundleID, server.Requests[0]);
 			AssertFailedAndStillLocked();
@@ -93,10 +73,10 @@ public class OnlineLoginTests : GameTest {
 
 	[Fact]
 	public void NoAnswerWithinTheTimeoutShowsTheFailedText() {
-		using (var server = new LocalServer(target => null)) {
+		using (var server = new LoginServer(Game.TOMATO, answer: false)) {
 			LoginScene(server.Url);
 			float sent = Time.time;
-			Assert.True(LocalServer.RunUntil(() => server.Requests.Length == 1));
+			Assert.True(RunRealTime(() => server.Requests.Length == 1));
 			Engine.RunFor(sent + 4.8f - Time.time);
 			Assert.False(failed.enabled);
 			Assert.True(spinner.enabled);

@@ -93,6 +93,17 @@ public abstract class GameTest : IDisposable {
 		ResetGameStatics();
 	}
 
+	// Runs frames at about real speed until the condition holds, since a server's replies come in real time.
+	protected static bool RunRealTime(Func<bool> condition, float seconds = 5f) {
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!condition()) {
+			if (clock.Elapsed.TotalSeconds > seconds) return false;
+			System.Threading.Thread.Sleep((int)(Engine.FrameTime * 1000));
+			Engine.Frame();
+		}
+		return true;
+	}
+
 	protected static bool Logged(string part) {
 		return Engine.Logs.Exists(l => l.Contains(part));
 	}

@@ -1,15 +1,13 @@
-// A tiny HTTP server on 127.0.0.1 for tests: the stand-in for a web server the game asks.
+// Stand-in for the game's web servers (none can be had here): a tiny HTTP server on 127.0.0.1.
 // The handler gets each request's path and query and gives the status and body, or null to
-// leave the request unanswered until the server stops. Dispose stops it; each test uses its own.
+// leave the request unanswered until the server stops. Dispose stops it.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using UnityEngine;
 
 public sealed class LocalServer : IDisposable {
 	readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -66,17 +64,6 @@ public sealed class LocalServer : IDisposable {
 				// A client that went away or a request cut short: nothing to answer.
 			}
 		}
-	}
-
-	// Runs frames at about real speed until the condition holds, since replies come in real time.
-	public static bool RunUntil(Func<bool> condition, float seconds = 5f) {
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!condition()) {
-			if (clock.Elapsed.TotalSeconds > seconds) return false;
-			Thread.Sleep((int)(Engine.FrameTime * 1000));
-			Engine.Frame();
-		}
-		return true;
 	}
 
 	public void Dispose() {
