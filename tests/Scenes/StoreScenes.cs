@@ -17,20 +17,7 @@ public static class StoreScenes {
 		Engine.RegisterScene(PreOrder, PreOrderScene);
 		Engine.RegisterScene(Donations, DonationsScene);
 		Engine.RegisterScene(Game.EPISODES_SCENE, EpisodesScene);
-		PlayerPrefs.SetString("MenuScene", firstMenu);
-		Engine.Build(() => {
-			SceneTools.Make("Game").AddComponent<Game>();
-			BootScene.PersistentControllers();
-			GameObject cam = SceneTools.Make("camera", null, new Vector3(0, 0, -10));
-			cam.tag = "MainCamera";
-			cam.AddComponent<Camera>();
-			cam.AddComponent<AudioSource>();
-			cam.AddComponent<MusicController>();
-			cam.AddComponent<WarpController>();
-			cam.AddComponent<MenuLevelManager>();
-			cam.AddComponent<MenuInputController>();
-			BootScene.Fade(cam.transform);
-		});
+		MenuHelperScenes.Start(firstMenu, false);
 		Engine.RunFor(3f);
 	}
 
