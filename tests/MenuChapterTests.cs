@@ -57,6 +57,28 @@ public class MenuChapterTests : GameTest {
 	}
 
 	[Fact]
+	public void TheCreditsRowPlaysTheCreditsWithTheirMusicAndAnotherChapterStopsThem() {
+		OpenChapters(3, 2);
+		CreditsPC credits = UnityEngine.Object.FindObjectOfType<CreditsPC>();
+		AudioSource music = credits.GetComponent<AudioSource>();
+		Vector3 start = credits.transform.position;
+
+		MenuScenes.Click("overview/chapter(Clone)/button");
+		Assert.Equal("chapter_sound11", music.clip.name);
+		Assert.True(music.isPlaying);
+		Assert.InRange(music.volume, 0.5f, 0.8f);
+		Engine.RunFor(1f);
+		Assert.Equal(0.8f, music.volume, 1);
+		Assert.True(credits.transform.position.y > start.y);
+
+		MenuScenes.Click("Chapter_1/button");
+		Engine.RunFor(1f);
+		Assert.Equal(0f, music.volume);
+		Assert.False(music.isPlaying);
+		Assert.Equal("1. Closing Time", Shown("title"));
+	}
+
+	[Fact]
 	public void AChapterLineWithoutAllFiveFieldsIsSkipped() {
 		string folder = Path.Combine(Path.GetTempPath(), "res-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(folder);

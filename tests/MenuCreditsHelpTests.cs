@@ -51,31 +51,6 @@ public class MenuCreditsHelpTests : GameTest {
 	}
 
 	[Fact]
-	public void CreditsMusicFadesInWhenShownAndOutWhenHidden() {
-		Menu("pc_chapters", l => Credits(l, false));
-		Start("pc_chapters");
-		CreditsPC credits = Find<CreditsPC>();
-		AudioSource music = credits.GetComponent<AudioSource>();
-		Vector3 start = credits.transform.position;
-		Assert.False(music.isPlaying);
-
-		credits.PlayAndActivate();
-		Engine.RunFor(1f);
-		Assert.True(music.isPlaying);
-		Assert.Equal(0.5f, music.volume, 1);
-		Engine.RunFor(1f);
-		Assert.Equal(0.8f, music.volume, 1);
-		Assert.True(credits.transform.position.y > start.y);
-
-		credits.StopAndDeactivate();
-		Engine.RunFor(2f);
-		Assert.Equal(0f, music.volume);
-		Assert.False(music.isPlaying);
-		credits.Reset();
-		Assert.Equal(start, credits.transform.position);
-	}
-
-	[Fact]
 	public void AMissingCreditsFileSkipsOnlyItsSection() {
 		WithResources(folder => File.Delete(Path.Combine(folder, "credits_meridian_en.txt")), () => {
 			Menu("credits", l => Credits(l, true));

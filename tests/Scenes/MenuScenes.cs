@@ -117,13 +117,7 @@ public static class MenuScenes {
 		SceneTools.Make("spawn", level).AddComponent<SpawnPoint>().tag = "SPAWN_POINT";
 		Button<ClickableBackButton>("button_back", level, new Vector3(-10, 9, 0));
 
-		GameObject credits = SceneTools.Make("credits", level, new Vector3(-6, 0, 0));
-		credits.AddComponent<ClickableObject>();
-		CreditsPC creditsPC = credits.AddComponent<CreditsPC>().Set("audioController", credits.AddComponent<AudioSource>())
-			.Set("titlePrefab", TextPrefab("credits_title")).Set("textPrefab", TextPrefab("credits_text")).Set("copyrightTextPrefab", TextPrefab("copyright"));
-		foreach (string logo in new[] { "hofLogo", "meridianLogo", "veltatecLogo" }) {
-			creditsPC.Set(logo, SceneTools.New(typeof(CreditsPC), "Logo"));
-		}
+		CreditsPC creditsPC = MenuHelperScenes.Credits(level, false);
 
 		object marker = SceneTools.New(typeof(HeroTinter), "Marker").Set("name", "chapter");
 		Type markers = typeof(System.Collections.Generic.List<>).MakeGenericType(marker.GetType());
@@ -144,6 +138,7 @@ public static class MenuScenes {
 		GameObject sceneObjects = SceneTools.Prefab("chapter2_objects");
 		SceneTools.Quad("lamp", sceneObjects.transform).AddComponent<ClickableObject>();
 		data.GetValue(1).Set("prefabParent", sceneObjects);
+		data.GetValue(Game.MaxNumberOfChapters).Set("soundVolume", 0f);
 
 		selector.Set("imageClickObj", Clickable<ClickableObject>("image", level, new Vector3(-6, 5, 0)))
 			.Set("titleTM", Clickable<TextMesh>("title", level, new Vector3(-6, 1, 0)))
@@ -153,13 +148,6 @@ public static class MenuScenes {
 			.Set("tintMarkerName", "chapter").Set("chaptersData", data).Set("maxDescriptionLength", 24)
 			.Set("lockedButtonOpactity", 0.3f).Set("chaptersYDecrease", 1.5f).Set("chaptersOpenTime", 0.3f)
 			.Set("chaptersOpenPosChange", -1.5f).Set("heroXWalkToPosition", -12f).Set("hero", Hero(level, new Vector3(-6, -8, 0)));
-	}
-
-	static GameObject TextPrefab(string name) {
-		GameObject go = SceneTools.Prefab(name);
-		go.AddComponent<TextMesh>();
-		go.AddComponent<ClickableObject>();
-		return go;
 	}
 
 	// One chapter row: number, title, the chapter button, highlight line and circle, and the start
