@@ -80,19 +80,11 @@ public class MenuChapterTests : GameTest {
 
 	[Fact]
 	public void AChapterLineWithoutAllFiveFieldsIsSkipped() {
-		string folder = Path.Combine(Path.GetTempPath(), "res-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		foreach (string file in Directory.GetFiles(Resources.Folder)) File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
-		string[] lines = File.ReadAllLines(Path.Combine(folder, "chapters_en.txt"));
-		lines[2] = "3. Hidden Door;chapter3;chapter3_room1;future";
-		File.WriteAllLines(Path.Combine(folder, "chapters_en.txt"), lines);
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES", folder);
-		try {
-			OpenChapters(10, 2);
-		} finally {
-			Environment.SetEnvironmentVariable("UNITY_RESOURCES", null);
-			Directory.Delete(folder, true);
-		}
+		WithResources(folder => {
+			string[] lines = File.ReadAllLines(Path.Combine(folder, "chapters_en.txt"));
+			lines[2] = "3. Hidden Door;chapter3;chapter3_room1;future";
+			File.WriteAllLines(Path.Combine(folder, "chapters_en.txt"), lines);
+		}, () => OpenChapters(10, 2));
 		Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("EXCEPTION"));
 		Assert.Equal("2. The Bunker", Shown("title"));
 		Assert.Equal("Cold Trail", Row(8).Find("title").GetComponent<TextMesh>().text);

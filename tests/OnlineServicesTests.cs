@@ -44,12 +44,10 @@ public class OnlineServicesTests : GameTest {
 	[Fact]
 	public void AchievementCommandAndDialogCommentUnlockThroughTheSocialPlatform() {
 		// The room's data files, in a resources folder of this test's own.
-		string folder = Path.Combine(Path.GetTempPath(), "res-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(folder);
-		File.WriteAllText(Path.Combine(folder, "actions_level99.txt"), "name;none\nposter;achievement=chap02_suspect_zero\n");
-		File.WriteAllText(Path.Combine(folder, "text_level99_en.txt"), "name;none;display_name\ntrash_can_empty;one#two#three;Trash can\n");
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES", folder);
-		try {
+		WithResources(folder => {
+			File.WriteAllText(Path.Combine(folder, "actions_level99.txt"), "name;none\nposter;achievement=chap02_suspect_zero\n");
+			File.WriteAllText(Path.Combine(folder, "text_level99_en.txt"), "name;none;display_name\ntrash_can_empty;one#two#three;Trash can\n");
+		}, () => {
 			GameCenterController gameCenter = null;
 			ClickableObject poster = null, trash = null;
 			Engine.Build(() => {
@@ -78,11 +76,7 @@ public class OnlineServicesTests : GameTest {
 			UnityEngine.SocialPlatforms.IAchievement[] reported = null;
 			Social.LoadAchievements(all => reported = all);
 			Assert.Equal(new[] { "CHAP02_SUSPECT_ZERO", "CHAP04_HOBO" }, reported.Where(a => a.percentCompleted == 100.0).Select(a => a.id));
-		}
-		finally {
-			Environment.SetEnvironmentVariable("UNITY_RESOURCES", null);
-			Directory.Delete(folder, true);
-		}
+		});
 	}
 
 	[Fact]

@@ -104,6 +104,23 @@ public abstract class GameTest : IDisposable {
 		return true;
 	}
 
+	// Runs with Resources read from a copy of the data folder that fill changes.
+	protected static void WithResources(Action<string> fill, Action run) {
+		string folder = Path.Combine(Path.GetTempPath(), "res-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(folder);
+		foreach (string file in Directory.GetFiles(Resources.Folder)) {
+			File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+		}
+		fill(folder);
+		Environment.SetEnvironmentVariable("UNITY_RESOURCES", folder);
+		try {
+			run();
+		} finally {
+			Environment.SetEnvironmentVariable("UNITY_RESOURCES", null);
+			Directory.Delete(folder, true);
+		}
+	}
+
 	protected static bool Logged(string part) {
 		return Engine.Logs.Exists(l => l.Contains(part));
 	}

@@ -134,23 +134,6 @@ public static class MenuHelperScenes {
 			.Set("actionToTake", Enum.Parse(t.GetNestedType("ActionOptions", nested), action));
 	}
 
-	// Runs with Resources read from a copy of the data folder that fill changes.
-	public static void WithResources(Action<string> fill, Action run) {
-		string folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "res-" + Guid.NewGuid().ToString("N"));
-		System.IO.Directory.CreateDirectory(folder);
-		foreach (string file in System.IO.Directory.GetFiles(Resources.Folder)) {
-			System.IO.File.Copy(file, System.IO.Path.Combine(folder, System.IO.Path.GetFileName(file)));
-		}
-		fill(folder);
-		Environment.SetEnvironmentVariable("UNITY_RESOURCES", folder);
-		try {
-			run();
-		} finally {
-			Environment.SetEnvironmentVariable("UNITY_RESOURCES", null);
-			System.IO.Directory.Delete(folder, true);
-		}
-	}
-
 	// Press and release the mouse over an object.
 	public static void Click(Component target) {
 		Drag(Camera.main.WorldToScreenPoint(target.transform.position), Vector2.zero, 0);
