@@ -13,7 +13,7 @@ namespace Rewired
 			public Player GetPlayer(int playerId)
 			{
 				Player p;
-				if (!players.TryGetValue(playerId, out p)) players[playerId] = p = new Player(playerId);
+				if (!players.TryGetValue(playerId, out p)) players[playerId] = p = new Player();
 				return p;
 			}
 			internal void EndFrame() { foreach (Player p in players.Values) p.EndFrame(); }
@@ -32,8 +32,6 @@ namespace Rewired
 	{
 		readonly HashSet<int> held = new HashSet<int>(), down = new HashSet<int>(), up = new HashSet<int>();
 		readonly Dictionary<int, float> axes = new Dictionary<int, float>();
-		public int id { get; private set; }
-		internal Player(int id) { this.id = id; }
 
 		public bool GetButton(int actionId) { return held.Contains(actionId); }
 		public bool GetButtonDown(int actionId) { return down.Contains(actionId); }
