@@ -174,7 +174,7 @@ namespace UnityEngine
 					foreach (Component c in d.components.ToArray()) DestroyComponent(c, wasActive);
 				foreach (GameObject d in g.SelfAndDescendants().ToArray()) d.destroyed = true;
 				if (t.parentTransform != null) t.parentTransform.children.Remove(t);
-				foreach (GameObject d in objects.Where(o => o.destroyed).ToArray()) objects.Remove(d);
+				objects.RemoveAll(o => o.destroyed);
 			}
 			else if (obj is Component c)
 			{
