@@ -9,21 +9,19 @@ public static class SceneTools {
 
 	// Sets a field by name, searching the object's type and its base types.
 	public static T Set<T>(this T target, string field, object value) {
-		for (Type t = target.GetType(); t != null; t = t.BaseType) {
-			FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
-			if (f != null) {
-				f.SetValue(target, value);
-				return target;
-			}
-		}
-		throw new MissingFieldException(target.GetType().Name, field);
+		Field(target, field).SetValue(target, value);
+		return target;
 	}
 
 	public static object Get(this object target, string field) {
+		return Field(target, field).GetValue(target);
+	}
+
+	static FieldInfo Field(object target, string field) {
 		for (Type t = target.GetType(); t != null; t = t.BaseType) {
 			FieldInfo f = t.GetField(field, Fields | BindingFlags.DeclaredOnly);
 			if (f != null) {
-				return f.GetValue(target);
+				return f;
 			}
 		}
 		throw new MissingFieldException(target.GetType().Name, field);

@@ -29,8 +29,7 @@ public abstract class GameTest : IDisposable {
 	static Dictionary<FieldInfo, object> initialStatics;
 
 	static void ResetGameStatics() {
-		bool first = initialStatics == null;
-		if (first) {
+		if (initialStatics == null) {
 			initialStatics = new Dictionary<FieldInfo, object>();
 			foreach (Type t in typeof(Game).Assembly.GetTypes()) {
 				if (t.ContainsGenericParameters) continue;
