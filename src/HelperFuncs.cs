@@ -149,7 +149,8 @@ public static class HelperFuncs
 		// after that word instead, and the word keeps a line of its own.
 		for (int i = maxWidth, lineStart = 0; i < s.Length; i += maxWidth + 1)
 		{
-			i = s.LastIndexOf(' ', i) >= lineStart ? s.LastIndexOf(' ', i) : s.IndexOf(' ', i);
+			int space = s.LastIndexOf(' ', i);
+			i = space >= lineStart ? space : s.IndexOf(' ', i);
 			if (i < 0)
 				break;
 			s = s.Insert(i+1, "\n");
