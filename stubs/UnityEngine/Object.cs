@@ -480,7 +480,7 @@ namespace UnityEngine
 			{
 				object n = Activator.CreateInstance(t, true);
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-					if (!f.IsInitOnly && (f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && !f.IsNotSerialized)
+					if (!f.IsInitOnly && Serialized(f))
 						f.SetValue(n, CopyValue(f.GetValue(v), map, false));
 				return n;
 			}
