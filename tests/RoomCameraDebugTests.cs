@@ -27,9 +27,9 @@ public class RoomCameraDebugTests : GameTest {
 	}
 
 	[Fact]
-	public void OutsideADebugBuildTheDebugDoorButtonsRemoveThemselves() {
+	public void OutsideADebugBuildTheDebugDoorButtonsRemoveThemselvesBeforeMakingAButton() {
 		RoomLab.Enter();
 		Assert.Null(GameObject.Find("debug_doors"));
-		Assert.Null(GameObject.Find("debug_door_button(Clone)"));
+		Assert.False(Logged("EXCEPTION"));
 	}
 }

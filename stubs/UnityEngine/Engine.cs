@@ -169,32 +169,37 @@ namespace UnityEngine
 			if (obj is GameObject g)
 			{
 				Transform t = g.transform;
-				bool wasActive = g.activeInHierarchy;
-				foreach (GameObject d in g.SelfAndDescendants().Reverse().ToArray())
-					foreach (Component c in d.components.ToArray()) DestroyComponent(c, wasActive);
+				DestroyComponents(g.SelfAndDescendants().Reverse().SelectMany(d => d.components).ToArray(), g.activeInHierarchy);
 				foreach (GameObject d in g.SelfAndDescendants().ToArray()) d.destroyed = true;
 				if (t.parentTransform != null) t.parentTransform.children.Remove(t);
 				objects.RemoveAll(o => o.destroyed);
 			}
 			else if (obj is Component c)
 			{
-				DestroyComponent(c, c.go.activeInHierarchy);
+				DestroyComponents(new[] { c }, c.go.activeInHierarchy);
 				c.go.components.Remove(c);
 			}
 			else obj.destroyed = true;
 		}
 
-		static void DestroyComponent(Component c, bool wasActive)
+		// As in the engine: every behaviour is disabled, then each gets OnDestroy, and only then are
+		// the components gone, so each still sees its siblings.
+		static void DestroyComponents(Component[] all, bool wasActive)
 		{
-			if (c.destroyed) return;
-			if (c is MonoBehaviour mb)
+			MonoBehaviour[] live = all.OfType<MonoBehaviour>().Where(mb => !mb.destroyed).ToArray();
+			foreach (MonoBehaviour mb in live)
 			{
 				Coroutines.StopAll(mb);
 				if (wasActive && mb.enabledCalled) { mb.enabledCalled = false; Messages.Invoke(mb, "OnDisable"); }
-				if (mb.awoken) Messages.Invoke(mb, "OnDestroy");
 			}
-			c.destroyed = true;
-			components.Remove(c);
+			foreach (MonoBehaviour mb in live) if (mb.awoken) Messages.Invoke(mb, "OnDestroy");
+			foreach (Component c in all) { c.destroyed = true; components.Remove(c); }
+		}
+
+		// A behaviour whose own or an ancestor's destroy is due this frame gets no Start.
+		internal static bool DestroyDue(MonoBehaviour mb)
+		{
+			return destroyQueue.Any(p => p.Value <= Time.time + 1e-5f && (p.Key == mb || (p.Key is GameObject g && g.SelfAndDescendants().Contains(mb.go))));
 		}
 
 		internal static void LoadLevel(string name, bool additive) { loadQueue.Add(new KeyValuePair<string, bool>(name, additive)); }
@@ -303,7 +308,7 @@ namespace UnityEngine
 				pendingStart.Clear();
 				foreach (MonoBehaviour mb in batch)
 				{
-					if (mb.destroyed || mb.started || !mb.enabled || !mb.go.activeInHierarchy) continue;
+					if (mb.destroyed || mb.started || !mb.enabled || !mb.go.activeInHierarchy || Engine.DestroyDue(mb)) continue;
 					mb.started = true;
 					object r = Messages.Invoke(mb, "Start");
 					if (r is IEnumerator e) mb.StartCoroutine(e);
