@@ -47,9 +47,9 @@ public class CameraInput : MonoBehaviour
 		if( buttonController == null )
 			Debug.LogError("ButtonController not found");
 
-		 // Bit 9 selects layer 9; inverting it makes raycasts and rendering include every layer
-		 // except that one.
-		 layerMask = 1 << 9;
+		 // Bits 9 and 13 select the future layers; inverting makes raycasts and rendering include
+		 // every layer except those, as the PAST warp does.
+		 layerMask = (1 << 9) + (1 << 13);
 		
 		// invert layer for collision, light, it
 		layerMask = ~layerMask;

@@ -45,6 +45,14 @@ public class RoomTimeTests : GameTest {
 	}
 
 	[Fact]
+	public void BeforeAnyWarpBothFutureLayersAreHiddenAndAClickReachesThePastObjectBehind() {
+		RoomLab.Enter();
+		Assert.Equal(~(512 | 8192), Camera.main.cullingMask);
+		RoomScenes.Click(new Vector3(10, -8, 0));
+		Assert.Equal("An old chair.", RoomLab.Comment());
+	}
+
+	[Fact]
 	public void TheTimeMachineAnswersOnlyWhenFullyShownOrPulsatingAndWarpsBackToThePast() {
 		RoomLab.Enter();
 		ClickableObject.ExecuteCommands("show=inv_time_machine_on");
