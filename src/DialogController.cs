@@ -918,6 +918,9 @@ public class DialogController : MonoBehaviour
         messageObjName = obj.name;
 		inventoryItem = invItem;
 		message = msg.Trim().Split('@');
+		// Every message keeps the text index it was read with, which SaveState stores.
+		CommentsParser comments = UnityEngine.GameObject.FindObjectOfType<CommentsParser>();
+		textID = comments.GetTextId();
 		if (message[0].StartsWith("[dialogue]")) 
 		{
 			message = message[0].Substring("[dialogue]".Length).Split('\n');
@@ -937,8 +940,6 @@ public class DialogController : MonoBehaviour
 		}
 		else 
 		{
-			CommentsParser comments = UnityEngine.GameObject.FindObjectOfType<CommentsParser>();
-			textID = comments.GetTextId();
 			// Simple comments take their voice index from the parser's text id, which lines them
 			// up with the per-comment voice files.
 			nextVoiceIdx = this.textID;

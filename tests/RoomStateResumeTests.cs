@@ -71,4 +71,23 @@ public class RoomStateResumeTests : GameTest {
 		Assert.True(Engine.RunUntil(AtMenu, 2f));
 		Assert.False(Logged("EXCEPTION"));
 	}
+
+	[Fact]
+	public void ADialogueOpenedAfterAnotherObjectsSecondCommentResumesAsTheSameDialogue() {
+		RoomScenes.EnterGame();
+		RoomScenes.Click("poster");
+		Engine.RunFor(6f);
+		RoomScenes.Click("poster");
+		Assert.Equal("Still the same poster.", RoomScenes.DialogText("commentBoxContainer/commentbox").Trim());
+		RoomScenes.Click("npc");
+		Assert.True(Engine.RunUntil(() => DialogController.IsDialogueWindowOnScreen(), 3f));
+		Input.PressKey(KeyCode.Escape);
+		Assert.True(Engine.RunUntil(AtMenu, 2f));
+
+		// The dialogue went on to its second line while the menu faded in; that line comes back.
+		RoomScenes.EnterGame(null);
+		Assert.True(DialogController.IsDialogueWindowOnScreen());
+		Assert.Equal("Just a visitor.", RoomScenes.DialogText("dialogBoxContainer/dialogbox").Trim());
+		Assert.False(Logged("EXCEPTION"));
+	}
 }
