@@ -291,7 +291,7 @@ public class MenuInputController : MonoBehaviour
                 // Stays on language selection until a language has been chosen.
                 if (Game.HasSelectedALanguage())
                 {
-                    manager.LoadNewLevel(Game.episodes[Game.GetEpisode(curChapter)].chaptersScene);
+                    manager.LoadNewLevel(Game.CHAPTER_SELECTION_TYPE == ChapterSelectionType.PC ? Game.PC_CHAPTERS_SCENE : Game.episodes[Game.GetEpisode(curChapter)].chaptersScene);
                 }
                 break;
             }

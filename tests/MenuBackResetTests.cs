@@ -39,6 +39,10 @@ public class MenuBackResetTests : GameTest {
 		Input.PressKey(KeyCode.Escape);
 		Engine.RunFor(2f);
 		Assert.Equal("language_select", Current);
+		// Once a language is chosen, Escape there goes to the PC chapter list.
+		Game.SetSelectedLanguage(GameLanguage.ENGLISH);
+		Input.PressKey(KeyCode.Escape);
+		Settle("pc_chapters");
 
 		Camera.main.GetComponent<MenuLevelManager>().LoadNewLevel("help");
 		Settle("help");

@@ -78,11 +78,38 @@ public class MenuTests : GameTest {
 
 	[Fact]
 	public void ALanguageWithoutItsTextFileFallsBackToEnglish() {
+		WithResources(folder => System.IO.File.Delete(System.IO.Path.Combine(folder, "text_static_de.txt")), () => {
+			MenuScenes.StartAtGameStart();
+			MenuScenes.Click("button_german");
+			Assert.True(Logged("Unable to locate the \"text_static\" file"));
+			Assert.True(Logged("Will fallback on English"));
+			Assert.Equal("OK", GameObject.Find("button_ok/text").GetComponent<TextMesh>().text);
+		});
+	}
+
+	[Fact]
+	public void ChoosingGermanShowsGermanMenusChaptersHelpCardsAndRoomComments() {
 		MenuScenes.StartAtGameStart();
 		MenuScenes.Click("button_german");
-		Assert.True(Logged("Unable to locate the \"text_static\" file"));
-		Assert.True(Logged("Will fallback on English"));
-		Assert.Equal("OK", GameObject.Find("button_ok/text").GetComponent<TextMesh>().text);
+		Assert.Equal("Am besten mit Kopfhörern spielen", GameObject.Find("headphone_text").GetComponent<TextMesh>().text.Replace(" \n", " ").Trim());
+		MenuScenes.Click("button_ok");
+		Assert.Equal("flag_de", GameObject.Find("button_language/flag").GetComponent<Renderer>().material.mainTexture.name);
+		Assert.Equal("Sprache", GameObject.Find("button_language/text").GetComponent<TextMesh>().text);
+		MenuScenes.Click("button_start");
+		Engine.RunFor(1.5f);
+		Assert.Equal("Feierabend", GameObject.Find("overview/Chapter_1/title").GetComponent<TextMesh>().text);
+		Assert.Equal("Mitwirkende", GameObject.Find("overview").transform.GetChild(10).Find("title").GetComponent<TextMesh>().text);
+
+		MenuHelperScenes.Menu("help", l => MenuHelperScenes.Help(l));
+		MenuScenes.Manager.LoadNewLevel("help");
+		Engine.RunFor(1.5f);
+		Assert.Equal("Klicke auf ein Objekt, um es anzusehen.",
+			GameObject.Find("help_selector").transform.GetChild(1).Find("description").GetComponent<TextMesh>().text.Replace(" \n", " ").Trim());
+
+		RoomScenes.EnterGame(RoomScenes.Room1);
+		RoomScenes.Click("poster");
+		Assert.Equal("Ein verblasstes Poster.", RoomScenes.DialogText("commentBoxContainer/commentbox").Trim());
+		Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("EXCEPTION") || l.Contains("Will fallback on English"));
 	}
 
 	[Fact]
