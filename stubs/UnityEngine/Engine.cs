@@ -199,7 +199,9 @@ namespace UnityEngine
 		// A behaviour whose own or an ancestor's destroy is due this frame gets no Start.
 		internal static bool DestroyDue(MonoBehaviour mb)
 		{
-			return destroyQueue.Any(p => p.Value <= Time.time + 1e-5f && (p.Key == mb || (p.Key is GameObject g && g.SelfAndDescendants().Contains(mb.go))));
+			var due = destroyQueue.Where(p => p.Value <= Time.time + 1e-5f).Select(p => p.Key).ToList();
+			for (Transform t = mb.transform; t != null; t = t.parentTransform) if (due.Contains(t.gameObject)) return true;
+			return due.Contains(mb);
 		}
 
 		internal static void LoadLevel(string name, bool additive) { loadQueue.Add(new KeyValuePair<string, bool>(name, additive)); }
