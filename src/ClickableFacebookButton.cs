@@ -24,6 +24,7 @@ public class ClickableFacebookButton : ClickableObject {
 	
 	private IEnumerator OpenFacebookPage() {
 		// Tries the app link first; if the app pauses within a second, the web page is skipped.
+		leftApp = false;
 		Application.OpenURL("fb://profile/000000000000000");
 		yield return new WaitForSeconds(1);
 		if(leftApp) {

@@ -23,7 +23,7 @@ public class ClickableGotoLevel : ClickableObject {
 		base.Select();
 		VoiceController.Stop();
 
-		if(levelName.StartsWith("http://")) {
+		if(levelName.StartsWith("http://") || levelName.StartsWith("https://")) {
 			Application.OpenURL(levelName);
 			return true;
 		}

@@ -42,6 +42,26 @@ public class OnlineServicesTests : GameTest {
 	}
 
 	[Fact]
+	public void APauseBeforeThePressKeepsTheWebPageAndAnHttpsLevelNameOpensItsLink() {
+		MenuHelperScenes.Menu("facebook", l => {
+			MenuHelperScenes.Button<ClickableFacebookButton>("button_facebook", l, -3);
+			MenuHelperScenes.Button<ClickableGotoLevel>("button_shop", l, 3).levelName = "https://127.0.0.1/shop";
+		});
+		MenuHelperScenes.Start("facebook");
+		// The game was paused and resumed before; then the app link fails, so the web page opens.
+		Engine.Pause(true);
+		Engine.Pause(false);
+		MenuHelperScenes.Click(GameObject.Find("button_facebook").transform);
+		Engine.RunFor(1.2f);
+		Assert.Equal(new[] { "fb://profile/000000000000000", "https://www.facebook.com/ExampleGamePage" }, Engine.OpenedURLs);
+		MenuHelperScenes.Click(GameObject.Find("button_shop").transform);
+		Engine.RunFor(1f);
+		Assert.Equal("https://127.0.0.1/shop", Engine.OpenedURLs.Last());
+		Assert.Equal("facebook", MenuHelperScenes.Current);
+		Assert.False(Logged("EXCEPTION"));
+	}
+
+	[Fact]
 	public void AchievementCommandAndDialogCommentUnlockThroughTheSocialPlatform() {
 		// The room's data files, in a resources folder of this test's own.
 		WithResources(folder => {
