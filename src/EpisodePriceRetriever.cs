@@ -33,6 +33,8 @@ public class EpisodePriceRetriever : MonoBehaviour
 		// sku stays set.
 		if (!tm)
 			Init();
+		if (!tm)
+			return;
 
 		// An unknown sku shows empty text instead of a stale price.
 		if (!StoreController.skuToPrices.ContainsKey(sku))

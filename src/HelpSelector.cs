@@ -75,6 +75,9 @@ public class HelpSelector : ClickableObject {
     SPACING = Mathf.Min(-CARD_SCALE / 2.0f * 1.1f, 0.0f);
     
     base.Update();
+    if (icons == null) {
+      return;
+    }
 
     if (!isScrolling) {
       float pos = Mathf.Clamp(Mathf.Round(curPos + curVel), -(icons.Length - 1), 0);

@@ -58,6 +58,9 @@ public class LoginController : MonoBehaviour {
       gameObject.SetActive(false);
       return;
     }
+  }
+
+  private void OnEnable() {
     loginButton.onClickedCallback += OnLoginClicked;
     openPopupButton.onClickedCallback += OnOpenPopupClicked;
     closePopupButton.onClickedCallback += OnClosePopupClicked;

@@ -22,10 +22,6 @@ public class PromotionalAds : MonoBehaviour
 		// Inits
 		hasClosedPopup = false;
 		
-		// Hook up the buttons
-		closeButton.onClickedCallback += OnCloseButtonClicked;
-		imageObj.onClickedCallback += OnAdClicked;
-		
 		// Check the server to see if we have an ad to show
 		if (Game.DEBUG_BUILD)
 		{
@@ -34,6 +30,13 @@ public class PromotionalAds : MonoBehaviour
 		
 		string url = serverURL + "?content=id";
 		StartCoroutine(HelperFuncs.DownloadStringRoutine(url, OnIDDownloaded));
+	}
+	
+	protected void OnEnable()
+	{
+		// Hook up the buttons
+		closeButton.onClickedCallback += OnCloseButtonClicked;
+		imageObj.onClickedCallback += OnAdClicked;
 	}
 	
 	protected void OnDisable()
