@@ -178,7 +178,7 @@ public class ChapterSelector : ClickableObject
 				else if(buttons.Count == 2)
 				{
 					// The continue button is preferred. If it is not first in the list it is
-					// assumed to be second, and when it is hidden the next button is used instead.
+					// assumed to be second, and when it is hidden the other button is used instead.
 					int uiOffset = (buttons[0].name == "button_continue") ? 0 : 1;
 					if(buttons[uiOffset].gameObject.activeInHierarchy)
 					{
@@ -186,7 +186,7 @@ public class ChapterSelector : ClickableObject
 					}
 					else
 					{
-						ConsoleController.Instance.HighlightMenuButton(buttons[uiOffset+1]);
+						ConsoleController.Instance.HighlightMenuButton(buttons[1-uiOffset]);
 					}
 				}
 			}
@@ -310,9 +310,8 @@ public class ChapterSelector : ClickableObject
 			}
 		}
 
-		// The second clamp is a no-op after the first one. The first clamp uses a chapter index
-		// range, not a card count.
-		curIdx = Mathf.Clamp(curIdx, 0, lastChapterIndex);
+		// The second clamp is a no-op after the first one, which keeps the index on a card.
+		curIdx = Mathf.Clamp(curIdx, 0, chapters.Count - 1);
 		curIdx = Mathf.Clamp(curIdx, 0, curIdx);
 		// oldPos is synced with curPos so the next FixedUpdate does not read the jump as a
 		// velocity.
@@ -346,7 +345,12 @@ public class ChapterSelector : ClickableObject
 			string[] data = splittedChapter[j].Trim().Split(';');
 			
 			if(data.Length < 5)
+			{
+				// An empty slot keeps the card indexes; Update skips it.
+				chapters.Insert(i, null);
+				consoleButtons[i] = new List<ConsoleButton>();
 				continue;
+			}
 			chapters.Insert(i, (GameObject)Instantiate(chapterPrefab));
 			chapters[i].transform.parent = transform;
 			chapters[i].transform.localPosition = new Vector3((i + curPos) * SPACING, 0, 0);
@@ -405,6 +409,7 @@ public class ChapterSelector : ClickableObject
 				continueGameButton = continueButton.GetComponent<ConsoleButton>();
 				HelperFuncs.Assert(this, continueGameButton != null, "Missing ConsoleButton script on continue button!");
 				consoleButtons[i].Add(continueGameButton);
+				continueButton.gameObject.name = "button_continue";
 			}
 			else
 			{
@@ -419,6 +424,7 @@ public class ChapterSelector : ClickableObject
 
                 HelperFuncs.Assert(this, cb != null, "Missing ConsoleButton script on a start button!");
 				consoleButtons[i].Add(cb);
+				playButtonGO.gameObject.name = "button_start";
 			}
 		}
 		
@@ -493,9 +499,10 @@ public class ChapterSelector : ClickableObject
 	public ConsoleButton GetButtonToHighlight()
 	{
 		string buttonName = string.Empty;
-		// If we're on the current chapter, highlight continue button
-		if (allEpisodes && curIdx == Game.CurrentChapter - 1 ||
-			curIdx + Game.episodes[episode].prevChapters == Game.CurrentChapter - 1)
+		// If we're on the current chapter, highlight continue button (a card after the first
+		// episode's starts with the previous episode's card)
+		if (Game.HasPlayedBefore && (allEpisodes && curIdx == Game.CurrentChapter - 1 ||
+			curIdx + Game.episodes[episode].prevChapters - (Game.episodes[episode].episodeNumber > 1 ? 1 : 0) == Game.CurrentChapter - 1))
 		{
 			buttonName = "button_continue";
 		}

@@ -157,9 +157,14 @@ public class ChapterSelectorButtonPC : ClickableObject
         DeactivateButtons();
     }
 
+    protected override void OnEnable()
+    {
+        base.OnEnable();
+        button.onClickedCallback += OnButtonClicked;
+    }
+
     protected override void Start()
     {
-        button.onClickedCallback += OnButtonClicked;
     }
 
     protected override void Update()

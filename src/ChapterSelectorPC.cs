@@ -149,12 +149,26 @@ public class ChapterSelectorPC : MonoBehaviour
     }
 
     /// <summary>
+    /// Subscribes again to the unlocked buttons and credits once they exist, since a disabled
+    /// button drops its listeners.
+    /// </summary>
+    private void OnEnable()
+    {
+        foreach (ChapterSelectorButtonPC button in buttons) {
+            if (button == null || !button.IsCredits && button.ChapterNumber > Game.UnlockedChapters) continue;
+            button.onClicked += OnChapterButtonClicked;
+            if (!button.IsCredits) button.ContinueButton.onClickedCallback += OnLoadChapter;
+        }
+    }
+
+    /// <summary>
     /// Unsubscribes from every button, including locked ones that were never subscribed; removing a
     /// handler that was never added does nothing.
     /// </summary>
     private void OnDisable()
     {
         foreach (ChapterSelectorButtonPC button in buttons) {
+            if (button == null) continue;
             button.onClicked -= OnChapterButtonClicked;
             button.ContinueButton.onClickedCallback -= OnLoadChapter;
         }
@@ -424,7 +438,7 @@ public class ChapterSelectorPC : MonoBehaviour
 
         Action showChapter = delegate() {
             // Only show if the button is not credits (show with prefab we already have)
-            if (!buttons[currentChapterIndex].IsCredits) {
+            if (!buttons[currentChapterIndex].IsCredits && checkIfShouldActivate()) {
                 StartCoroutine(WaitAndExecuteRoutine(waitTime, activateDetails, checkIfShouldActivate, ChangeHeroTint));
             }
         };
@@ -592,11 +606,12 @@ public class ChapterSelectorPC : MonoBehaviour
     }
 
     /// <summary>
-    /// The current chapter's controller focus goes to Continue; any other chapter goes to Start.
+    /// A returning player's current chapter's controller focus goes to Continue; any other chapter
+    /// goes to Start.
     /// </summary>
     public ConsoleButton GetButtonToHighlight()
     {
-        if (buttons[currentChapterIndex].ChapterNumber == Game.CurrentChapter) {
+        if (buttons[currentChapterIndex].ChapterNumber == Game.CurrentChapter && Game.HasPlayedBefore) {
             return buttons[currentChapterIndex].ContinueConsoleButton;
         }
 

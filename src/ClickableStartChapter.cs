@@ -74,9 +74,12 @@ public class ClickableStartChapter : ClickableObject
 
 			// Gives back the menu buttons that Select took from the console controller, so console
 			// navigation works again after the dialog closes.
-			foreach (ConsoleButton menuButton in menuButtons)
-				menuButton.RegisterToController();
-			menuButtons.Clear();
+			if (ConsoleController.Instance)
+			{
+				foreach (ConsoleButton menuButton in menuButtons)
+					menuButton.RegisterToController();
+				menuButtons.Clear();
+			}
 
 			chapterSelectPC.OnResetAndLoadChapter();
 			

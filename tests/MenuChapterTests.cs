@@ -90,6 +90,48 @@ public class MenuChapterTests : GameTest {
 		Assert.Equal("Cold Trail", Row(8).Find("title").GetComponent<TextMesh>().text);
 	}
 
+	[Fact]
+	public void AfterTheMenuIsHiddenAndShownAgainItsChaptersStillOpenAndContinue() {
+		OpenChapters(3, 2);
+		GameObject level = GameObject.Find("selector").transform.parent.gameObject;
+		level.SetActive(false);
+		Engine.Frame();
+		level.SetActive(true);
+		MenuScenes.Click("Chapter_3/button");
+		Assert.Equal("3. Hidden Door", Shown("title"));
+		MenuScenes.Click("Chapter_2/button");
+		MenuScenes.Click("Chapter_2/button_continue", 0f);
+		Assert.True(Engine.RunUntil(Arrived, 5f));
+	}
+
+	[Fact]
+	public void WithoutAControllerAChapterStillStartsAndRestarts() {
+		OpenChapters(3, 0);
+		UnityEngine.Object.Destroy(GameObject.Find("console"));
+		MenuScenes.Click("Chapter_3/button");
+		MenuScenes.Click("Chapter_3/button_start", 0f);
+		Assert.True(Engine.RunUntil(Arrived, 5f));
+		Assert.Equal(3, PlayerPrefs.GetInt("CurrentChapter"));
+
+		Relaunch();
+		MenuScenes.Register();
+		OpenChapters(3, 2);
+		UnityEngine.Object.Destroy(GameObject.Find("console"));
+		MenuScenes.Click("Chapter_2/button_restart", 0.3f);
+		MenuScenes.Click("button_yes", 0f);
+		Assert.True(Engine.RunUntil(Arrived, 5f));
+		Assert.DoesNotContain(Engine.Logs, l => l.StartsWith("EXCEPTION"));
+	}
+
+	[Fact]
+	public void ANewPlayersControllerStartsTheOpenFirstChapter() {
+		OpenChapters(3, 0);
+		Pad.Press(ConsoleButtons.NEXT_INVENTORY);
+		Assert.Equal("button_start", ConsoleController.Instance.SelectedMenuButton.name);
+		Pad.Press(ConsoleButtons.CLICK);
+		Assert.True(Engine.RunUntil(Arrived, 5f));
+	}
+
 	static bool Arrived() {
 		return Engine.LoadedScenes.Contains(Game.GAME_ROOT_SCENE_NAME);
 	}
