@@ -116,7 +116,7 @@ public class Animation2D : MonoBehaviour
 					else if (mode == WrapMode.Default)
 					{
 						// goes back to the beginning
-						curFrame -= last + 1 - first;
+						curFrame = first - direction;
 					}
 				}
 			}

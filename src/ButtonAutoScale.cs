@@ -159,7 +159,7 @@ public class ButtonAutoScale : MonoBehaviour
             // is treated the same way.
             if (otherButtonEdgeXPos != 0)
             {
-                if (otherButtonEdgeXPos < trans.position.x)
+                if (otherButtonEdgeXPos > trans.position.x)
                 {
                     
                     trans.position = new Vector3(otherButtonEdgeXPos - otherButtonSpacing - middle.localScale.x, trans.position.y, trans.position.z);
@@ -215,8 +215,7 @@ public class ButtonAutoScale : MonoBehaviour
         {
             if (otherButtonEdgeXPos != 0)
             {
-                // The side test is the reverse of the image case, so text buttons sit on the other
-                // side of the neighbour's edge.
+                // As in the image case, the button stays on its own side of the neighbour's edge.
                 if (otherButtonEdgeXPos > trans.position.x)
                 {                    
                     trans.position = new Vector3(otherButtonEdgeXPos - otherButtonSpacing - textmeshSize.x * 0.5f, trans.position.y, trans.position.z);

@@ -167,7 +167,7 @@ public class CharacterAnimations : MonoBehaviour {
 				GetComponent<Animation>()["interactMiddleReturn"].speed = 0.8f;
 				GetComponent<Animation>().CrossFade(animationToPlay);
 				// Zero fade so the return clip starts the moment interactMiddle ends.
-				GetComponent<Animation>().CrossFadeQueued(returnAnimation, 0, QueueMode.PlayNow);
+				GetComponent<Animation>().CrossFadeQueued(returnAnimation, 0, QueueMode.CompleteOthers);
 				break;
 			case "bartenderMixStart":
 			case "bartenderMixCycle":
@@ -192,7 +192,7 @@ public class CharacterAnimations : MonoBehaviour {
 	protected void PlayCharacterAnimation(string animationToPlay, string returnAnimation = null){
 		if(returnAnimation != null){
 			GetComponent<Animation>().CrossFade(animationToPlay, fadeLength);
-			GetComponent<Animation>().CrossFadeQueued(returnAnimation, fadeLength, QueueMode.PlayNow);
+			GetComponent<Animation>().CrossFadeQueued(returnAnimation, fadeLength, QueueMode.CompleteOthers);
 		} else {
 			GetComponent<Animation>().CrossFade(animationToPlay);
 		}

@@ -333,7 +333,7 @@ public class HeroAnimation : MonoBehaviour
 		case HeroAnimation.AnimationType.RETURN_TO_IDLE:
 			// RETURN_TO_IDLE picks the return clip from the action that just ended. Each return
 			// clip's completion then goes through AnimationDone with state RETURN_TO_IDLE, which
-			// falls to the default case and plays idle. States not listed here play nothing.
+			// falls to the default case and plays idle. States not listed here have no return clip.
 			switch (this.state)
 			{
 			case HeroAnimation.AnimationType.PICKUP_LOW:
@@ -390,10 +390,13 @@ public class HeroAnimation : MonoBehaviour
 			case HeroAnimation.AnimationType.REVOLVER_SHOOT:
 				this.Play("joeRevolverStop", WrapMode.ClampForever, new Action(this.AnimationDone));
 				break;
-			case HeroAnimation.AnimationType.TALK:
-				// TALK has no return clip, so the done handling runs immediately.
+			default:
+				// TALK and the other states have no return clip, so the done handling runs
+				// immediately, with this request's state and callback, and plays idle.
+				this.state = type;
+				this.heroAnimationDoneCallback = callback;
 				this.AnimationDone();
-				break;
+				return;
 			}
 			break;
 		}

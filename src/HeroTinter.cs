@@ -42,9 +42,9 @@ public class HeroTinter : ClickableObject {
     /// marker name.
     /// </summary>
     private const string PREFS_COLOR_PREFIX = "markerColor_";
-    private const string PREFS_POSITION_PREFIX = "";
-    private const string PREFS_CURVETYPE_PREFIX = "";
-    private const string PREFS_CURVEPOWER_PREFIX = "";
+    private const string PREFS_POSITION_PREFIX = "markerPosition_";
+    private const string PREFS_CURVETYPE_PREFIX = "markerCurveType_";
+    private const string PREFS_CURVEPOWER_PREFIX = "markerCurvePower_";
 
     /// <summary>
     /// The value is saved even when no marker has this name, so it can still apply to a marker of
@@ -114,14 +114,14 @@ public class HeroTinter : ClickableObject {
     }
 
     /// <summary>
-    /// Positions beyond the first marker take its colour, and positions below the last marker take
-    /// the last colour.
+    /// Positions beyond the first marker take its colour, and positions at or below the last marker
+    /// take the last colour.
     /// </summary>
     private Color CalculateColor(float xPosToCompare) {
         if (xPosToCompare > markers[0].xPosition)
             return markers[0].color;
 
-        if (xPosToCompare < markers[markers.Count - 1].xPosition)
+        if (xPosToCompare <= markers[markers.Count - 1].xPosition)
             return markers[markers.Count - 1].color;
 
         // Calculate colorshift between two Markers
@@ -135,8 +135,6 @@ public class HeroTinter : ClickableObject {
             }
         }
 
-        // With exactly one marker and x equal to its position, no pair is found and the markers
-        // from an earlier call, or null, are used.
         float interpolationValue = CalculateInterpolationValue(xPosToCompare, leftMarker.xPosition, rightMarker.xPosition, leftMarker.curveType, leftMarker.curvePower);
         return Color.Lerp(leftMarker.color, rightMarker.color, interpolationValue);
     }

@@ -19,6 +19,7 @@ public class WaterRipple : MonoBehaviour
         {
             Debug.Log("No ClickableAnimation on WaterRipple");
             Destroy(this.gameObject);
+            enabled = false;
         }
     }
 

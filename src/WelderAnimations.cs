@@ -33,6 +33,11 @@ public class WelderAnimations : CharacterAnimations {
 		switch (welderState)
 		{
 		case CharacterAnim.IDLE:
+			// Without a work-stop clip, work switches straight to idle, so the sparks stop here.
+			if (sparkEffects.IsEnabled())
+			{
+				sparkEffects.StopSparkEffects();
+			}
 			if (welderAnimLoopTimes < 0)
 			{
 				if (animationWorkStart != string.Empty)
