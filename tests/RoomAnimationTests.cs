@@ -145,6 +145,7 @@ public class RoomAnimationTests : GameTest {
 		Assert.Equal(-20 * Camera.main.aspect + 2, T("edge").position.x, 3);
 		Assert.False(Logged("EXCEPTION"));
 	}
+
 	[Fact]
 	public void ReturnClipsWaitForTheirClipAReverseSheetRepeatsWholeAndAWelderWithoutAStopClipStopsSparksInIdle() {
 		RoomLab.Enter();
