@@ -182,7 +182,7 @@ public class AudioController : MonoBehaviour
             
             if (startingType == SoundStartType.CONTINUE_BASED_ON_ELAPSED_TIME)
             {
-                GetComponent<AudioSource>().time = wrappedTime * GetComponent<AudioSource>().pitch;
+                GetComponent<AudioSource>().time = wrappedTime;
             }
 
             GetComponent<AudioSource>().Play();
@@ -243,9 +243,8 @@ public class AudioController : MonoBehaviour
 	        GetComponent<AudioSource>().enabled = true;
 	        if (startingType == SoundStartType.CONTINUE_BASED_ON_ELAPSED_TIME)
 	        {
-	            // Sets the playback position from game time; this assumes Time.time falls within
-	            // the clip length.
-	            GetComponent<AudioSource>().time = Time.time;
+	            // Sets the playback position from game time, wrapped into the clip length.
+	            GetComponent<AudioSource>().time = Time.time % GetComponent<AudioSource>().clip.length;
 	        }
 	        GetComponent<AudioSource>().Play();
 		}

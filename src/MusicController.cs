@@ -196,9 +196,12 @@ public class MusicController : MonoBehaviour {
         //Update the track if it exists
         if (tracks.TryGetValue(trackName, out track))
         {
-            // An existing track is not restarted; Update fades it toward the new volume.
+            // An existing track is not restarted; Update fades it toward the new volume, also when
+            // StopMusic had begun fading it out.
+            track.isAlive = true;
             track.volume = volume;
             track.repeatDelay = repeatDelay;
+            track.music.loop = (repeatDelay == 0f) ? true : false;
         } else
         {
             //Fade in the track if it doesn't exist
@@ -214,8 +217,10 @@ public class MusicController : MonoBehaviour {
         //Update the track if it exists
         if (tracks.TryGetValue(trackName, out track))
         {
+            track.isAlive = true;
             track.volume = volume;
             track.repeatDelay = repeatDelay;
+            track.music.loop = (repeatDelay == 0f) ? true : false;
         }
         else
         {

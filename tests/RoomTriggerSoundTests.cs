@@ -156,4 +156,52 @@ public class RoomTriggerSoundTests : GameTest {
 		Assert.Single(voice.played);
 		Assert.False(Logged("EXCEPTION"));
 	}
+
+	[Fact]
+	public void MusicFadingOutComesBackWhenPlayedAgainByCommandOrByItsZone() {
+		RoomLab.Enter();
+		ClickableObject.ExecuteCommands("playmusic=lab_theme,50");
+		Engine.RunFor(1f);
+		AudioSource theme = RoomLab.CameraSource("lab_theme");
+		ClickableObject.ExecuteCommands("stopmusic=lab_theme");
+		Engine.RunFor(0.1f);
+		ClickableObject.ExecuteCommands("playmusic=lab_theme,50");
+		Engine.RunFor(1f);
+		Assert.Same(theme, RoomLab.CameraSource("lab_theme"));
+		Assert.Equal(0.5f, theme.volume, 3);
+
+		RoomLab.Walk(-20);
+		AudioSource zone = RoomLab.CameraSource("zone_theme");
+		ClickableObject.ExecuteCommands("stopmusic");
+		Engine.RunFor(0.1f);
+		Warp();
+		Engine.Frames(2);
+		Warp();
+		Engine.RunFor(1f);
+		Assert.Same(zone, RoomLab.CameraSource("zone_theme"));
+		Assert.Equal(0.6f, zone.volume, 3);
+		Assert.False(Logged("EXCEPTION"));
+	}
+
+	[Fact]
+	public void SoundsContinuingOnElapsedTimeStartWithinTheirClipAtTheirPitch() {
+		RoomLab.Enter();
+		Engine.RunFor(3f);
+		Transform level = GameObject.Find("level").transform;
+		AudioSource music = SceneTools.Make("lab_music", level).AddComponent<AudioSource>(), tick = SceneTools.Make("lab_tick", level).AddComponent<AudioSource>();
+		music.clip = new AudioClip("lab_music", 3f);
+		music.loop = true;
+		music.pitch = 2f;
+		music.gameObject.tag = "BACKGROUND";
+		tick.clip = new AudioClip("lab_tick", 3f);
+		tick.loop = true;
+		foreach (AudioSource s in new[] { music, tick }) s.gameObject.AddComponent<AudioController>().Set("startingType", AudioController.SoundStartType.CONTINUE_BASED_ON_ELAPSED_TIME);
+		tick.gameObject.AddComponent<PlayDelayedAudio>().delay = 0.5f;
+		Engine.Frames(2);
+		Assert.True(music.isPlaying);
+		Assert.Equal((Time.time * 2f) % 3f, (music.time - Time.deltaTime * 2f + 3f) % 3f, 3);
+		Assert.True(Engine.RunUntil(() => tick.isPlaying, 1f));
+		Assert.Equal(Time.time % 3f, (tick.time - Time.deltaTime + 3f) % 3f, 3);
+		Assert.False(Logged("ERROR"));
+	}
 }
