@@ -92,7 +92,7 @@ public class VoiceController : MonoBehaviour
 
         if(Game.DEBUG_BUILD)
         {
-            Debug.Log("(" + Instance.GetType() + ") - PlayEmotion: \"" + filename + " => File found? " + (clip != null ? "Yes!" : "No!"), Instance.gameObject);
+            Debug.Log("(" + typeof(VoiceController) + ") - PlayEmotion: \"" + filename + " => File found? " + (clip != null ? "Yes!" : "No!"), Instance ? Instance.gameObject : null);
         }
 
         // Emotions use their own AudioSource so they do not cut voice lines. A missing file
@@ -134,7 +134,7 @@ public class VoiceController : MonoBehaviour
         // 2D lines are placed at (0, 0, 80).
         Instance.transform.position = new Vector3(0, 0, 80f);
 
-        return Instance.PlaySound(filename, newCallbackDelay, callback, false);
+        return Instance.PlaySound(filename, newCallbackDelay, callback, param);
     }
 
 
@@ -143,6 +143,13 @@ public class VoiceController : MonoBehaviour
 
     protected void Awake()
     {
+        // More than one means this player arrived with a reloaded scene, so it removes itself and
+        // the existing one stays.
+        if(FindObjectsOfType(typeof(VoiceController)).Length > 1)
+        {
+            Destroy(gameObject);
+            return;
+        }
         DontDestroyOnLoad(this.gameObject);
     }
 
