@@ -224,6 +224,10 @@ public class DialogController : MonoBehaviour
         {
             PAUSE_BUTTON_ADJUST = 0.32f;
         }
+        else
+        {
+            PAUSE_BUTTON_ADJUST = 0.6f;
+        }
 
 		// Only direct children are matched by name, and each container is expected to have the
 		// named sub-objects; a missing one makes Find return null and the next line throws.
@@ -324,6 +328,10 @@ public class DialogController : MonoBehaviour
 							else if (message != null && messageIdx < message.Length) 
 							{
 								Next(false);
+							}
+							else
+							{
+								DialogReset();
 							}
 						}
 					}
@@ -464,7 +472,7 @@ public class DialogController : MonoBehaviour
             
             // Rebuilds the same message list as the live path: comment pages split on '@',
             // dialogue lines split on '\n'. The saved messageIdx must index into this list.
-            message = comments.GetText(messageObjName, inventoryItem, textID).Trim().Split('\n');
+            message = comments.GetText(messageObjName, inventoryItem, textID).Trim().Split(messageType == MessageType.DIALOG || messageType == MessageType.MONOLOG ? '\n' : '@');
 
             List<string> newMessages = new List<string>();
 
@@ -752,10 +760,10 @@ public class DialogController : MonoBehaviour
             commandsAfter = splitted.Length > 2 ? splitted[2] : string.Empty;
             afterCommands = splitted.Length > 3 ? splitted[3] : string.Empty;
 			string unparsedLastVoiceDelay = splitted.Length > 4 ? splitted[4] : string.Empty;
-			// Accepts a decimal comma as well. The parse itself still follows the current culture.
+			// Accepts a decimal comma as well. The parse itself does not follow the current culture.
 			unparsedLastVoiceDelay = unparsedLastVoiceDelay.Replace(',', '.');
 			float parsedLastVoiceDelay;
-			if (float.TryParse(unparsedLastVoiceDelay, out parsedLastVoiceDelay)) 
+			if (float.TryParse(unparsedLastVoiceDelay, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out parsedLastVoiceDelay)) 
 			{
 				lastVoiceDelay = parsedLastVoiceDelay;
 			}
@@ -770,7 +778,7 @@ public class DialogController : MonoBehaviour
 			string unparsedLastVoiceDelay = splitted.Length > 4 ? splitted[4] : string.Empty;
 			unparsedLastVoiceDelay = unparsedLastVoiceDelay.Replace(',', '.');
 			float parsedLastVoiceDelay;
-			if (float.TryParse(unparsedLastVoiceDelay, out parsedLastVoiceDelay)) 
+			if (float.TryParse(unparsedLastVoiceDelay, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out parsedLastVoiceDelay)) 
 			{
 				lastVoiceDelay = parsedLastVoiceDelay;
 			}

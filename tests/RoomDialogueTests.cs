@@ -47,4 +47,20 @@ public class RoomDialogueTests : GameTest {
 		Assert.False(DialogController.IsDialogueWindowOnScreen());
 		Assert.False(Logged("EXCEPTION"));
 	}
+
+	[Fact]
+	public void AFractionalVoiceDelayReadsTheSameUnderACommaDecimalCulture() {
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try {
+			RoomScenes.EnterGame();
+			RoomScenes.Click("npc");
+			Assert.True(Engine.RunUntil(() => DialogController.IsDialogueWindowOnScreen(), 3f));
+			float start = Time.time;
+			Assert.True(Engine.RunUntil(() => Head("joe").enabled, 2f));
+			Assert.InRange(Time.time - start, 1.4f, 1.7f);
+		} finally {
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+	}
 }

@@ -90,4 +90,15 @@ public class RoomStateResumeTests : GameTest {
 		Assert.Equal("Just a visitor.", RoomScenes.DialogText("dialogBoxContainer/dialogbox").Trim());
 		Assert.False(Logged("EXCEPTION"));
 	}
+
+	[Fact]
+	public void ACommentReadToItsEndDoesNotComeBackOnTheNextStart() {
+		RoomScenes.EnterGame();
+		RoomScenes.Click("poster");
+		Engine.RunFor(8f);
+		Relaunch();
+		RoomScenes.EnterGame(null);
+		Assert.Equal("", RoomScenes.DialogText("commentBoxContainer/commentbox"));
+		Assert.False(Logged("EXCEPTION"));
+	}
 }
