@@ -328,6 +328,9 @@ public class ButtonsController : MonoBehaviour
 			return;
 		}
         
+        // Drops any held item first, so the Select below selects a same-named item instead of
+        // toggling it off.
+        Select(string.Empty);
         // Suppresses cursor display for the Select call below, which reads and resets this flag.
         showInCursor = false;
 		Select(itemName);
@@ -433,6 +436,7 @@ public class ButtonsController : MonoBehaviour
 		else if( index < selectedItemIndex )
 		{
 			selectedItemIndex--;
+			consoleSelectedItemIndex--;
 		}
 		
 		// A new delegate for the same instance method compares equal, so this detaches the
@@ -547,6 +551,7 @@ public class ButtonsController : MonoBehaviour
             }
         }
         
+        consoleSelectedItemIndex = -1;
         selectedItem = null;
 		selectedItemIndex = -1;
 	}
