@@ -88,7 +88,7 @@ public class ConsoleButton : MonoBehaviour
     {
         // Only one ConsoleButton per object is allowed; extras remove themselves before
         // registering.
-        if (GetComponents<ConsoleButton>().Length > 1)
+        if (GetComponent<ConsoleButton>() != this)
         {
             Destroy(this);
             return;
@@ -174,8 +174,8 @@ public class ConsoleButton : MonoBehaviour
 
     public void RegisterToController()
     {
-        // Disabled clickables never join the navigation grid. Unregistering uses the same test, so
-        // a button disabled after registering is not removed.
+        // Disabled clickables never join the navigation grid. Unregistering does not test this, so
+        // a button disabled after registering is still removed.
         if (ConsoleController.Instance && clickObject  && (clickObject.disabled == false))
         {
             ConsoleController.Instance.AddMenuButton(this);
@@ -184,7 +184,7 @@ public class ConsoleButton : MonoBehaviour
     
     public void UnregisterToController()
     {
-        if (ConsoleController.Instance && clickObject  && (clickObject.disabled == false))
+        if (ConsoleController.Instance && clickObject)
         {
             ConsoleController.Instance.RemoveMenuButton(this);
         }

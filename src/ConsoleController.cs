@@ -737,13 +737,13 @@ public class ConsoleController : MonoBehaviour {
         }
         selectableObjects.Add(obj);
         // The first object added becomes the selection; later ones leave the selection pointer
-        // unchanged but call ConsoleDeselect on it.
+        // unchanged and are shown deselected.
         if (!selectedObject) {
             selectedObject = obj;
             selectedObject.ConsoleSelect();
         }
         else { // if there's already a selected object we are adding to the array, the new object joins, so needs to be deselected because nothing has moved the character closer to it.
-            selectedObject.ConsoleDeselect();
+            obj.ConsoleDeselect();
         }
     }
 
@@ -1005,7 +1005,7 @@ public class ConsoleController : MonoBehaviour {
 			return;
 		}
 		SortedList<int, ConsoleButton> sublist = buttons[buttonToRemove.YPosition];
-		if (sublist.ContainsKey(buttonToRemove.XPosition)) {
+		if (sublist.ContainsKey(buttonToRemove.XPosition) && sublist[buttonToRemove.XPosition] == buttonToRemove) {
 			sublist.Remove(buttonToRemove.XPosition);
 			// Remove from main list is sublist count == 0.
 			if (sublist.Count == 0) {
