@@ -85,12 +85,14 @@ public class ConsoleObjectHighlight : MonoBehaviour
             {
                 // Linear step toward the target, e.g. fadeSpeed 2 at 60 fps moves about 0.033 per
                 // frame, so 0 to 0.75 takes about 0.375 s.
-                currentValue += Mathf.Sign(targetAlpha - currentValue) * fadeSpeed * Time.deltaTime;
+                float direction = Mathf.Sign(targetAlpha - currentValue);
+                currentValue += direction * fadeSpeed * Time.deltaTime;
                 currentValue = Mathf.Clamp01(currentValue);
                 SetAlpha(currentValue);
 
-                // Arrival is tested by direction, so a target reached exactly stops on that frame;
-                // the callback is cleared after it runs so it fires once.
+                // Arrival is tested by direction, so a target reached exactly stops on that frame and
+                // a show may fade down as well as up; the callback is cleared after it runs so it
+                // fires once.
                 if(IsHiding && currentValue <= targetAlpha)
                 {
                     IsHiding = false;
@@ -102,7 +104,7 @@ public class ConsoleObjectHighlight : MonoBehaviour
                         OnHiddenCallback = null;
                     }
                 }
-                else if(!IsHiding && currentValue >= targetAlpha)
+                else if(!IsHiding && (currentValue - targetAlpha) * direction >= 0.0f)
                 {
                     shouldChangeAlpha = false;
                 }
@@ -168,9 +170,11 @@ public class ConsoleObjectHighlight : MonoBehaviour
     {
         if(scaleImmediately)
         {
-            // An immediate scale calls the callback at once and leaves any running tween
-            // untouched.
+            // An immediate scale stops any running tween, whose callback is then never called, and
+            // calls its own callback at once.
             transform.localScale = endScale;
+            shouldChangeScale = false;
+            IsScaling = false;
 
             if(callback != null)
             {
@@ -265,9 +269,9 @@ public class ConsoleObjectHighlight : MonoBehaviour
 
     public void Hide(float targetAlphaValue, Action callback = null)
     {
-        // Starts from the alpha read back from the material, which is the eased value rather than
-        // the stored linear one.
-        currentValue = GetAlpha();
+        // Starts from the alpha read back from the material, which holds the eased value, turned
+        // back into the linear one so the fade goes on without a jump.
+        currentValue = 0.5f - (float)Math.Sin(Math.Asin(1.0f - 2.0f * GetAlpha()) / 3.0);
         targetAlpha = targetAlphaValue;
         OnHiddenCallback = callback;
         IsHiding = true;
@@ -277,7 +281,7 @@ public class ConsoleObjectHighlight : MonoBehaviour
 
     public void Hide(Action callback = null)
     {
-        currentValue = GetAlpha();
+        currentValue = 0.5f - (float)Math.Sin(Math.Asin(1.0f - 2.0f * GetAlpha()) / 3.0);
         targetAlpha = 0.0f;
         OnHiddenCallback = callback;
         IsHiding = true;
