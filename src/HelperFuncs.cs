@@ -13,18 +13,17 @@ public static class HelperFuncs
 
 	public static float smoothstep(float min, float max, float input)
 	{
-		// The input is clamped to 0..1 before remapping, but the remapped result is not clamped,
-		// so min and max outside 0..1 give values beyond 0..1. For example, with min 0, max 0.5
-		// and input 1, result is 2 and the function returns -4. Equal min and max divide by zero.
-		input = Mathf.Clamp(input, 0.0f, 1.0f);
+		// The input is remapped from min..max to 0..1 and clamped there, so inputs below min give
+		// 0 and above max give 1. Equal min and max divide by zero.
 		var result = (input - min) / (max - min);
+		result = Mathf.Clamp(result, 0.0f, 1.0f);
 		return result * result * (3 - 2 * result);
 	}
 
 	public static float Smoothstep(this float input, float min, float max)
 	{
-		input = Mathf.Clamp(input, 0.0f, 1.0f);
 		var result = (input - min) / (max - min);
+		result = Mathf.Clamp(result, 0.0f, 1.0f);
 		return result * result * (3 - 2 * result);
 	}
 
@@ -79,9 +78,10 @@ public static class HelperFuncs
 		}
 
 		Ray ray = Camera.main.ScreenPointToRay(screenPosition);
-		// RaycastAll gives no guaranteed order, so when several matches overlap, the one returned
-		// is not necessarily the nearest.
+		// RaycastAll gives no guaranteed order, so the hits are sorted nearest first and, when
+		// several matches overlap, the nearest is returned.
 		RaycastHit[] hitting = Physics.RaycastAll(ray, RAY_LENGTH);
+		Array.Sort(hitting, (a, b) => a.distance.CompareTo(b.distance));
 		foreach (RaycastHit hit in hitting)
 		{
 			GameObject go = hit.collider.gameObject;
@@ -233,7 +233,7 @@ public static class HelperFuncs
 		// measuring and restored afterwards; otherwise a rotated mesh would report its enlarged
 		// bounding box.
 		Quaternion tempRot = textmesh.transform.rotation;
-		textmesh.transform.rotation = new Quaternion();
+		textmesh.transform.rotation = Quaternion.identity;
 		Vector2 ans = new Vector2(textmesh.GetComponent<Renderer>().bounds.size.x, textmesh.GetComponent<Renderer>().bounds.size.y);
 		textmesh.transform.rotation = tempRot;
 		return ans;
@@ -351,6 +351,7 @@ public static class HelperFuncs
 			yield return www;
 			var success = www.error == null;
 			var resultString = success ? www.text : null;
+			www.Dispose();
 			doneCallback(success, resultString);
 		}
 	}
@@ -363,6 +364,7 @@ public static class HelperFuncs
 			yield return www;
 			var success = www.error == null;
 			var texture = success ? www.texture : null;
+			www.Dispose();
 			doneCallback (success, texture);
 		} 
 	}
