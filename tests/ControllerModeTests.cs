@@ -46,4 +46,19 @@ public class ControllerModeTests : GameTest {
 		Assert.Equal(2f, button.localScale.x, 3);
 		Assert.False(Logged("EXCEPTION"));
 	}
+
+	[Fact]
+	public void TheCursorFadesOutFromTheAlphaItShows() {
+		RoomScenes.EnterGame();
+		RoomScenes.Hover(new Vector3(5, 10, 0));
+		Engine.RunFor(1f);
+		ConsoleObjectHighlight cursor = GameObject.Find("cursorParent/cursor").GetComponent<ConsoleObjectHighlight>();
+		Assert.Equal(HelperFuncs.Smoothstep(0.75f, 0f, 1f), cursor.GetAlpha(), 4);
+		// A touch hides it: the first frame takes one step (fade speed 4) off the 0.75 it shows.
+		Input.SetTouches(new Touch(0, TouchPhase.Began, Input.mousePosition));
+		Input.SetMouseButton(0, true);
+		Engine.Frames(2);
+		Assert.True(CursorController.Instance.IsHiding);
+		Assert.Equal(HelperFuncs.Smoothstep(0.75f - 4f * Time.deltaTime, 0f, 1f), cursor.GetAlpha(), 4);
+	}
 }

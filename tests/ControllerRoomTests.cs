@@ -177,4 +177,39 @@ public class ControllerRoomTests : GameTest {
 		Assert.Equal(x, hero.transform.position.x);
 		Assert.False(Logged("EXCEPTION"));
 	}
+
+	[Fact]
+	public void TheControllersItemFollowsRemovalsAndAReselectedItemFadesFromWhereItStands() {
+		RoomScenes.EnterGame();
+		ButtonsController inventory = RoomScenes.Find<ButtonsController>("buttons");
+		ClickableObject.ExecuteCommands("show=inv_key,inv_note,inv_coin,inv_pen");
+		Engine.RunFor(1.1f);
+		// Taken again while it still fades back in, the key's graphic fades down from there at once.
+		ConsoleObjectHighlight key = GameObject.Find("inv_key").GetComponent<InventoryItem>().gfxObj;
+		Pad.Press(ConsoleButtons.NEXT_INVENTORY);
+		Engine.RunFor(0.5f);
+		Pad.Press(ConsoleButtons.NEXT_INVENTORY);
+		Engine.Frame();
+		Pad.Hold(ConsoleButtons.PREV_INVENTORY, true);
+		Engine.Frame();
+		float shown = key.GetAlpha();
+		Pad.Hold(ConsoleButtons.PREV_INVENTORY, false);
+		Engine.Frame();
+		Assert.Equal("inv_key", inventory.GetSelectedItem().name);
+		Assert.True(key.GetAlpha() < shown);
+
+		// An item before the held one goes: the controller's item is still the held one.
+		Pad.Press(ConsoleButtons.NEXT_INVENTORY);
+		ClickableObject.ExecuteCommands("hide=inv_key");
+		Engine.RunFor(1.1f);
+		Assert.Equal("inv_note", inventory.GetSelectedItem().name);
+		Assert.Equal("inv_note", ConsoleController.Instance.SelectedInventoryItem.name);
+		// The held item goes: the controller holds nothing, and Next starts again at the first.
+		ClickableObject.ExecuteCommands("hide=inv_note");
+		Engine.RunFor(1.1f);
+		Assert.Null(ConsoleController.Instance.SelectedInventoryItem);
+		Pad.Press(ConsoleButtons.NEXT_INVENTORY);
+		Assert.Equal("inv_coin", inventory.GetSelectedItem().name);
+		Assert.False(Logged("EXCEPTION"));
+	}
 }

@@ -54,4 +54,17 @@ public class RoomInventoryTests : GameTest {
 		Assert.Equal(7, RoomScenes.Find<ButtonsController>("buttons").NumberOfItems);
 		Assert.Equal("inv_1|inv_2|inv_3|inv_4|inv_5|inv_6|inv_7|", PlayerPrefs.GetString("InventoryItems"));
 	}
+
+	[Fact]
+	public void PickingUpTheHeldItemAgainReplacesIt() {
+		RoomScenes.EnterGame();
+		ClickableObject.ExecuteCommands("show=inv_key,inv_note");
+		Engine.RunFor(1.1f);
+		RoomScenes.Click("inv_key");
+		Assert.Equal("inv_key", Selected().name);
+		ClickableObject.ExecuteCommands("show=inv_key");
+		Assert.Equal(2, RoomScenes.Find<ButtonsController>("buttons").NumberOfItems);
+		Assert.Equal("inv_note|inv_key|", PlayerPrefs.GetString("InventoryItems"));
+		Assert.Null(Selected());
+	}
 }
