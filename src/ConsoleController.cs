@@ -1005,7 +1005,7 @@ public class ConsoleController : MonoBehaviour {
 			return;
 		}
 		SortedList<int, ConsoleButton> sublist = buttons[buttonToRemove.YPosition];
-		if (sublist.ContainsKey(buttonToRemove.XPosition) && sublist[buttonToRemove.XPosition] == buttonToRemove) {
+		if (sublist.ContainsKey(buttonToRemove.XPosition)) {
 			sublist.Remove(buttonToRemove.XPosition);
 			// Remove from main list is sublist count == 0.
 			if (sublist.Count == 0) {
