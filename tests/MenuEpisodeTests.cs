@@ -89,24 +89,15 @@ public class MenuEpisodeTests : GameTest {
 		return button.transform.parent.Find("title").GetComponent<TextMesh>().text + "/" + button.name;
 	}
 
-	[Fact]
-	public void AControllerOnTheCarouselSelectsTheCentredCardsContinueOrStart() {
-		OpenCarousel(Episode.EPISODE_ONE, 2);
-		Assert.Equal("2. The Bunker/button_continue", Selected());
-		Assert.False(Logged("EXCEPTION"));
-	}
-
-	[Fact]
-	public void AControllerOnTheCarouselOfANewPlayerSelectsTheFirstStart() {
-		OpenCarousel(Episode.EPISODE_ONE, 0);
-		Assert.Equal("1. Closing Time/button_start", Selected());
-		Assert.False(Logged("EXCEPTION"));
-	}
-
-	[Fact]
-	public void AControllerOnEpisodeTwosCarouselSelectsTheCurrentChaptersContinue() {
-		OpenCarousel(Episode.EPISODE_TWO, 7);
-		Assert.Equal("7. The Tower/button_continue", Selected());
+	// A returning player's current chapter gives Continue, also behind episode two's leading card;
+	// a new player's gives Start.
+	[Theory]
+	[InlineData(Episode.EPISODE_ONE, 2, "2. The Bunker/button_continue")]
+	[InlineData(Episode.EPISODE_ONE, 0, "1. Closing Time/button_start")]
+	[InlineData(Episode.EPISODE_TWO, 7, "7. The Tower/button_continue")]
+	public void AControllerOnTheCarouselSelectsTheCentredCardsContinueOrStart(Episode episode, int current, string selected) {
+		OpenCarousel(episode, current);
+		Assert.Equal(selected, Selected());
 		Assert.False(Logged("EXCEPTION"));
 	}
 
