@@ -271,7 +271,7 @@ public class ConsoleObjectHighlight : MonoBehaviour
     {
         // Starts from the alpha read back from the material, which holds the eased value, turned
         // back into the linear one so the fade goes on without a jump.
-        currentValue = 0.5f - (float)Math.Sin(Math.Asin(1.0f - 2.0f * GetAlpha()) / 3.0);
+        currentValue = GetLinearAlpha();
         targetAlpha = targetAlphaValue;
         OnHiddenCallback = callback;
         IsHiding = true;
@@ -281,7 +281,7 @@ public class ConsoleObjectHighlight : MonoBehaviour
 
     public void Hide(Action callback = null)
     {
-        currentValue = 0.5f - (float)Math.Sin(Math.Asin(1.0f - 2.0f * GetAlpha()) / 3.0);
+        currentValue = GetLinearAlpha();
         targetAlpha = 0.0f;
         OnHiddenCallback = callback;
         IsHiding = true;
@@ -298,6 +298,14 @@ public class ConsoleObjectHighlight : MonoBehaviour
         IsHiding = false;
         IsHidden = true;
         SetAlpha(currentValue);
+    }
+
+    /// <summary>
+    /// The linear alpha whose eased value the material holds: the inverse of SetAlpha's smoothstep.
+    /// </summary>
+    private float GetLinearAlpha()
+    {
+        return 0.5f - (float)Math.Sin(Math.Asin(1.0f - 2.0f * GetAlpha()) / 3.0);
     }
 
     public float GetAlpha()
