@@ -1,4 +1,4 @@
-// Job 3 of the controller issue: in the menus the d-pad moves the highlight between the console
+// In the menus the d-pad moves the highlight between the console
 // buttons, Click selects, Cancel closes the restart question, Start opens the chapter list from
 // the title and continues the current chapter from the list.
 using System.Linq;

@@ -1,4 +1,4 @@
-// Job 1 of the controller issue: controller input switches to console mode, mouse or touch
+// Controller input switches to console mode, mouse or touch
 // input switches back; buttons rescale and the cursor changes with the mode.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Job 2 of the controller issue: in a room the stick walks the hero, the right stick moves the
+// In a room the stick walks the hero, the right stick moves the
 // cursor and the buttons click, cycle the inventory, warp, pause and advance dialogues.
 using UnityEngine;
 using Xunit;

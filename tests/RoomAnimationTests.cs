@@ -1,4 +1,4 @@
-// Job 12 of the rooms issue: the hero's state (tint, idle fidgets, scripted animations, sickness,
+// The hero's state (tint, idle fidgets, scripted animations, sickness,
 // texture), characters and props (CharacterAnimations, WelderAnimations with SparkEffects, sprite
 // sheets, water ripples) and the decorative movers.
 using System.Collections.Generic;

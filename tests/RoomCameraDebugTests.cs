@@ -1,4 +1,4 @@
-// Jobs 15 and 16 of the rooms issue: the camera following the hero inside the room's bounds, its
+// The camera following the hero inside the room's bounds, its
 // warp animation; the debug door buttons outside debug builds.
 using UnityEngine;
 using Xunit;

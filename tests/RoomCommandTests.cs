@@ -1,4 +1,4 @@
-// Job 5 of the rooms issue: the action command language (ClickableObject.ExecuteCommands),
+// The action command language (ClickableObject.ExecuteCommands),
 // every command with its parameters, and the errors it checks.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Job 8 of the rooms issue: a dialogue whose voice lines advance by themselves, and a monologue
+// A dialogue whose voice lines advance by themselves, and a monologue
 // advanced with its next button.
 using UnityEngine;
 using Xunit;

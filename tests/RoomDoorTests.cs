@@ -1,4 +1,4 @@
-// Job 7 of the rooms issue: doors between rooms and the spawn point's arrival actions.
+// Doors between rooms and the spawn point's arrival actions.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Job 6 of the rooms issue: the inventory (pick up, select, cancel, combine, use on an object,
+// The inventory (pick up, select, cancel, combine, use on an object,
 // saved and restored) and the full-inventory guard.
 using UnityEngine;
 using Xunit;

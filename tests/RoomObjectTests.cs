@@ -1,4 +1,4 @@
-// Jobs 4 and 5 of the rooms issue: clicking objects (walk, interaction, comment, action) and the
+// Clicking objects (walk, interaction, comment, action) and the
 // action command language.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Jobs 13 and 14 of the rooms issue: object state changes and their persistence; back to the menu
+// Object state changes and their persistence; back to the menu
 // and resuming where the player left.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Job 9 of the rooms issue: time travel with the time machine, and the rules it rests on.
+// Time travel with the time machine, and the rules it rests on.
 using UnityEngine;
 using Xunit;
 

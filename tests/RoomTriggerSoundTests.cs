@@ -1,4 +1,4 @@
-// Jobs 10 and 11 of the rooms issue: trigger zones, timers and conditions; music, sound effects,
+// Trigger zones, timers and conditions; music, sound effects,
 // sounds per time layer, delayed sounds, voices, emotions and the voice switch.
 using System.Linq;
 using UnityEngine;

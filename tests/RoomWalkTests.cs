@@ -1,4 +1,4 @@
-// Jobs 1-3 of the rooms issue: entering the game, walking on the floor, the hover line.
+// Entering the game, walking on the floor, the hover line.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Test scenes for the credits, help, back and quit, voice, reset, episode and scene-helper jobs:
+// Test scenes for the credits, help, back and quit, voice, reset, episode and scene-helper tests:
 // the menu root "game_start" (camera with the menu controllers and its "fade") and the menus
 // loaded into it, each under a root "level", built in code as their scene files would hold them.
 using System;

@@ -1,6 +1,6 @@
 // Scene builder for a third room of chapter 1, "chapter1_room3" (the lab), entered through the
 // game root scene of RoomScenes. It holds what the time, trigger, sound, animation, state, resume
-// and camera tests need (JOBS-ROOMS.md 3.3): LevelParameters and LevelAmbience on "level", objects
+// and camera tests need: LevelParameters and LevelAmbience on "level", objects
 // of each time (layer 8 past, 9 future), a trigger zone, timer and condition, sounds, a hero
 // tinter, animated characters and props, decorative movers and the debug door buttons.
 using System;

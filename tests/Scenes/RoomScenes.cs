@@ -1,4 +1,4 @@
-// Scene builders for the rooms (JOBS-ROOMS.md section 3): the game root scene "game_level_root"
+// Scene builders for the rooms: the game root scene "game_level_root"
 // (camera rig, buttons, dialog, fade, flash, the persistent controllers and Game), the hero
 // prefab, and the two rooms of chapter 1, whose doors lead to each other. World x grows to the
 // left on screen: the camera is turned 180 degrees about y and looks toward -z from z = 50.

@@ -1,4 +1,4 @@
-// Scenes for the store jobs: the menu root (Game, the persistent controllers with the
+// Scenes for the store tests: the menu root (Game, the persistent controllers with the
 // StoreController, the menu camera) and the menu scenes that hold the store's controllers.
 using System;
 using System.Reflection;
