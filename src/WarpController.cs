@@ -40,7 +40,7 @@ public class WarpController : MonoBehaviour
         {
             isInitialized = true;
 
-            if(PersistentData.GetInt("gameTime") == (int)GameTime.FUTURE)
+            if(PersistentData.GetInt(PersistentData.GAME_TIME) == (int)GameTime.FUTURE)
             {
                 Warp(true);
             }
@@ -62,7 +62,7 @@ public class WarpController : MonoBehaviour
         if(!instantaneous)
         {
             // Only real warps are saved. An instant warp on load already matches the saved value.
-            PersistentData.SetInt("gameTime", (int)gameTime);
+            PersistentData.SetInt(PersistentData.GAME_TIME, (int)gameTime);
 
             //..............................................
             // Reset the hero colliders
