@@ -58,18 +58,18 @@ public class UserInteractionScaleScript : MonoBehaviour
                 return;
         }
 
-        var cots = this.GetComponent<ConsoleObjectHighlight>();
+        var highlight = this.GetComponent<ConsoleObjectHighlight>();
         // Skipped while a scale animation runs. Squared differences of 0.005 or less are ignored.
-        if(cots && !cots.IsScaling)
+        if(highlight && !highlight.IsScaling)
         {
             if((this.transform.localScale - targetScale).sqrMagnitude > 0.005f)
-                cots.Scale(this.transform.localScale, targetScale, doImmediately);
+                highlight.Scale(this.transform.localScale, targetScale, doImmediately);
         }
-        var ate = this.GetComponent<AlignToEdge>();
-        if(ate) ate.AnimateDistance(targetEdgeDistance, doImmediately);
-        var aer = this.GetComponent<AlignToTopBottomOnPhones>();
+        var alignToEdge = this.GetComponent<AlignToEdge>();
+        if(alignToEdge) alignToEdge.AnimateDistance(targetEdgeDistance, doImmediately);
+        var alignToTopBottom = this.GetComponent<AlignToTopBottomOnPhones>();
         // The top/bottom distance is always animated, whatever doImmediately says.
-        if(aer) aer.AnimateDistance(targetTopBottomDistance);
+        if(alignToTopBottom) alignToTopBottom.AnimateDistance(targetTopBottomDistance);
     }
 
     [Serializable]
