@@ -16,17 +16,17 @@ public class TwoInOneUtil : MonoBehaviour
 
     public event Action<TwoInOneMode> ModeChanged;
 
-    protected void OnModeChanged(TwoInOneMode obj)
+    protected void OnModeChanged(TwoInOneMode newMode)
     {
         // Acts only on a real change. A null Mode counts as a change.
-        if(!Mode.HasValue || Mode.Value != obj)
+        if(!Mode.HasValue || Mode.Value != newMode)
         {
-            Mode = obj;
+            Mode = newMode;
 
-            var ch = ModeChanged;
-            if(ch != null)
+            var handler = ModeChanged;
+            if(handler != null)
             {
-                ch(obj);
+                handler(newMode);
             }
 
             if(Game.DEBUG_BUILD)
