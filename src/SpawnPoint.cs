@@ -32,10 +32,10 @@ public class SpawnPoint : ClickableObject {
 		string actionID = comments.GetAction(name, "none");
 		ExecuteCommands(actionID);
 
-		GameObject obj = GameObject.Find("hero");
-		if(obj != null){
+		GameObject heroObj = GameObject.Find("hero");
+		if(heroObj != null){
 
-			HeroController hero = obj.GetComponent<HeroController>();
+			HeroController hero = heroObj.GetComponent<HeroController>();
 			hero.Interact(ClickableWalkTo.InteractionType.NONE, 
 					direction);
 		}
