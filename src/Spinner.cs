@@ -11,8 +11,8 @@ public class Spinner : MonoBehaviour {
 	public void Update() {
 		stepsInDegrees = 360f / steps;
 		passedTime += Time.deltaTime;
-		int i = (int) (passedTime / secondsPerStep);
-		transform.rotation = Quaternion.AngleAxis(90f, Vector3.right) * Quaternion.AngleAxis(i * stepsInDegrees, Vector3.up);
+		int stepsPassed = (int) (passedTime / secondsPerStep);
+		transform.rotation = Quaternion.AngleAxis(90f, Vector3.right) * Quaternion.AngleAxis(stepsPassed * stepsInDegrees, Vector3.up);
 
 	}
 }
