@@ -73,18 +73,18 @@ public class TextMeshSetup : MonoBehaviour
 
             // The material name is the language material plus a colour suffix. For example, base
             // "X" with RED loads "X_red", and WHITE keeps "X".
-            string mat = lang.material;
+            string materialName = lang.material;
             switch(materialColor)
             {
                 case FontColor.WHITE:
                     break;
 
                 case FontColor.RED:
-                    mat = mat + "_red";
+                    materialName = materialName + "_red";
                     break;
 
                 case FontColor.DARK_GREY:
-                    mat = mat + "_dark_grey";
+                    materialName = materialName + "_dark_grey";
                     break;
 
                 default:
@@ -94,14 +94,14 @@ public class TextMeshSetup : MonoBehaviour
 
             // The material is only looked up once the font has loaded. If the font is missing, the
             // existing font and material both stay.
-            Material newMat = Resources.Load(mat) as Material;
+            Material newMat = Resources.Load(materialName) as Material;
             if(newMat != null)
             {
                 this.GetComponent<Renderer>().material = newMat;
             }
             else
             {
-                Debug.LogError("Error: Unable to retrieve the \"" + mat + "\" material. (" + this.GetType() + ")");
+                Debug.LogError("Error: Unable to retrieve the \"" + materialName + "\" material. (" + this.GetType() + ")");
             }
         }
         else
