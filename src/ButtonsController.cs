@@ -346,7 +346,7 @@ public class ButtonsController : MonoBehaviour
 		
 		float xMax = Camera.main.orthographicSize * Camera.main.aspect / transform.localScale.x;
 		
-		GameObject itemObject = (GameObject)Instantiate( inventoryPrefab );
+		GameObject itemObject = Instantiate( inventoryPrefab );
 		items[numItems] = itemObject.GetComponent<InventoryItem>();
 		
 		items[numItems].transform.localScale = new Vector3(ITEM_WIDTH*2F, ITEM_WIDTH*2F, 1);
@@ -560,7 +560,7 @@ public class ButtonsController : MonoBehaviour
     {
         if (itemSelectedHighlight)
         {
-            selectedHighlight = (GameObject)Instantiate(itemSelectedHighlight);
+            selectedHighlight = Instantiate(itemSelectedHighlight);
             // Parented beside the item's graphic at its local origin so it follows the item as it
             // slides.
             selectedHighlight.transform.parent = items[selectedItemIndex].gfxObj.transform.parent;
