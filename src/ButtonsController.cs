@@ -124,17 +124,17 @@ public class ButtonsController : MonoBehaviour
 	{
 		// Items still playing their removal animation are left out, so a save taken mid-animation
 		// already reflects the removal.
-		string items = string.Empty;
+		string itemNames = string.Empty;
 
 		for( int i=0; i<numItems; i++ )
 		{
 			if( !this.items[i].IsDying() )
 			{
-				items = items + this.items[i].name + "|";
+				itemNames = itemNames + this.items[i].name + "|";
 			}
 		}
 
-		PersistentData.SetString( PersistentData.INVENTORY_ITEMS, items );
+		PersistentData.SetString( PersistentData.INVENTORY_ITEMS, itemNames );
 	}
 
 
