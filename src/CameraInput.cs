@@ -109,7 +109,7 @@ public class CameraInput : MonoBehaviour
 
             if (hitObject != null)
             {
-                ClickableObject clickable = (ClickableObject)hitObject.GetComponent(typeof(ClickableObject)) as ClickableObject;
+                ClickableObject clickable = hitObject.GetComponent(typeof(ClickableObject)) as ClickableObject;
                 if (clickable != null)
                 {
                     clickable.Scroll(position);
@@ -161,7 +161,7 @@ public class CameraInput : MonoBehaviour
                     return;
                 }
 
-				clickable = (ClickableObject)hitObject.GetComponent(typeof(ClickableObject)) as ClickableObject;
+				clickable = hitObject.GetComponent(typeof(ClickableObject)) as ClickableObject;
                 
 				if( !Game.VIDEO_RECORDING_BUILD )
 				{
