@@ -85,9 +85,9 @@ public class CameraInput : MonoBehaviour
 	}
 	
 	
-	public void setCollisionLayer( int layer )
+	public void setCollisionLayer( int mask )
 	{
-		layerMask = layer;
+		layerMask = mask;
 	}
 	
 	
