@@ -121,10 +121,10 @@ public class CameraController : MonoBehaviour
 	
 	public void Update() //run in update so camera movements aren't so jumpy
 	{
-		Vector3 oPos = new Vector3(animatedPosition, calculatedCamPosition.y, calculatedCamPosition.z);
+		Vector3 animatedCamPosition = new Vector3(animatedPosition, calculatedCamPosition.y, calculatedCamPosition.z);
 		// Linear blend: 0 uses the follow position only, 1 uses animatedPosition only, keeping y
 		// and z from the follow target.
-		transform.parent.position = calculatedCamPosition * (1-positionBlendingTargetAnimated) + oPos * positionBlendingTargetAnimated;
+		transform.parent.position = calculatedCamPosition * (1-positionBlendingTargetAnimated) + animatedCamPosition * positionBlendingTargetAnimated;
 	}
 	#endregion
 	
