@@ -40,13 +40,13 @@ public class ChapterDisplay : ClickableObject {
 	protected override void Start () {
 		// Children are found by exact name, so renaming "title" or "number" leaves the text meshes
 		// null and the assignments below throw.
-		foreach (Transform g in gameObject.transform) {
-			if (g.gameObject.name == "title") {
-				title = g.gameObject;
+		foreach (Transform child in gameObject.transform) {
+			if (child.gameObject.name == "title") {
+				title = child.gameObject;
 				titleRend = title.GetComponent<Renderer>();
 				titleTextMesh = title.GetComponent<TextMesh>();
-			} else if (g.gameObject.name == "number") {
-				number = g.gameObject;
+			} else if (child.gameObject.name == "number") {
+				number = child.gameObject;
 				numberRend = number.GetComponent<Renderer>();
 				numberTextMesh = number.GetComponent<TextMesh>();
 			}
@@ -147,11 +147,11 @@ public class ChapterDisplay : ClickableObject {
 	
 	protected void UpdateTextFields() {
 		if (number && title && numberRend && titleRend) {
-			Color temp = numberRend.material.color;
-			numberRend.material.color = new Color(temp.r, temp.g, temp.b, fadeAlpha);
+			Color color = numberRend.material.color;
+			numberRend.material.color = new Color(color.r, color.g, color.b, fadeAlpha);
 			
-			temp = titleRend.material.color;
-			titleRend.material.color = new Color(temp.r, temp.g, temp.b, fadeAlpha);
+			color = titleRend.material.color;
+			titleRend.material.color = new Color(color.r, color.g, color.b, fadeAlpha);
 			
 			// Pins the card near the right edge: at orthographicSize 5 and aspect 1.6 it sits 7.52
 			// units right of the camera centre.
