@@ -351,7 +351,7 @@ public class ChapterSelector : ClickableObject
 				consoleButtons[i] = new List<ConsoleButton>();
 				continue;
 			}
-			chapters.Insert(i, (GameObject)Instantiate(chapterPrefab));
+			chapters.Insert(i, Instantiate(chapterPrefab));
 			chapters[i].transform.parent = transform;
 			chapters[i].transform.localPosition = new Vector3((i + curPos) * SPACING, 0, 0);
 			
@@ -390,7 +390,7 @@ public class ChapterSelector : ClickableObject
 			// highlight.
 			if(hasPlayedGameBefore && Game.CurrentChapter == j + 1)
 			{
-				GameObject restartButton = (GameObject)Instantiate(chapterRestartButtonPrefab);
+				GameObject restartButton = Instantiate(chapterRestartButtonPrefab);
 				restartButton.transform.parent =  chapters[i].gameObject.transform;
 				restartButton.transform.localPosition = chapterRestartButtonPrefab.transform.localPosition;
 				ClickableStartChapter restartChapter = restartButton.gameObject.GetComponent<ClickableStartChapter>();
@@ -403,7 +403,7 @@ public class ChapterSelector : ClickableObject
                 playButton = cb;
                 restartButton.gameObject.name = "button_restart";
 				
-				GameObject continueButton = (GameObject)Instantiate(chapterContinueButtonPrefab);
+				GameObject continueButton = Instantiate(chapterContinueButtonPrefab);
 				continueButton.transform.parent = chapters[i].gameObject.transform;
 				continueButton.transform.localPosition = chapterContinueButtonPrefab.transform.localPosition;
 				continueGameButton = continueButton.GetComponent<ConsoleButton>();
@@ -413,7 +413,7 @@ public class ChapterSelector : ClickableObject
 			}
 			else
 			{
-				GameObject playButtonGO = (GameObject)Instantiate(chapterStartButtonPrefab);
+				GameObject playButtonGO = Instantiate(chapterStartButtonPrefab);
 				playButtonGO.transform.parent = chapters[i].gameObject.transform;
 				playButtonGO.transform.localPosition = chapterStartButtonPrefab.transform.localPosition;
 				ClickableStartChapter startChapter = playButtonGO.gameObject.GetComponent<ClickableStartChapter>();
@@ -445,7 +445,7 @@ public class ChapterSelector : ClickableObject
 			return;
 		}
 
-		chapters.Insert(index, (GameObject)Instantiate(chapterEpisodePrefab));
+		chapters.Insert(index, Instantiate(chapterEpisodePrefab));
 		chapters[index].transform.parent = transform;
 		chapters[index].transform.localPosition = new Vector3((index + curPos) * SPACING, 0, 0);
 		
