@@ -127,8 +127,7 @@ public class ChapterSelector : ClickableObject
 		{
 			if(chapters[i] == null)
 				continue;
-			Transform t = chapters[i].gameObject.transform; 
-			t.localPosition = new Vector3((i + curPos) * SPACING, 0, 0);
+			chapters[i].gameObject.transform.localPosition = new Vector3((i + curPos) * SPACING, 0, 0);
         }
     }
 
