@@ -146,22 +146,22 @@ public class ChapterSelector : ClickableObject
 
 	protected void OnMenuButtonSelected(ConsoleButton button, ConsoleDirections directionMoved)
 	{
-		int i = -1;
+		int cardIndex = -1;
 		// Finds which card owns the selected button. The search only goes up to numberOfCards, so
 		// every entry below that must already be built.
 		for(int j = 0; j < numberOfCards; ++j)
 		{
-			foreach(ConsoleButton b in consoleButtons[j])
+			foreach(ConsoleButton cardButton in consoleButtons[j])
 			{
-				if(button == b)
+				if(button == cardButton)
 				{
-					i = j;
+					cardIndex = j;
 				}
 			}
 		}
 		// Only reacts when the focus moved onto a different card. Up and down keep the focus on
 		// the centred card, while left and right nudge the scroll by one card's worth of velocity.
-		if(i != curIdx && i != -1)
+		if(cardIndex != curIdx && cardIndex != -1)
 		{
 			if(directionMoved == ConsoleDirections.DOWN || directionMoved == ConsoleDirections.UP)
 			{
@@ -258,9 +258,9 @@ public class ChapterSelector : ClickableObject
 			{
 				return;
 			}
-			foreach(GameObject g in chapters)
+			foreach(GameObject card in chapters)
 			{
-				Destroy(g);
+				Destroy(card);
 			}
 		}
 
@@ -334,14 +334,14 @@ public class ChapterSelector : ClickableObject
 		ConsoleButton playButton = null;
 		ConsoleButton continueGameButton = null;
 		bool hasPlayedGameBefore = Game.HasPlayedBefore;
-		string[] splittedChapter = chaptersText.text.Split('\n');
+		string[] chapterLines = chaptersText.text.Split('\n');
 
 		// i is the card index and j is the zero-based line in the chapters file. They differ by
 		// startIndex and firstChapterIndex.
 		for(int i = startIndex, j = firstChapterIndex; i < numberOfChapters + startIndex; ++i, j++)
 		{
 			// Split the chapter data into number i
-			string[] data = splittedChapter[j].Trim().Split(';');
+			string[] data = chapterLines[j].Trim().Split(';');
 			
 			if(data.Length < 5)
 			{
