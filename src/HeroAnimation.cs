@@ -38,23 +38,23 @@ public class HeroAnimation : MonoBehaviour
 			Debug.LogError(base.GetType() + " - Unable to get the HeroController component.");
 		}
 		this.anim = base.GetComponent<Animation>();
-		foreach (AnimationState state in this.anim)
+		foreach (AnimationState animationState in this.anim)
 		{
 			// Every clip starts disabled at weight 1 on layer 10. Run clips go on layer 15 so they
 			// win over walk during walk/run crossfades. Idle is moved to layer 0 below as the
 			// base.
-			state.layer = 10;
-			state.enabled = false;
-			state.weight = 1f;
-			state.speed = 0.75f;
-			if (state.clip.name.StartsWith("run"))
+			animationState.layer = 10;
+			animationState.enabled = false;
+			animationState.weight = 1f;
+			animationState.speed = 0.75f;
+			if (animationState.clip.name.StartsWith("run"))
 			{
-				state.speed = 0.75f;
-				state.layer = 15;
+				animationState.speed = 0.75f;
+				animationState.layer = 15;
 			}
-			if (state.clip.name == "interactChainsaw" || state.clip.name == "interactChainsawReturn")
+			if (animationState.clip.name == "interactChainsaw" || animationState.clip.name == "interactChainsawReturn")
 			{
-				state.speed = 1.1f;
+				animationState.speed = 1.1f;
 			}
 		}
 		this.anim["joeCrouchingReturn"].speed = 1f;
@@ -73,16 +73,16 @@ public class HeroAnimation : MonoBehaviour
 		this.anim["sickCough"].layer = 20;
 		// The transform lookups assume this exact bone hierarchy under the hero. A missing bone
 		// throws here during Awake.
-		Transform transform = base.transform.Find("ctrlJoeScale");
-		Transform transform2 = transform.FindChild("ctrlJoeHip");
-		Transform mix = transform2.FindChild("ctrlJoeChestLower");
+		Transform scaleBone = base.transform.Find("ctrlJoeScale");
+		Transform hipBone = scaleBone.FindChild("ctrlJoeHip");
+		Transform mix = hipBone.FindChild("ctrlJoeChestLower");
 		this.anim["sickCough"].AddMixingTransform(mix);
 		// The pose stored by Save is restored at startup. An empty value falls back to plain idle.
-		string text = PersistentData.GetString(PersistentData.HERO_LAST_ANIMATION);
-		if (text != string.Empty)
+		string lastAnimation = PersistentData.GetString(PersistentData.HERO_LAST_ANIMATION);
+		if (lastAnimation != string.Empty)
 		{
 			// A restored "sickWalk" resets sickness to 0 because blendPercent is 0.
-			this.SetAnimation(text, 0f);
+			this.SetAnimation(lastAnimation, 0f);
 		}
 		else
 		{
@@ -421,13 +421,13 @@ public class HeroAnimation : MonoBehaviour
 		// Speed moves linearly from 0.75 when healthy to 0.7 when fully sick. For example, percent
 		// 0.5 gives 0.725. The clamp keeps percent values outside 0 to 1 from producing speeds
 		// outside that range.
-		float num = Mathf.Clamp(Mathf.Lerp(0.7f, 0.75f, 1f - percent), 0.7f, 0.75f);
+		float speed = Mathf.Clamp(Mathf.Lerp(0.7f, 0.75f, 1f - percent), 0.7f, 0.75f);
 		foreach (AnimationState animationState in this.anim)
 		{
-			animationState.speed = num;
+			animationState.speed = speed;
 			if (animationState.clip.name.StartsWith("run"))
 			{
-				animationState.speed = num * 1f;
+				animationState.speed = speed * 1f;
 			}
 			if (animationState.clip.name == "interactChainsaw" || animationState.clip.name == "interactChainsawReturn")
 			{
