@@ -46,18 +46,18 @@ public class HeroAnimation : MonoBehaviour
 			animationState.layer = 10;
 			animationState.enabled = false;
 			animationState.weight = 1f;
-			animationState.speed = 0.75f;
+			animationState.speed = ANIMATION_SPEED_NORMAL;
 			if (animationState.clip.name.StartsWith("run"))
 			{
-				animationState.speed = 0.75f;
+				animationState.speed = ANIMATION_SPEED_NORMAL;
 				animationState.layer = 15;
 			}
 			if (animationState.clip.name == "interactChainsaw" || animationState.clip.name == "interactChainsawReturn")
 			{
-				animationState.speed = 1.1f;
+				animationState.speed = ANIMATION_SPEED_CHAINSAW;
 			}
 		}
-		this.anim["joeCrouchingReturn"].speed = 1f;
+		this.anim["joeCrouchingReturn"].speed = ANIMATION_SPEED_CROUCHING;
 		this.anim["idleNormal"].layer = 0;
 		this.anim["idleNormal"].enabled = true;
 		this.anim["sickIdle"].layer = 0;
@@ -421,24 +421,24 @@ public class HeroAnimation : MonoBehaviour
 		// Speed moves linearly from 0.75 when healthy to 0.7 when fully sick. For example, percent
 		// 0.5 gives 0.725. The clamp keeps percent values outside 0 to 1 from producing speeds
 		// outside that range.
-		float speed = Mathf.Clamp(Mathf.Lerp(0.7f, 0.75f, 1f - percent), 0.7f, 0.75f);
+		float speed = Mathf.Clamp(Mathf.Lerp(ANIMATION_SPEED_SICK, ANIMATION_SPEED_NORMAL, 1f - percent), ANIMATION_SPEED_SICK, ANIMATION_SPEED_NORMAL);
 		foreach (AnimationState animationState in this.anim)
 		{
 			animationState.speed = speed;
 			if (animationState.clip.name.StartsWith("run"))
 			{
-				animationState.speed = speed * 1f;
+				animationState.speed = speed * RUN_SPEED_MULTIPLIER;
 			}
 			if (animationState.clip.name == "interactChainsaw" || animationState.clip.name == "interactChainsawReturn")
 			{
-				animationState.speed = 1.1f;
+				animationState.speed = ANIMATION_SPEED_CHAINSAW;
 			}
 		}
 		// The loop above overwrote every clip's speed, so these clips are put back to their own
 		// fixed speeds afterwards.
-		this.anim["joeLayDownStandUp"].speed = 0.75f;
-		this.anim["joeCrouching"].speed = 0.75f;
-		this.anim["joeCrouchingReturn"].speed = 1f;
+		this.anim["joeLayDownStandUp"].speed = ANIMATION_SPEED_NORMAL;
+		this.anim["joeCrouching"].speed = ANIMATION_SPEED_NORMAL;
+		this.anim["joeCrouchingReturn"].speed = ANIMATION_SPEED_CROUCHING;
 	}
 
 	public void Play(string animationToPlay, WrapMode wrapMode, Action callback = null)
@@ -521,7 +521,7 @@ public class HeroAnimation : MonoBehaviour
 				this.lerpStartWeight = 1f;
 				this.lerpTargetWeight = 0f;
 				this.lerpStartTime = Time.time;
-				this.lerpDuration = 0.1f;
+				this.lerpDuration = WALK_RUN_LERP_DURATION;
 				this.animationToWeightLerp = this.anim[this.currentAnimation];
 				this.isWeightLerping = true;
 			}
@@ -551,7 +551,7 @@ public class HeroAnimation : MonoBehaviour
 				this.lerpStartWeight = 0f;
 				this.lerpTargetWeight = 1f;
 				this.lerpStartTime = Time.time;
-				this.lerpDuration = 0.1f;
+				this.lerpDuration = WALK_RUN_LERP_DURATION;
 				this.animationToWeightLerp = this.anim[animationToPlay];
 				this.isWeightLerping = true;
 			}
@@ -569,7 +569,7 @@ public class HeroAnimation : MonoBehaviour
 			this.anim[animationToPlay].weight = 0f;
 			this.anim[animationToPlay].wrapMode = wrapMode;
 			this.lerpState = HeroAnimation.LerpType.ANIMATION_IN;
-			this.lerpInEndTime = 0.3f;
+			this.lerpInEndTime = BLENDING_TIME;
 			this.isLerpingAnimations = true;
 			break;
 		case "pickupLow":
@@ -594,7 +594,7 @@ public class HeroAnimation : MonoBehaviour
 			this.anim[animationToPlay].wrapMode = wrapMode;
 			this.lerpState = HeroAnimation.LerpType.ANIMATION_IN;
 			// Pickup, interact and look clips fade in over their first 0.3 s of clip time.
-			this.lerpInEndTime = 0.3f;
+			this.lerpInEndTime = BLENDING_TIME;
 			this.isLerpingAnimations = true;
 			break;
 		case "joeLayDownStandUp":
@@ -624,7 +624,7 @@ public class HeroAnimation : MonoBehaviour
 			// The fade-out starts 0.3 s (BLENDING_TIME) before the clip ends. For a 1.2 s clip,
 			// weight stays 1 until 0.9 s, is 0.5 at 1.05 s and is 0 at 1.2 s. A clip shorter than
 			// 0.3 s gets a negative start, so it is already fading from its first frame.
-			this.lerpOutStartTime = this.anim[animationToPlay].length - 0.3f;
+			this.lerpOutStartTime = this.anim[animationToPlay].length - BLENDING_TIME;
 			this.isLerpingAnimations = true;
 			break;
 		default:
