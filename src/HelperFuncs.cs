@@ -28,11 +28,11 @@ public static class HelperFuncs
 	}
 
 	// Prints a given error and returns "assertResult". Prefix debug message with the type name for searching.
-	public static bool Assert(this MonoBehaviour q, bool assertResult, string errorMessage)
+	public static bool Assert(this MonoBehaviour behaviour, bool assertResult, string errorMessage)
 	{
 		if (!assertResult)
 		{
-			Debug.LogError("(" + q.GetType() + ") - AssertError: " + errorMessage + "!", q.gameObject);
+			Debug.LogError("(" + behaviour.GetType() + ") - AssertError: " + errorMessage + "!", behaviour.gameObject);
 
 		}
 		return assertResult;
@@ -80,9 +80,9 @@ public static class HelperFuncs
 		Ray ray = Camera.main.ScreenPointToRay(screenPosition);
 		// RaycastAll gives no guaranteed order, so the hits are sorted nearest first and, when
 		// several matches overlap, the nearest is returned.
-		RaycastHit[] hitting = Physics.RaycastAll(ray, RAY_LENGTH);
-		Array.Sort(hitting, (a, b) => a.distance.CompareTo(b.distance));
-		foreach (RaycastHit hit in hitting)
+		RaycastHit[] hits = Physics.RaycastAll(ray, RAY_LENGTH);
+		Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
+		foreach (RaycastHit hit in hits)
 		{
 			GameObject go = hit.collider.gameObject;
 			if (go != null)
@@ -114,8 +114,8 @@ public static class HelperFuncs
 		}
 
 		Ray ray = Camera.main.ScreenPointToRay(screenPosition);
-		RaycastHit[] hitting = Physics.RaycastAll(ray, RAY_LENGTH);
-		foreach (RaycastHit hit in hitting)
+		RaycastHit[] hits = Physics.RaycastAll(ray, RAY_LENGTH);
+		foreach (RaycastHit hit in hits)
 		{
 			GameObject go = hit.collider.gameObject;
 			if (go != null)
@@ -234,9 +234,9 @@ public static class HelperFuncs
 		// bounding box.
 		Quaternion tempRot = textmesh.transform.rotation;
 		textmesh.transform.rotation = Quaternion.identity;
-		Vector2 ans = new Vector2(textmesh.GetComponent<Renderer>().bounds.size.x, textmesh.GetComponent<Renderer>().bounds.size.y);
+		Vector2 size = new Vector2(textmesh.GetComponent<Renderer>().bounds.size.x, textmesh.GetComponent<Renderer>().bounds.size.y);
 		textmesh.transform.rotation = tempRot;
-		return ans;
+		return size;
 	}
 
 	public static List<T> EnumToList<T>()
