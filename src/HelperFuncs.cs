@@ -40,10 +40,8 @@ public static class HelperFuncs
 
 	public static bool IsColliding(this BoxCollider coll, float xPos)
 	{
-		bool isColliding = xPos > coll.transform.position.x + coll.center.x - coll.size.x * 0.5f * coll.transform.lossyScale.x
+		return xPos > coll.transform.position.x + coll.center.x - coll.size.x * 0.5f * coll.transform.lossyScale.x
 				&& xPos < coll.transform.position.x + coll.center.x + coll.size.x * 0.5f * coll.transform.lossyScale.x;
-
-		return isColliding;
 	}
 
 	public static ClickableObject FindSkipButton()
@@ -162,8 +160,7 @@ public static class HelperFuncs
 	public static string LineSplit(this string text, TextMesh meshToCompareWith, float maxLineWidth)
 	{
 		int lines = 0;
-		string sText = LineSplit(text, meshToCompareWith, maxLineWidth, out lines);
-		return sText;
+		return LineSplit(text, meshToCompareWith, maxLineWidth, out lines);
 	}
 
 	public static string LineSplit(this string text, TextMesh meshToCompareWith, float maxLineWidth, out int lines)
@@ -330,9 +327,7 @@ public static class HelperFuncs
 		
 		try
 		{
-			string result = Regex.Replace(s, patternPunctuation, string.Empty);
-			
-			return result;
+			return Regex.Replace(s, patternPunctuation, string.Empty);
 		}
 		catch
 		{
