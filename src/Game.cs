@@ -664,13 +664,13 @@ public class Game : MonoBehaviour {
 		int unlockedChapters = GetUnlockedChapters(episode);
 		// A write happens only when saving is forced or the chapter is beyond the stored progress.
 		// Unlocking chapter 3 when 4 is stored leaves storage untouched and fires no event.
-		bool allOrSomething = alwaysSave || chapterToUnlock > unlockedChapters;
+		bool shouldWrite = alwaysSave || chapterToUnlock > unlockedChapters;
 		// Without a forced save the value never goes down: with 4 stored, a request for 3 becomes
 		// 4 before the cloud calls below. A forced save can lower the stored value.
 		if(!alwaysSave) {
 			chapterToUnlock = Mathf.Max(chapterToUnlock, unlockedChapters);
 		}
-		if(allOrSomething) {
+		if(shouldWrite) {
 			string key = string.Empty;
 			switch(episode) {
 				case Episode.EPISODE_ONE:
