@@ -375,9 +375,9 @@ public class DialogController : MonoBehaviour
 
         // The first dialogue line is a header of the form "npcFace;joeFace". An empty second field
         // uses face_joe, and a header without ';' throws.
-        string[] s = message[0].Split(';');
-        npcFace = s[0].Trim();
-        string joeFace = s[1].Trim();
+        string[] faces = message[0].Split(';');
+        npcFace = faces[0].Trim();
+        string joeFace = faces[1].Trim();
         GameObject.Find("newcam/camera/dialog/dialogBoxContainer/npc").GetComponent<Renderer>().material.mainTexture = (Texture)Resources.Load("face_" + npcFace);
 
         if (joeFace != string.Empty)
