@@ -449,7 +449,7 @@ public class DialogController : MonoBehaviour
 
             // Leaves checkedSavedState false so that a later call retries once the parser exists.
             if(comments == null)
-                return;  // they're switching scenes; target monolog/dialog message objects won't yet be there - EN-14538
+                return;  // they're switching scenes; target monolog/dialog message objects won't yet be there
 
             inventoryItem = PersistentData.GetString(PersistentData.DIALOG_CONTROLLER_MESSAGE_INV_OBJ);
             messageIdx = PersistentData.GetInt(PersistentData.DIALOG_CONTROLLER_MESSAGE_IDX);
