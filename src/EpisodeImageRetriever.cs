@@ -37,9 +37,9 @@ public class EpisodeImageRetriever : MonoBehaviour
 		{
 			Debug.Log("(" + GetType() + ") - Promotional image found for Episode2.");
 			// A new material is made on each success, replacing the renderer's material.
-			Material m = new Material(Shader.Find("Unlit/TransparentAlpha"));
-			m.mainTexture = (Texture2D)texture;
-			imageRenderer.material = m; 
+			Material material = new Material(Shader.Find("Unlit/TransparentAlpha"));
+			material.mainTexture = (Texture2D)texture;
+			imageRenderer.material = material; 
 		}
 		else
 		{
