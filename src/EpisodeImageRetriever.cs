@@ -38,7 +38,7 @@ public class EpisodeImageRetriever : MonoBehaviour
 			Debug.Log("(" + GetType() + ") - Promotional image found for Episode2.");
 			// A new material is made on each success, replacing the renderer's material.
 			Material material = new Material(Shader.Find("Unlit/TransparentAlpha"));
-			material.mainTexture = (Texture2D)texture;
+			material.mainTexture = texture;
 			imageRenderer.material = material; 
 		}
 		else
