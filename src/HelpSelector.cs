@@ -30,16 +30,16 @@ public class HelpSelector : ClickableObject {
 
     string textAssetName = "help_icons_" + Game.GetSelectedLanguageInfo().code;
 
-    TextAsset ta = Resources.Load(textAssetName) as TextAsset;
+    TextAsset textAsset = Resources.Load(textAssetName) as TextAsset;
     // If the file failed to load, output a message in the console.
-    if (ta == null) {
+    if (textAsset == null) {
       Debug.Log("Error: Unable to locate the \"" + textAssetName + "\" file. " +
         "(" + GetType() + ")");
       return;
     }
 
     // Split the file
-    string[] lines = ta.text.Split("\n"[0]);
+    string[] lines = textAsset.text.Split("\n"[0]);
 
     // Setup the arrays
     icons = new GameObject[lines.Length];
