@@ -54,7 +54,7 @@ public class HelpSelector : ClickableObject {
       }
 
       // Instantiate and Inject into this holder
-      icons[i] = (GameObject) Instantiate(iconPrefab);
+      icons[i] = Instantiate(iconPrefab);
       icons[i].transform.parent = transform;
       icons[i].transform.localPosition =
         new Vector3((i + curPos) * SPACING, icons[i].transform.localPosition.y, icons[i].transform.localPosition.z);
