@@ -182,7 +182,7 @@ public class LevelManager : MonoBehaviour
                             this.hero.SetPosition(trans.position.x + door.GetWalkToPoint(), trans.position.y + heroHeightOffset, door.heroDirection);
                             this.hero.Stop();
                             
-                            CameraController camera = FindObjectOfType<CameraController>() as CameraController;
+                            CameraController camera = FindObjectOfType<CameraController>();
                             if (camera)
                             {
                                 camera.SaveHero();
@@ -275,7 +275,7 @@ public class LevelManager : MonoBehaviour
                 this.preChangeCallbacks();
             }
             
-            PersistentData.SetString ("CurrentLevel", curLevel); // save the current level into persistent data.
+            PersistentData.SetString (PersistentData.CURRENT_LEVEL, curLevel); // save the current level into persistent data.
             this.updateHeroPending = 2;
         }
         else
@@ -291,7 +291,7 @@ public class LevelManager : MonoBehaviour
     {
         if (this.hero == null)
         {
-            GameObject heroObj = Instantiate(this.heroPrefab) as GameObject;
+            GameObject heroObj = Instantiate(this.heroPrefab);
             // Hack, so doors can be positioned behind the hero
             heroObj.transform.position = new Vector3(0, heroObj.transform.position.y, 10);
             heroObj.name = "hero";
