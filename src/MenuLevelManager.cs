@@ -44,7 +44,7 @@ public class MenuLevelManager : MonoBehaviour
         {
             if (Game.CHAPTER_SELECTION_TYPE == ChapterSelectionType.PC)
             {
-                this.curLevel = "pc_title";
+                this.curLevel = Game.PC_TITLE_SCENE;
             }
             else
             {
@@ -56,7 +56,7 @@ public class MenuLevelManager : MonoBehaviour
             Game.SetSelectedLanguage(Game.GetAllLanguages()[0].language);
             if (Game.CHAPTER_SELECTION_TYPE == ChapterSelectionType.PC)
             {
-                this.curLevel = "pc_title";
+                this.curLevel = Game.PC_TITLE_SCENE;
             }
             else
             {
