@@ -182,7 +182,7 @@ public class ParameterChecker : MonoBehaviour {
 			break;
 		case ActionOptions.GO_TO_EPISODE_SCENE:
 			if(menu){
-				menu.LoadNewLevel("episodes");
+				menu.LoadNewLevel(Game.EPISODES_SCENE);
 			}
 			break;
 		case ActionOptions.GO_TO_EP_TWO_TITLE:
@@ -203,9 +203,9 @@ public class ParameterChecker : MonoBehaviour {
 		case ActionOptions.GO_TO_SCENE_LEVEL_MANAGER:
 			// This option searches the whole scene for a LevelManager instead, and does nothing if
 			// none exists.
-			LevelManager level = (LevelManager)FindObjectOfType(typeof(LevelManager));
-			if(level){
-				level.LoadNewLevel(goToScene);
+			LevelManager levelManager = (LevelManager)FindObjectOfType(typeof(LevelManager));
+			if(levelManager){
+				levelManager.LoadNewLevel(goToScene);
 			}
 			break;
 		case ActionOptions.ENABLE_RENDERER:
