@@ -65,13 +65,13 @@ public class MenuInputController : MonoBehaviour
     public void ConsoleCallClickCallbacks(Vector2 worldPos)
     {
          if(Camera.main){
-             Vector2 pos2 = Camera.main.WorldToScreenPoint(worldPos);
-             touched = FindObject(pos2);
+             Vector2 screenPos = Camera.main.WorldToScreenPoint(worldPos);
+             touched = FindObject(screenPos);
              if(touched != null){
                  if(Game.DEBUG_BUILD){
                     Debug.Log("Clicked: " + touched.name); 
                  }                
-                 Click(pos2);
+                 Click(screenPos);
              }
         }
     }
@@ -331,9 +331,9 @@ public class MenuInputController : MonoBehaviour
         touched.Select();
     }
     
-    private void Scroll(Vector2 position)
+    private void Scroll(Vector2 delta)
     {
-        touched.Scroll(position);
+        touched.Scroll(delta);
     }
     
     private void Release()
