@@ -11,15 +11,15 @@ public class Pointer : MonoBehaviour {
 	private bool useOpacity = true;
 	private float alpha = 1.0f;
 	
-	private float i = 1.0f;
+	private float opacity = 1.0f;
 
 	/// <summary>
-	/// The pointer starts fully opaque, since i is 1.
+	/// The pointer starts fully opaque, since opacity is 1.
 	/// </summary>
 	private void Awake(){
 		UpdateAlphaSettings();
 		
-		SetOpacity(i);
+		SetOpacity(opacity);
 	}
 	
 	private float SmoothStep(float min, float max, float input){
@@ -30,8 +30,8 @@ public class Pointer : MonoBehaviour {
 	
 	private void FixedUpdate(){
 		if(state == State.FADING){
-			// Each fixed step lowers i by 0.02, so going from 1 to 0 takes about 50 steps.
-			i -= 0.02f;
+			// Each fixed step lowers opacity by 0.02, so going from 1 to 0 takes about 50 steps.
+			opacity -= 0.02f;
 
 			// This checks alpha from the previous step. Destroy takes effect later, so SetOpacity
 			// below still runs this step.
@@ -43,7 +43,7 @@ public class Pointer : MonoBehaviour {
 				state = State.IDLE;
 				
 			}
-			SetOpacity(i);
+			SetOpacity(opacity);
 		}
 	}
 	
@@ -67,8 +67,8 @@ public class Pointer : MonoBehaviour {
 		useOpacity = !GetComponent<Renderer>().material.HasProperty ("_Color");
 	}
 	
-	public void SetFade(bool yes){
-		if(yes){
+	public void SetFade(bool fade){
+		if(fade){
 			state = State.FADING;
 		}else{
 			state = State.IDLE;
