@@ -46,8 +46,7 @@ public class MaxTextWidth : MonoBehaviour
     void Update()
     {
         int lines = 0;
-        string newText = AddLineBreaks(this.origText, out lines);
-        this.textMesh.text = newText;
+        this.textMesh.text = AddLineBreaks(this.origText, out lines);
     }
 
     /// <summary>
