@@ -12,8 +12,8 @@ public class KeepFixed : MonoBehaviour {
 	{
 		//Calculate the new position with constant y and z
 		if (Camera.main != null ) {
-			float xVal = Camera.main.transform.position.x;
-			transform.position = new Vector3( xVal + offset, transform.position.y, transform.position.z);
+			float cameraX = Camera.main.transform.position.x;
+			transform.position = new Vector3( cameraX + offset, transform.position.y, transform.position.z);
 		}
 	}
 }
