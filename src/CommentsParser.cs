@@ -293,8 +293,7 @@ public class CommentsParser : MonoBehaviour
     private static TextAsset GetTextAsset(string fileName)
     {
 
-        TextAsset textAsset = Resources.Load(fileName) as TextAsset;
-        return textAsset;
+        return Resources.Load(fileName) as TextAsset;
     }
 
     private void Parse(TextAsset textAsset, out List<string> list)
