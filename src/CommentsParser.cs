@@ -392,17 +392,17 @@ public class CommentsParser : MonoBehaviour
             // For the line "k;a;b" this appends "a;b" to whatever k already holds.
             string content = dic[key];
 
-            string temp = string.Empty;
+            string slice = string.Empty;
             for (int i = 1; i < slices.Length; i++)
             {
-                temp = slices[i].Trim();
+                slice = slices[i].Trim();
 
                 if (i < slices.Length-1)
                 {
-                    temp += ";";
+                    slice += ";";
                 }
 
-                content += temp;
+                content += slice;
             }
 
             dic[key] = content + "\n";
