@@ -279,14 +279,14 @@ public class CommentsParser : MonoBehaviour
         if (addLanguageCode)
         {
             // Gives, e.g., "text_level3" plus "_" plus the language code.
-            fileName = fileName + "_" + Game.GetSelectedLanguageInfo().code;
+            fileName = fileName + SEPERATOR + Game.GetSelectedLanguageInfo().code;
         }
         return GetTextAsset(fileName);
     }
 
     private static TextAsset GetTextAsset(string fileName, string languageCode)
     {
-        fileName = fileName + "_" + languageCode;
+        fileName = fileName + SEPERATOR + languageCode;
         return GetTextAsset(fileName);
     }
 
