@@ -190,7 +190,7 @@ public class ConsoleButton : MonoBehaviour
         }
     }
 
-    public void SetAlpha(float val)
+    public void SetAlpha(float alpha)
     {
         Renderer rend = GetComponentInChildren<Renderer>();
 
@@ -202,7 +202,7 @@ public class ConsoleButton : MonoBehaviour
 
             if (mat)
             {
-                mat.SetFloat("_Opacity", val);
+                mat.SetFloat("_Opacity", alpha);
             }
         }
     }
