@@ -214,7 +214,7 @@ public class ConsoleController : MonoBehaviour {
 				}
 				// Every button that brightens on focus is dimmed when console mode starts and
 				// restored to full opacity when it ends.
-				ConsoleButton[] consoleButtons = FindObjectsOfType<ConsoleButton>() as ConsoleButton[];
+				ConsoleButton[] consoleButtons = FindObjectsOfType<ConsoleButton>();
 				for (int i = 0; i < consoleButtons.Length; i++) {
 					if (consoleButtons[i].ShouldTurnAlphaToOne) {
 						consoleButtons[i].SetAlpha(consoleButtons[i].NotHighlightedAlpha);
@@ -235,7 +235,7 @@ public class ConsoleController : MonoBehaviour {
 				if (isInConsoleMode && consoleModeDeactivated != null) {
 					consoleModeDeactivated();
 				}
-				ConsoleButton[] consoleButtons = FindObjectsOfType<ConsoleButton>() as ConsoleButton[];
+				ConsoleButton[] consoleButtons = FindObjectsOfType<ConsoleButton>();
 				for (int i = 0; i < consoleButtons.Length; i++) {
 					if (consoleButtons[i].ShouldTurnAlphaToOne) {
 						consoleButtons[i].SetAlpha(1.0f);
@@ -531,7 +531,7 @@ public class ConsoleController : MonoBehaviour {
         // is ignored for that frame.
         if (DialogController.IsDialogueWindowOnScreen()) {
             if (Rewired.ClickUp) {
-                ClickableButtonNext clickableButtonNext = FindObjectOfType<ClickableButtonNext>() as ClickableButtonNext;
+                ClickableButtonNext clickableButtonNext = FindObjectOfType<ClickableButtonNext>();
                 if (clickableButtonNext) {
                     clickableButtonNext.Select();
                 }
@@ -568,7 +568,7 @@ public class ConsoleController : MonoBehaviour {
                     hasClicked = false;
                     doubleClick = true;
                 }
-                InputController inputController = FindObjectOfType<InputController>() as InputController;
+                InputController inputController = FindObjectOfType<InputController>();
                 if (inputController && CursorController.Instance) {
                     inputController.ConsoleCallClickCallbacks(CursorController.Instance.ScreenPosition, doubleClick);
                 }
@@ -580,7 +580,7 @@ public class ConsoleController : MonoBehaviour {
             // The lit time machine wins when both objects exist; the click is sent as a screen
             // position through CameraInput, as a mouse click would be.
             if (timeMachine || darkTimeMachine) {
-                CameraInput cameraInput = GameObject.FindObjectOfType<CameraInput>() as CameraInput;
+                CameraInput cameraInput = GameObject.FindObjectOfType<CameraInput>();
                 if (cameraInput) {
                     if (timeMachine) {
                         cameraInput.Click(Camera.main.WorldToScreenPoint(timeMachine.transform.position), false);
@@ -605,7 +605,7 @@ public class ConsoleController : MonoBehaviour {
             CursorController.Instance.Hide();
             // Cursor movement stays off after pause until Reset sets canMoveCursor back to true.
             canMoveCursor = false;
-            ClickablePauseButton pauseButton = FindObjectOfType<ClickablePauseButton>() as ClickablePauseButton;
+            ClickablePauseButton pauseButton = FindObjectOfType<ClickablePauseButton>();
             if (pauseButton) {
                 pauseButton.Select();
             }
@@ -920,7 +920,7 @@ public class ConsoleController : MonoBehaviour {
 	}
 	private void CheckMenuButtonClicks() {
 		if (Rewired.ClickUp) {
-			MenuInputController menuInputController = FindObjectOfType<MenuInputController>() as MenuInputController;
+			MenuInputController menuInputController = FindObjectOfType<MenuInputController>();
 			if (menuInputController) {
 				if (selectedMenuButton) {
 					menuInputController.ConsoleCallClickCallbacks(selectedMenuButton.transform.position);
@@ -930,10 +930,10 @@ public class ConsoleController : MonoBehaviour {
 				}
 			}
 		} else if (Rewired.StartUp) {
-			MenuInputController menuInputController = FindObjectOfType<MenuInputController>() as MenuInputController;
+			MenuInputController menuInputController = FindObjectOfType<MenuInputController>();
 			if (menuInputController) {
                 
-                MenuLevelManager levelManager = Camera.main.GetComponent<MenuLevelManager>() as MenuLevelManager;
+                MenuLevelManager levelManager = Camera.main.GetComponent<MenuLevelManager>();
                 if (levelManager == null) {
                     Debug.LogError("Error: Missing MenuLevelManager. (" + GetType() + ")");
                     return;
@@ -953,7 +953,7 @@ public class ConsoleController : MonoBehaviour {
                     levelManager.LoadNewLevel(Game.EPISODES_SCENE);
                     break;
                 case "pc_chapters":
-                    ChapterSelectorPC chapterSelectPC = FindObjectOfType<ChapterSelectorPC>() as ChapterSelectorPC;
+                    ChapterSelectorPC chapterSelectPC = FindObjectOfType<ChapterSelectorPC>();
 						if (chapterSelectPC) {
 							chapterSelectPC.LoadCurrentChapter();
 						}
@@ -1063,7 +1063,7 @@ public class ConsoleController : MonoBehaviour {
 				}
 				highlightPrefabToUse = menuHighlightPrefab;
 			}
-			GameObject temp = Instantiate(highlightPrefabToUse) as GameObject;
+			GameObject temp = Instantiate(highlightPrefabToUse);
 			temp.name = CONSOLE_HIGHLIGHT_NAME;
 			menuHighlight = temp.transform;
 			// The highlight ends up a child of the button, so it is destroyed along with the
