@@ -169,9 +169,9 @@ public class ConsoleController : MonoBehaviour {
 			List<ConsoleButton> btns = new List<ConsoleButton>();
 			// Buttons come out row by row from the lowest YPosition and, within a row, by
 			// ascending XPosition.
-			foreach (KeyValuePair<int, SortedList<int, ConsoleButton>> outer in buttons) {
-				foreach (ConsoleButton b in outer.Value.Values) {
-					btns.Add(b);
+			foreach (KeyValuePair<int, SortedList<int, ConsoleButton>> row in buttons) {
+				foreach (ConsoleButton button in row.Value.Values) {
+					btns.Add(button);
 				}
 			}
 			return btns;
@@ -483,8 +483,8 @@ public class ConsoleController : MonoBehaviour {
             }
             return;
         }
-        GameObject BGGO = GameObject.FindGameObjectWithTag("BACKGROUND");
-        if (BGGO == null) {
+        GameObject background = GameObject.FindGameObjectWithTag("BACKGROUND");
+        if (background == null) {
             return;
         }
         // If on the BG, move
@@ -492,7 +492,7 @@ public class ConsoleController : MonoBehaviour {
         // The background is probed at the background's x and the last cursor row; on it the cursor
         // continues from CursorController, off it from the remembered screen position turned back
         // into world space.
-        bool movingOnBG = (HelperFuncs.FindObjectWithTag(new Vector2(BGGO.transform.position.x, lastCursorScreenPos.y), "BACKGROUND") != null);
+        bool movingOnBG = (HelperFuncs.FindObjectWithTag(new Vector2(background.transform.position.x, lastCursorScreenPos.y), "BACKGROUND") != null);
         if (movingOnBG) {
             calculatedCursorPosition = CursorController.Instance.Position2D;
         }
@@ -1063,9 +1063,9 @@ public class ConsoleController : MonoBehaviour {
 				}
 				highlightPrefabToUse = menuHighlightPrefab;
 			}
-			GameObject temp = Instantiate(highlightPrefabToUse);
-			temp.name = CONSOLE_HIGHLIGHT_NAME;
-			menuHighlight = temp.transform;
+			GameObject highlight = Instantiate(highlightPrefabToUse);
+			highlight.name = CONSOLE_HIGHLIGHT_NAME;
+			menuHighlight = highlight.transform;
 			// The highlight ends up a child of the button, so it is destroyed along with the
 			// button and follows its moves.
 			menuHighlight.parent = transform;
@@ -1100,9 +1100,9 @@ public class ConsoleController : MonoBehaviour {
 		// Buttons flagged ClickOnHighlight are selected as soon as they gain focus, without a
 		// click.
 		if (selectedMenuButton.ClickOnHighlight) {
-			ClickableObject c = selectedMenuButton.GetComponent<ClickableObject>();
-			if (c) {
-				c.Select();
+			ClickableObject clickable = selectedMenuButton.GetComponent<ClickableObject>();
+			if (clickable) {
+				clickable.Select();
 			}
 		}
 	}
