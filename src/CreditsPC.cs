@@ -184,7 +184,7 @@ public class CreditsPC : MonoBehaviour
 		// moved to the parent so it does not scroll with the text. Its start position is saved for
 		// Reset.
 		creditsHeight += LOGO_COPYRIGHT_SPACING;
-		GameObject copyright = Instantiate(copyrightTextPrefab) as GameObject;
+		GameObject copyright = Instantiate(copyrightTextPrefab);
 		copyrightObj = copyright.GetComponent<ClickableObject>();
 		copyrightObj.GetComponent<TextMesh>().text = "Copyright © 2011-" + DateTime.Now.Year + "\nNorthwind Studio All Rights Reserved";
 		copyrightObj.transform.parent = transform;
@@ -215,7 +215,7 @@ public class CreditsPC : MonoBehaviour
 		if (logo.prefab != null)
 		{
 			creditsHeight += LINE_SPACING;
-			GameObject logoGO = Instantiate(logo.prefab) as GameObject;
+			GameObject logoGO = Instantiate(logo.prefab);
 			logo.obj = logoGO.GetComponent<ClickableObject>();
 			Vector3 pos = logo.obj.transform.localPosition;
 			logo.obj.transform.parent = transform;
@@ -259,7 +259,7 @@ public class CreditsPC : MonoBehaviour
 			{
 				tmp = tmp.Substring(1);
 
-				textObj = Instantiate(titlePrefab) as GameObject;
+				textObj = Instantiate(titlePrefab);
 				textObj.GetComponent<TextMesh>().text = tmp;
 				textObj.transform.parent = transform;
 				textObj.transform.localPosition = new Vector3(0, -creditsHeight, 0);
@@ -274,7 +274,7 @@ public class CreditsPC : MonoBehaviour
 				if (isHead)
 					creditsHeight += SPACING_BETWEEN;
 
-				textObj = Instantiate(textPrefab) as GameObject;
+				textObj = Instantiate(textPrefab);
 				textObj.GetComponent<TextMesh>().text = tmp;
 				textObj.transform.parent = transform;
 				textObj.transform.localPosition = new Vector3(0, -creditsHeight, 0);
