@@ -199,14 +199,14 @@ public class CreditsPC : MonoBehaviour
 	private void CreateCredits(string textAssetName, Logo logo)
 	{
 		TextAsset creditsText = null;
-		string language = string.Empty;
+		string assetName = string.Empty;
 		bool assertResult = false;
 
 		// Only the English text asset is loaded. If it is missing, this section is skipped and
 		// adds no height.
-		language = textAssetName + "_en";
+		assetName = textAssetName + "_en";
 
-		creditsText = Resources.Load(language) as TextAsset;
+		creditsText = Resources.Load(assetName) as TextAsset;
 		assertResult = HelperFuncs.Assert(this, creditsText != null, "Unable to find the credits text in English. Aborting.");
 		if (!assertResult)
 			return;
@@ -237,15 +237,15 @@ public class CreditsPC : MonoBehaviour
 	private void ParseText(TextAsset creditsText)
 	{
 		// Lines are split on '\n' only. Trim removes any '\r', so Windows line endings still work.
-		string[] textArray = creditsText.text.Split(new char[] { '\n' });
+		string[] lines = creditsText.text.Split(new char[] { '\n' });
 
 		bool isHead = false;
 		GameObject textObj = null;
 
-		foreach (string line in textArray)
+		foreach (string line in lines)
 		{
-			string tmp = line.Trim();
-			if (tmp.Length == 0)
+			string text = line.Trim();
+			if (text.Length == 0)
 			{
 				// A blank line adds one line of space and clears isHead, so the next name gets no
 				// extra title gap.
@@ -255,12 +255,12 @@ public class CreditsPC : MonoBehaviour
 				continue;
 			}
 
-			if (tmp[0] == '+')
+			if (text[0] == '+')
 			{
-				tmp = tmp.Substring(1);
+				text = text.Substring(1);
 
 				textObj = Instantiate(titlePrefab);
-				textObj.GetComponent<TextMesh>().text = tmp;
+				textObj.GetComponent<TextMesh>().text = text;
 				textObj.transform.parent = transform;
 				textObj.transform.localPosition = new Vector3(0, -creditsHeight, 0);
 				creditsHeight += HEADING_SPACING;
@@ -275,7 +275,7 @@ public class CreditsPC : MonoBehaviour
 					creditsHeight += SPACING_BETWEEN;
 
 				textObj = Instantiate(textPrefab);
-				textObj.GetComponent<TextMesh>().text = tmp;
+				textObj.GetComponent<TextMesh>().text = text;
 				textObj.transform.parent = transform;
 				textObj.transform.localPosition = new Vector3(0, -creditsHeight, 0);
 				creditsHeight += LINE_SPACING;
