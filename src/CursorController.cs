@@ -394,7 +394,7 @@ public class CursorController : MonoBehaviour {
         // reused; later switches change only its material, so GetCursorPrefab matters only on that
         // first call.
         if (!cursor) {
-            cursorObj = Instantiate(GetCursorPrefab(newCursorMode)) as GameObject;
+            cursorObj = Instantiate(GetCursorPrefab(newCursorMode));
             cursorObj.name = "cursor";
             cursorObj.transform.parent = cursorParent;
             cursorObj.transform.localPosition = Vector3.zero;
@@ -456,7 +456,7 @@ public class CursorController : MonoBehaviour {
                         startCursorLocalScale * CURSOR_SHOW_INV_END_SCALE);
 
                     // Create and scale a circle graphic around the inventory item
-                    GameObject circleObj = Instantiate(cursors.withObjectPrefab) as GameObject;
+                    GameObject circleObj = Instantiate(cursors.withObjectPrefab);
                     circleObj.name = "inventory_circle";
                     cursorInvCircle = circleObj.transform;
                     cursorInvCircle.parent = cursorParent;
