@@ -269,8 +269,7 @@ public class CursorController : MonoBehaviour {
                 if (dc) {
                     CommentsParser cp = FindObjectOfType(typeof(CommentsParser)) as CommentsParser;
                     if (cp) {
-                        string name = HelperFuncs.UppercaseFirst(cp.GetDisplayName(co.name));
-                        dc.SetActionMessage(name);
+                        dc.SetActionMessage(HelperFuncs.UppercaseFirst(cp.GetDisplayName(co.name)));
                     } // if
                 } // if
             } else {
