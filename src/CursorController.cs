@@ -193,12 +193,12 @@ public class CursorController : MonoBehaviour {
             if (Game.IsUsingConsole) {
                 Hide();
             } else {
-                var co = HelperFuncs.FindClickableObject(Camera.main.WorldToScreenPoint(Position3D));
+                var hoveredObject = HelperFuncs.FindClickableObject(Camera.main.WorldToScreenPoint(Position3D));
 
-                if (co &&
-                    (co.GetType() == typeof(ClickableButtonNext) ||
-                        co.GetType() == typeof(ClickablePauseButton) ||
-                        co.GetType() == typeof(ClickableDisableVoiceSoundsButton))) {
+                if (hoveredObject &&
+                    (hoveredObject.GetType() == typeof(ClickableButtonNext) ||
+                        hoveredObject.GetType() == typeof(ClickablePauseButton) ||
+                        hoveredObject.GetType() == typeof(ClickableDisableVoiceSoundsButton))) {
 
                     SwitchCursor(CursorType.WITH_OBJECT);
                 } else {
@@ -237,46 +237,46 @@ public class CursorController : MonoBehaviour {
                 cursor.transform.localScale = startCursorLocalScale;
             } // if
 
-            var co = HelperFuncs.FindClickableObject(Camera.main.WorldToScreenPoint(Position3D));
+            var hoveredObject = HelperFuncs.FindClickableObject(Camera.main.WorldToScreenPoint(Position3D));
             // A hit on an object named "coverCollider" counts as no target.
-            bool isObjFound = co && co.name != "coverCollider";
+            bool isObjFound = hoveredObject && hoveredObject.name != "coverCollider";
 
             // While an item is held the message reads "use <item> with <target>", and the method
             // returns before any mode switch, so the held-item cursor stays.
             if (cursorMode == CursorType.SHOWING_INVENTORY_ITEM) {
-                var ii = InventoryController.GetSelectedItem();
-                if (ii) {
-                    string dialog = CommentsParser.GetStaticText("use") + " " + ii.GetDisplayName() + " ";
-                    dialog += CommentsParser.GetStaticText("with") + " ";
-                    var dc = FindObjectOfType(typeof(DialogController)) as DialogController;
+                var heldItem = InventoryController.GetSelectedItem();
+                if (heldItem) {
+                    string message = CommentsParser.GetStaticText("use") + " " + heldItem.GetDisplayName() + " ";
+                    message += CommentsParser.GetStaticText("with") + " ";
+                    var dialogController = FindObjectOfType(typeof(DialogController)) as DialogController;
 
-                    if (dc) {
+                    if (dialogController) {
                         // Note: Add the object name only if they are not the same item (you can't use object with itself) and it's not a OK button
-                        if (isObjFound && co != ii &&
-                            co.GetType() != typeof(ClickableButtonNext) &&
-                            co.GetType() != typeof(ClickablePauseButton) &&
-                            co.GetType() != typeof(ClickableDisableVoiceSoundsButton)) {
-                            dialog += co.GetDisplayName();
+                        if (isObjFound && hoveredObject != heldItem &&
+                            hoveredObject.GetType() != typeof(ClickableButtonNext) &&
+                            hoveredObject.GetType() != typeof(ClickablePauseButton) &&
+                            hoveredObject.GetType() != typeof(ClickableDisableVoiceSoundsButton)) {
+                            message += hoveredObject.GetDisplayName();
                         } // if
-                        dc.SetActionMessage(dialog);
+                        dialogController.SetActionMessage(message);
                     } // if
                 } // else
 
                 return;
             } else if (isObjFound) {
-                var dc = FindObjectOfType(typeof(DialogController)) as DialogController;
+                var dialogController = FindObjectOfType(typeof(DialogController)) as DialogController;
 
-                if (dc) {
-                    CommentsParser cp = FindObjectOfType(typeof(CommentsParser)) as CommentsParser;
-                    if (cp) {
-                        dc.SetActionMessage(HelperFuncs.UppercaseFirst(cp.GetDisplayName(co.name)));
+                if (dialogController) {
+                    CommentsParser commentsParser = FindObjectOfType(typeof(CommentsParser)) as CommentsParser;
+                    if (commentsParser) {
+                        dialogController.SetActionMessage(HelperFuncs.UppercaseFirst(commentsParser.GetDisplayName(hoveredObject.name)));
                     } // if
                 } // if
             } else {
-                var dc = FindObjectOfType(typeof(DialogController)) as DialogController;
+                var dialogController = FindObjectOfType(typeof(DialogController)) as DialogController;
 
-                if (dc) {
-                    dc.SetActionMessage(string.Empty);
+                if (dialogController) {
+                    dialogController.SetActionMessage(string.Empty);
                 } // if
             } // else
 
@@ -354,16 +354,16 @@ public class CursorController : MonoBehaviour {
                 } // if
 
                 if (toInstantiate) {
-                    GameObject go = Instantiate(toInstantiate);
-                    go.transform.position = Position3D;
+                    GameObject pointer = Instantiate(toInstantiate);
+                    pointer.transform.position = Position3D;
                     ResetCursorTimer();
                     UpdateCursorIcon();
                 } // if
             } // if
         } else {
             toInstantiate = doubleClicked ? pointers.touchDoublePrefab : pointers.touchPrefab;
-            GameObject go = Instantiate(toInstantiate);
-            go.transform.position = Position3D;
+            GameObject pointer = Instantiate(toInstantiate);
+            pointer.transform.position = Position3D;
         } // else
     } // Click
 
