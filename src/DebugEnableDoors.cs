@@ -20,9 +20,9 @@ public class DebugEnableDoors : MonoBehaviour {
 	
 	private void Start () {
 		buttons = new List<GameObject>();
-		GameObject go = GameObject.Find("camera");
-		if(go != null){
-			levelManager = go.GetComponent<LevelManager>();
+		GameObject cameraObject = GameObject.Find("camera");
+		if(cameraObject != null){
+			levelManager = cameraObject.GetComponent<LevelManager>();
 		}//end if
 
 		if (levelManager == null){
@@ -38,14 +38,14 @@ public class DebugEnableDoors : MonoBehaviour {
 		ClearButtons();
 		ClickableDoor[] doors = FindObjectsOfType(typeof(ClickableDoor)) as ClickableDoor[];
 		int count = 0;
-		foreach(ClickableDoor current in doors){
-			GameObject newGO = Instantiate(buttonPrefab);
-			newGO.transform.parent = transform;
+		foreach(ClickableDoor door in doors){
+			GameObject button = Instantiate(buttonPrefab);
+			button.transform.parent = transform;
 			// One row along local x: the third door's button sits at x = 20.
-			newGO.transform.localPosition = new Vector3(count++ * SPACING, 1, 0);
-			newGO.GetComponent<ClickableDebugDoor>().levelName = current.levelName;
-			newGO.transform.Find("text").GetComponent<TextMesh>().text = current.levelName;
-			buttons.Add (newGO);
+			button.transform.localPosition = new Vector3(count++ * SPACING, 1, 0);
+			button.GetComponent<ClickableDebugDoor>().levelName = door.levelName;
+			button.transform.Find("text").GetComponent<TextMesh>().text = door.levelName;
+			buttons.Add (button);
 		}//end foreach
 	}//end LevelLoaded
 	
@@ -60,9 +60,9 @@ public class DebugEnableDoors : MonoBehaviour {
 	
 	protected void ClearButtons(){
   		if (buttons != null){
-			foreach (GameObject go in buttons)
+			foreach (GameObject button in buttons)
 			{
-				Destroy (go);
+				Destroy (button);
 			}
 
 			buttons.Clear();
