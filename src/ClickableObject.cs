@@ -329,7 +329,7 @@ public class ClickableObject : MonoBehaviour
 			case "click":								// runs Select()
 				// Flags the console controller to clear its current selection; "doubleclick" does
 				// not do this.
-				if((bool)ConsoleController.Instance)
+				if(ConsoleController.Instance)
 					ConsoleController.Instance.RequireRemove = true;
 				
 				GameObject hero = GameObject.Find("hero");
@@ -347,7 +347,7 @@ public class ClickableObject : MonoBehaviour
 				ButtonsController buttonsController = GameObject.Find("newcam/camera/buttons").GetComponent<ButtonsController>();
 				// The deselect goes through a null check here, but GameObject.Find returning null
 				// would still throw on GetComponent before reaching it.
-				if((bool)buttonsController)
+				if(buttonsController)
 				{
 					buttonsController.Select(string.Empty);
 				}
@@ -843,14 +843,14 @@ public class ClickableObject : MonoBehaviour
 			}
 			
 			case "freezecontroller":
-				if((bool)ConsoleController.Instance)
+				if(ConsoleController.Instance)
 				{
 					ConsoleController.Instance.IsScriptFrozen = true;
 				}
 				break;
 			
 			case "unfreezecontroller":
-				if((bool)ConsoleController.Instance)
+				if(ConsoleController.Instance)
 				{
 					ConsoleController.Instance.IsScriptFrozen = false;
 				}
@@ -926,7 +926,7 @@ public class ClickableObject : MonoBehaviour
 	protected virtual void OnEnable()
 	{
 		// ConsoleController's dynamic nature requires objects to subscribe themselves
-		if(consoleHighlightDistance != ConsoleHighlightDistances.NEVER && (bool)ConsoleController.Instance)
+		if(consoleHighlightDistance != ConsoleHighlightDistances.NEVER && ConsoleController.Instance)
 		{
 			ConsoleController.Instance.OnConsoleModeActivated += ActivateHighlights;
 			ConsoleController.Instance.OnConsoleModeDeactivated += DeactivateHighlights;
@@ -1037,7 +1037,7 @@ public class ClickableObject : MonoBehaviour
 		}
 
 		// ConsoleController update
-		if((bool)ConsoleController.Instance && consoleHighlightDistance != ConsoleHighlightDistances.NEVER)
+		if(ConsoleController.Instance && consoleHighlightDistance != ConsoleHighlightDistances.NEVER)
 		{
 			if(IsInCurrentGameTime)
 				ConsoleUpdate();
@@ -1135,7 +1135,7 @@ public class ClickableObject : MonoBehaviour
 	protected virtual void ConsoleUpdate()
 	{
 		if (!(consoleHighlightDistance != ConsoleHighlightDistances.NEVER &&
-			(bool)ConsoleController.Instance &&
+			ConsoleController.Instance &&
 			ConsoleController.Instance.IsInConsoleMode &&
 			Game.Hero &&
 			ConsoleController.Instance.IsObjectHighlighting))
@@ -1570,11 +1570,11 @@ public class ClickableObject : MonoBehaviour
 		}
 		else
 		{
-			string withObjectName = (bool)selectedItem ? selectedItem.name : "none";
+			string withObjectName = selectedItem ? selectedItem.name : "none";
 			// With an inventory item selected the first comment for that pairing is always shown
 			// and the cycling index is not advanced; otherwise the index is used and then
 			// incremented for the next click.
-			string _comment = (bool)selectedItem ? comments.GetText(name, withObjectName, 0) : comments.GetText(name, withObjectName, currentCommentIndex++); // Seed first comment from selected item
+			string _comment = selectedItem ? comments.GetText(name, withObjectName, 0) : comments.GetText(name, withObjectName, currentCommentIndex++); // Seed first comment from selected item
 			currentCommentLength = comments.GetLastTextLength();
 			// Wraps the index into the length of the text just fetched, e.g. index 3 with 3
 			// comments becomes 0 so the next click starts over. A length of zero here throws a
