@@ -1112,10 +1112,10 @@ public class ClickableObject : MonoBehaviour
 			GetComponent<ParticleSystem>().Stop();
 		}
 		
-		AudioController ac = GetComponent<AudioController>();
-		if (ac != null)
+		AudioController clickableAudio = GetComponent<AudioController>();
+		if (clickableAudio != null)
 		{
-			ac.Stop();
+			clickableAudio.Stop();
 		}
 	}
 
@@ -1537,11 +1537,11 @@ public class ClickableObject : MonoBehaviour
 		// "none" is the key for an action with no inventory item selected.
 		string withObjectName = (selectedItem != null) ? selectedItem.name : "none";
 		
-		string _action = comments.GetAction(name, withObjectName);
+		string action = comments.GetAction(name, withObjectName);
 		// Cleared before the commands run, so a "click" command inside the action sets it again
 		// for the object it selects.
 		PersistentData.SetString(PersistentData.CLICKED_OBJECT, string.Empty);
-		ExecuteCommands(_action);
+		ExecuteCommands(action);
 	}
 	
 	/// <summary>
@@ -1574,7 +1574,7 @@ public class ClickableObject : MonoBehaviour
 			// With an inventory item selected the first comment for that pairing is always shown
 			// and the cycling index is not advanced; otherwise the index is used and then
 			// incremented for the next click.
-			string _comment = selectedItem ? comments.GetText(name, withObjectName, 0) : comments.GetText(name, withObjectName, currentCommentIndex++); // Seed first comment from selected item
+			string comment = selectedItem ? comments.GetText(name, withObjectName, 0) : comments.GetText(name, withObjectName, currentCommentIndex++); // Seed first comment from selected item
 			currentCommentLength = comments.GetLastTextLength();
 			// Wraps the index into the length of the text just fetched, e.g. index 3 with 3
 			// comments becomes 0 so the next click starts over. A length of zero here throws a
@@ -1582,14 +1582,14 @@ public class ClickableObject : MonoBehaviour
 			currentCommentIndex %= comments.GetLastTextLength();
 			
 			// bail if no comments exist for this object
-			if (_comment != string.Empty)
+			if (comment != string.Empty)
 			{
 				DialogController dialogController = dialogObj.GetComponent<DialogController>();
 				if (dialogController)
 				{
 					// DoAction is passed as the callback, so the action runs only after the dialog
 					// finishes with the comment.
-					dialogController.SetDialogMessage (this, _comment, withObjectName, DoAction);
+					dialogController.SetDialogMessage (this, comment, withObjectName, DoAction);
 				}
 			}
 			else
@@ -1636,10 +1636,10 @@ public class ClickableObject : MonoBehaviour
 		// display the name of the object in the action box
 		if (showWalkToMessage==true)
 		{
-			DialogController diagObj = FindObjectOfType<DialogController>();
-			if (diagObj != null)
+			DialogController dialogController = FindObjectOfType<DialogController>();
+			if (dialogController != null)
 			{
-				diagObj.SetActionMessage(CommentsParser.GetStaticText("what_is") + " " + displayName);
+				dialogController.SetActionMessage(CommentsParser.GetStaticText("what_is") + " " + displayName);
 			}
 		}		
 	}
