@@ -60,12 +60,12 @@ public class CharacterAnimations : MonoBehaviour {
 
 	private void OnDestroy() {
 		if (isWalking) {
-			ClickableObject g = GetComponent<ClickableObject>();
-			if (g != null) {
+			ClickableObject clickableObject = GetComponent<ClickableObject>();
+			if (clickableObject != null) {
 				if(Game.DEBUG_BUILD){
 					Debug.Log("Deactivating " + gameObject.name + " , onDestroy()");
 				}
-				g.Deactivate();
+				clickableObject.Deactivate();
 			}
 		}
 	}
