@@ -188,8 +188,8 @@ public class ClickableWalkTo : ClickableObject
                 // The walk-to message is skipped when the hero is already within one unit of the
                 // target x.
                 if (Mathf.Abs(this.transform.position.x + walkToPoint - heroController.transform.position.x) > 1) {
-                    string message2 = CommentsParser.GetStaticText("walk") + " " + CommentsParser.GetStaticText("to") + " " + displayName;
-                    GameObject.Find("newcam/camera/dialog").GetComponent<DialogController>().SetActionMessage(message2);
+                    string walkToMessage = CommentsParser.GetStaticText("walk") + " " + CommentsParser.GetStaticText("to") + " " + displayName;
+                    GameObject.Find("newcam/camera/dialog").GetComponent<DialogController>().SetActionMessage(walkToMessage);
                 }
             }
 		}
@@ -207,13 +207,13 @@ public class ClickableWalkTo : ClickableObject
 	
 	private void OnDrawGizmos()
 	{
-		BoxCollider b = GetComponent<BoxCollider>();
-        SphereCollider sc = GetComponent<SphereCollider>();
+		BoxCollider boxCollider = GetComponent<BoxCollider>();
+        SphereCollider sphereCollider = GetComponent<SphereCollider>();
 		
 		if(this.enabled &&
             (
-            (b != null && b.enabled) ||
-            (sc != null && sc.enabled)
+            (boxCollider != null && boxCollider.enabled) ||
+            (sphereCollider != null && sphereCollider.enabled)
             )
             )
 		{
@@ -231,14 +231,14 @@ public class ClickableWalkTo : ClickableObject
 	{
 		base.OnDrawGizmosSelected();
 		
-		BoxCollider b = GetComponent<BoxCollider>();
-        SphereCollider sc = GetComponent<SphereCollider>();
+		BoxCollider boxCollider = GetComponent<BoxCollider>();
+        SphereCollider sphereCollider = GetComponent<SphereCollider>();
 		
 		if(this.enabled &&
             (
-                (b != null && b.enabled)
+                (boxCollider != null && boxCollider.enabled)
                 ||
-                (sc != null && sc.enabled)
+                (sphereCollider != null && sphereCollider.enabled)
             )
 		)
 		{
