@@ -241,38 +241,38 @@ public class ChapterSelectorPC : MonoBehaviour
                 }
             }
 
-            ConsoleButton cButton = chapterButton.Button.GetComponent<ConsoleButton>();
-            HelperFuncs.Assert(this, cButton != null, "chapterConsoleButton not found on button!");
-            cButton.ShouldDisplayHighlight = false;
+            ConsoleButton chapterConsoleButton = chapterButton.Button.GetComponent<ConsoleButton>();
+            HelperFuncs.Assert(this, chapterConsoleButton != null, "chapterConsoleButton not found on button!");
+            chapterConsoleButton.ShouldDisplayHighlight = false;
 
             buttons[chapterButton.ChapterIndex] = chapterButton;
         }
 
         // Adding Credits...
-        Transform tempButton2 = Instantiate(chapterButtonPrefab) as Transform;
-        Vector3 newPos2 = chapterOverview.position;
+        Transform tempCreditsButton = Instantiate(chapterButtonPrefab) as Transform;
+        Vector3 creditsPos = chapterOverview.position;
         // Credits go in the slot after the last chapter, and its index MaxNumberOfChapters selects
         // the credits entry in chaptersData.
-        newPos2.y -= Game.MaxNumberOfChapters * chaptersYDecrease;
-        tempButton2.position = newPos2;
-        tempButton2.parent = chapterOverview;
+        creditsPos.y -= Game.MaxNumberOfChapters * chaptersYDecrease;
+        tempCreditsButton.position = creditsPos;
+        tempCreditsButton.parent = chapterOverview;
 
-        ChapterSelectorButtonPC chapButt = tempButton2.GetComponent<ChapterSelectorButtonPC>();
-        HelperFuncs.Assert(this, chapButt != null, "ChapterSelectorButtonPC not found on button!");
-        chapButt.StartPosition = newPos2;
-        chapButt.ChapterIndex = Game.MaxNumberOfChapters;
-        chapButt.ChapterTitle = CommentsParser.GetStaticText("button_credits");
-        chapButt.onClicked += OnChapterButtonClicked;
-        chapButt.IsCredits = true;
+        ChapterSelectorButtonPC creditsButton = tempCreditsButton.GetComponent<ChapterSelectorButtonPC>();
+        HelperFuncs.Assert(this, creditsButton != null, "ChapterSelectorButtonPC not found on button!");
+        creditsButton.StartPosition = creditsPos;
+        creditsButton.ChapterIndex = Game.MaxNumberOfChapters;
+        creditsButton.ChapterTitle = CommentsParser.GetStaticText("button_credits");
+        creditsButton.onClicked += OnChapterButtonClicked;
+        creditsButton.IsCredits = true;
 
-        chapButt.ButtonConsole.ShouldOverrideYPosValue = true;
-        chapButt.ButtonConsole.OverrideYPosValue = -50;
+        creditsButton.ButtonConsole.ShouldOverrideYPosValue = true;
+        creditsButton.ButtonConsole.OverrideYPosValue = -50;
 
-        ConsoleButton cb = chapButt.Button.GetComponent<ConsoleButton>();
-        HelperFuncs.Assert(this, cb != null, "creditsConsoleButton not found on button!");
-        cb.ShouldDisplayHighlight = false;
+        ConsoleButton creditsConsoleButton = creditsButton.Button.GetComponent<ConsoleButton>();
+        HelperFuncs.Assert(this, creditsConsoleButton != null, "creditsConsoleButton not found on button!");
+        creditsConsoleButton.ShouldDisplayHighlight = false;
 
-        buttons[chapButt.ChapterIndex] = chapButt;
+        buttons[creditsButton.ChapterIndex] = creditsButton;
     }
 
     private void ParseChapterTextFile()
