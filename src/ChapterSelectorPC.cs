@@ -66,9 +66,9 @@ public class ChapterSelectorPC : MonoBehaviour
     public bool IsEnabled { get; set; }
 
     private RaycastHit[] hits = null;
-    private Color alphaVal = Color.white;
-    private Color alphaStart = Color.white;
-    private Color alphaTarget = Color.white;
+    private Color tintColor = Color.white;
+    private Color tintStart = Color.white;
+    private Color tintTarget = Color.white;
     private Vector3 mouseClickWorldPos = Vector3.zero;
     private AudioController audioController = null;
     private ClickableObject titleClickObj = null;
@@ -374,12 +374,12 @@ public class ChapterSelectorPC : MonoBehaviour
 
     /// <summary>
     /// time runs from 0 to 1 over the fade; it blends from the color at the start of the fade
-    /// toward alphaTarget.
+    /// toward tintTarget.
     /// </summary>
     private void ChangeHeroTint(float time)
     {
-        alphaVal = Color.Lerp(alphaStart, alphaTarget, time);
-        heroTinter.SetMarkerColor(tintMarkerName, alphaVal, false);
+        tintColor = Color.Lerp(tintStart, tintTarget, time);
+        heroTinter.SetMarkerColor(tintMarkerName, tintColor, false);
     }
 
     private void ShowHighlightedChapter()
@@ -400,16 +400,16 @@ public class ChapterSelectorPC : MonoBehaviour
         Action fadeOut = delegate() {
             // Starting from the current mid-fade color means an interrupted fade continues with no
             // jump.
-            alphaStart = alphaVal; 
-            alphaTarget = Color.black;
+            tintStart = tintColor; 
+            tintTarget = Color.black;
             imageClickObj.Deactivate();
             titleClickObj.Deactivate();
             descriptionClickObj.Deactivate();
         };
 
         Action activateDetails = delegate() {
-            alphaStart = alphaVal; 
-            alphaTarget = chaptersData[currentChapterIndex].heroColor;
+            tintStart = tintColor; 
+            tintTarget = chaptersData[currentChapterIndex].heroColor;
 
             // Update chapter preview image
             imageClickObj.GetComponent<Renderer>().material.mainTexture = chaptersData[currentChapterIndex].image;
