@@ -456,12 +456,12 @@ public class ClickableObject : MonoBehaviour
 							// material, not just this one.
 							obj.GetComponent<Renderer>().sharedMaterial.color = c;
 						}
-						foreach (Renderer r2 in obj.GetComponentsInChildren(typeof(Renderer)))
+						foreach (Renderer childRenderer in obj.GetComponentsInChildren(typeof(Renderer)))
 						{
 							// Children named "shadow" keep their own colour.
-							if (r2.name != "shadow")
+							if (childRenderer.name != "shadow")
 							{
-								r2.sharedMaterial.color = c;
+								childRenderer.sharedMaterial.color = c;
 							}
 						}
 					}
