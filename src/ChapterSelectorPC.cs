@@ -179,7 +179,7 @@ public class ChapterSelectorPC : MonoBehaviour
         bool hasPlayedBefore = Game.HasPlayedBefore;
 
         for (int i = 0; i < Game.MaxNumberOfChapters; i++) {
-            Transform tempButton = Instantiate(chapterButtonPrefab) as Transform;
+            Transform tempButton = Instantiate(chapterButtonPrefab);
             tempButton.name = "Chapter_" + (i + 1);
             Vector3 newPos = chapterOverview.position;
             // Buttons stack downward: button i sits i * chaptersYDecrease below the overview
@@ -249,7 +249,7 @@ public class ChapterSelectorPC : MonoBehaviour
         }
 
         // Adding Credits...
-        Transform tempCreditsButton = Instantiate(chapterButtonPrefab) as Transform;
+        Transform tempCreditsButton = Instantiate(chapterButtonPrefab);
         Vector3 creditsPos = chapterOverview.position;
         // Credits go in the slot after the last chapter, and its index MaxNumberOfChapters selects
         // the credits entry in chaptersData.
@@ -306,7 +306,7 @@ public class ChapterSelectorPC : MonoBehaviour
             chaptersData[i].gameTime = tokens[3] == "past" ? WarpController.GameTime.PAST : WarpController.GameTime.FUTURE;
 
             if (chaptersData[i].prefabParent != null) {
-                GameObject sceneObject = Instantiate(chaptersData[i].prefabParent) as GameObject;
+                GameObject sceneObject = Instantiate(chaptersData[i].prefabParent);
                 sceneObject.transform.parent = sceneObjs.transform;
                 // Each chapter's scene objects are placed on the preview image and start
                 // deactivated; ShowHighlightedChapter toggles them.

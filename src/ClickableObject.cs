@@ -1213,7 +1213,7 @@ public class ClickableObject : MonoBehaviour
 
 		isHighlighted = true;
 		
-		GameObject objHighlight = Instantiate(ConsoleController.Instance.GetHighlightingPrefab()) as GameObject;
+		GameObject objHighlight = Instantiate(ConsoleController.Instance.GetHighlightingPrefab());
 		highlightObj = objHighlight.GetComponent<ConsoleObjectHighlight>();
 		// The highlight is parented to the object, so it moves with it; it sits in front by
 		// HIGHLIGHT_Z_POS on z.

@@ -211,7 +211,7 @@ public class ClickableStartChapter : ClickableObject
 				
 			chapterSelectPC.IsEnabled = false;
 			HelperFuncs.Assert(this, confirmWindowPrefabPC != null, "confirmWindowPrefabPC is null");
-			confirmWindow = Instantiate(confirmWindowPrefabPC) as Transform;
+			confirmWindow = Instantiate(confirmWindowPrefabPC);
 
 			GameObject level = GameObject.Find ("level");
 			HelperFuncs.Assert(this, level != null, "level gameobject is null");
@@ -252,7 +252,7 @@ public class ClickableStartChapter : ClickableObject
 			SetSwipingActive(false);
 
 			HelperFuncs.Assert(this, confirmWindowPrefab != null, "confirmWindowPrefab is null");
-			confirmWindow = Instantiate(confirmWindowPrefab) as Transform;
+			confirmWindow = Instantiate(confirmWindowPrefab);
 			confirmWindow.parent = transform.parent;
 			confirmWindow.localPosition = Vector3.zero;
 

@@ -29,7 +29,7 @@ public class WaterRippleController : MonoBehaviour
         // from 0 it spawns past 1.6, then past 3.1 or below 0.1. Y is ignored.
         if(Mathf.Abs(xPos - this.transform.position.x) > THRESHOLD)
         {
-            GameObject ripple = Instantiate(waterRipplePrefab) as GameObject;
+            GameObject ripple = Instantiate(waterRipplePrefab);
             ripple.transform.position = this.transform.position;
 
             xPos = this.transform.position.x;
