@@ -151,7 +151,7 @@ public class ConsoleButton : MonoBehaviour
         else{
             // Rounds y to the nearest even integer, e.g. 2.9 gives 2 and 3.1 gives 4, so rows are
             // two units apart.
-            yPos = (int)(Mathf.Floor(transform.position.y/2f + .5f)*2f);
+            yPos = (int)(Mathf.Floor(transform.position.y/ConsoleController.HEIGHT_INTERVALS + .5f)*ConsoleController.HEIGHT_INTERVALS);
         }
 
         // Re-registers only when the cell changed, so the controller sees the new grid position.
