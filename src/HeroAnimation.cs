@@ -32,12 +32,12 @@ public class HeroAnimation : MonoBehaviour
 
 	protected void Awake()
 	{
-		this.heroController = base.GetComponent<HeroController>();
+		this.heroController = GetComponent<HeroController>();
 		if (this.heroController == null && Game.DEBUG_BUILD)
 		{
-			Debug.LogError(base.GetType() + " - Unable to get the HeroController component.");
+			Debug.LogError(GetType() + " - Unable to get the HeroController component.");
 		}
-		this.anim = base.GetComponent<Animation>();
+		this.anim = GetComponent<Animation>();
 		foreach (AnimationState animationState in this.anim)
 		{
 			// Every clip starts disabled at weight 1 on layer 10. Run clips go on layer 15 so they
@@ -73,7 +73,7 @@ public class HeroAnimation : MonoBehaviour
 		this.anim["sickCough"].layer = 20;
 		// The transform lookups assume this exact bone hierarchy under the hero. A missing bone
 		// throws here during Awake.
-		Transform scaleBone = base.transform.Find("ctrlJoeScale");
+		Transform scaleBone = transform.Find("ctrlJoeScale");
 		Transform hipBone = scaleBone.FindChild("ctrlJoeHip");
 		Transform mix = hipBone.FindChild("ctrlJoeChestLower");
 		this.anim["sickCough"].AddMixingTransform(mix);
@@ -118,7 +118,7 @@ public class HeroAnimation : MonoBehaviour
 
 	public void SetFootstepClip(AudioClip clip)
 	{
-		base.GetComponent<AudioSource>().clip = clip;
+		GetComponent<AudioSource>().clip = clip;
 	}
 
 	public void SetAnimation(string animation, float blendPercent = 0)
@@ -175,12 +175,12 @@ public class HeroAnimation : MonoBehaviour
 			this.SetAnimation(HeroAnimation.AnimationType.CROUCHING_RETURN, null);
 			break;
 		case "joePickupTimeMachine":
-			this.Play("joePickupTimeMachine", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("joePickupTimeMachine", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case "joeRaisesArm":
 			// "joeRaisesArm" reuses the interactMiddle clip directly through Play. State is not
 			// changed, so the done handling follows whatever state was already set.
-			this.Play("interactMiddle", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("interactMiddle", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		default:
 			if (Game.DEBUG_BUILD)
@@ -188,7 +188,7 @@ public class HeroAnimation : MonoBehaviour
 				Debug.Log("Playing default anim: " + animation);
 			}
 			// Any other name is played as a raw clip, once, with the standard done handling.
-			this.Play(animation, WrapMode.Default, new Action(this.AnimationDone));
+			this.Play(animation, WrapMode.Default, this.AnimationDone);
 			break;
 		}
 	}
@@ -207,7 +207,7 @@ public class HeroAnimation : MonoBehaviour
 			{
 				this.heroAnimationDoneCallback = callback;
 				this.state = HeroAnimation.AnimationType.WALK_START;
-				this.Play("walkStart", WrapMode.ClampForever, new Action(this.AnimationStartDone));
+				this.Play("walkStart", WrapMode.ClampForever, this.AnimationStartDone);
 				// Returning skips the assignments at the end, so state stays WALK_START until
 				// AnimationStartDone moves it to WALK, and the caller's callback is kept for that
 				// moment.
@@ -221,7 +221,7 @@ public class HeroAnimation : MonoBehaviour
 		case HeroAnimation.AnimationType.RUN:
 			if (this.state == HeroAnimation.AnimationType.IDLE)
 			{
-				this.Play("runStart", WrapMode.ClampForever, new Action(this.AnimationStartDone));
+				this.Play("runStart", WrapMode.ClampForever, this.AnimationStartDone);
 				this.state = HeroAnimation.AnimationType.RUN_START;
 				this.heroAnimationDoneCallback = callback;
 				return;
@@ -232,67 +232,67 @@ public class HeroAnimation : MonoBehaviour
 			}
 			break;
 		case HeroAnimation.AnimationType.PICKUP_LOW:
-			this.Play("pickupLow", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("pickupLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.EXIT_LOW:
-			this.Play("exitLow", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("exitLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.PICKUP_DRAWER:
-			this.Play("pickupDrawer", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("pickupDrawer", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.PICKUP_CARD:
-			this.Play("pickupCard", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("pickupCard", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.PICKUP_MEDIUM_LOW:
-			this.Play("pickupMiddleLow", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("pickupMiddleLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.PICKUP_MEDIUM:
-			this.Play("pickupMiddle", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("pickupMiddle", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.PICKUP_HIGH:
-			this.Play("pickupHigh", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("pickupHigh", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.INTERACT_LOW:
-			this.Play("interactLow", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("interactLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.INTERACT_DRAWER:
-			this.Play("interactDrawer", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("interactDrawer", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.INTERACT_CARD:
-			this.Play("interactCard", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("interactCard", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.INTERACT_MEDIUM_LOW:
-			this.Play("interactMiddleLow", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("interactMiddleLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.INTERACT_MEDIUM:
-			this.Play("interactMiddle", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("interactMiddle", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.INTERACT_HIGH:
-			this.Play("interactHigh", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("interactHigh", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.LOOK_LOW:
-			this.Play("lookLow", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("lookLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.LOOK_MEDIUM:
-			this.Play("lookMiddle", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("lookMiddle", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.LOOK_HIGH:
-			this.Play("lookHigh", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("lookHigh", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.TALK:
 			this.Play("talk", WrapMode.Loop, null);
 			break;
 		case HeroAnimation.AnimationType.WARP:
-			this.Play("warp", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("warp", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.REVOLVER_SHOOT_START:
-			this.Play("joeRevolverStart", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("joeRevolverStart", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.REVOLVER_SHOOT_CYCLE:
 			this.Play("joeRevolverCycle", WrapMode.Loop, null);
 			break;
 		case HeroAnimation.AnimationType.REVOLVER_SHOOT:
-			this.Play("joeRevolverShoot", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("joeRevolverShoot", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.SICK_COUGH:
 			this.anim.Blend("sickCough");
@@ -301,7 +301,7 @@ public class HeroAnimation : MonoBehaviour
 			// underneath.
 			return;
 		case HeroAnimation.AnimationType.CRYO_CRAWL:
-			this.Play("joeCryoCrawl", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("joeCryoCrawl", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.CRYO_IDLE:
 			this.Play("joeCryoIdle", WrapMode.Loop, null);
@@ -310,7 +310,7 @@ public class HeroAnimation : MonoBehaviour
 			this.Play("joeCryoWater", WrapMode.ClampForever, null);
 			break;
 		case HeroAnimation.AnimationType.LAY_DOWN_STAND_UP:
-			this.Play("joeLayDownStandUp", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("joeLayDownStandUp", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.LAY_DOWN:
 			this.Play("joeLayDown", WrapMode.Loop, null);
@@ -319,16 +319,16 @@ public class HeroAnimation : MonoBehaviour
 			this.Play("joeCrouching", WrapMode.Loop, null);
 			break;
 		case HeroAnimation.AnimationType.CROUCHING_RETURN:
-			this.Play("joeCrouchingReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("joeCrouchingReturn", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.INTERACT_KATANA:
-			this.Play("interactKatana", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("interactKatana", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.INTERACT_CHAINSAW:
-			this.Play("interactChainsaw", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("interactChainsaw", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.DRINK_COCKTAIL:
-			this.Play("joeDrinkingCocktail", WrapMode.ClampForever, new Action(this.AnimationDone));
+			this.Play("joeDrinkingCocktail", WrapMode.ClampForever, this.AnimationDone);
 			break;
 		case HeroAnimation.AnimationType.RETURN_TO_IDLE:
 			// RETURN_TO_IDLE picks the return clip from the action that just ended. Each return
@@ -337,58 +337,58 @@ public class HeroAnimation : MonoBehaviour
 			switch (this.state)
 			{
 			case HeroAnimation.AnimationType.PICKUP_LOW:
-				this.Play("pickupLowReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("pickupLowReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.PICKUP_DRAWER:
-				this.Play("pickupDrawerReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("pickupDrawerReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.PICKUP_CARD:
-				this.Play("pickupCardReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("pickupCardReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.PICKUP_MEDIUM_LOW:
-				this.Play("pickupMiddleLowReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("pickupMiddleLowReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.PICKUP_MEDIUM:
-				this.Play("pickupMiddleReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("pickupMiddleReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.PICKUP_HIGH:
-				this.Play("pickupHighReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("pickupHighReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.INTERACT_LOW:
-				this.Play("interactLowReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("interactLowReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.INTERACT_DRAWER:
-				this.Play("interactDrawerReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("interactDrawerReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.INTERACT_CARD:
-				this.Play("interactCardReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("interactCardReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.INTERACT_MEDIUM_LOW:
-				this.Play("interactMiddleLowReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("interactMiddleLowReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.INTERACT_MEDIUM:
-				this.Play("interactMiddleReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("interactMiddleReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.INTERACT_HIGH:
-				this.Play("interactHighReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("interactHighReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.LOOK_LOW:
-				this.Play("lookLowReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("lookLowReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.LOOK_MEDIUM:
-				this.Play("lookMiddleReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("lookMiddleReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.LOOK_HIGH:
-				this.Play("lookHighReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("lookHighReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.INTERACT_KATANA:
-				this.Play("interactKatanaReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("interactKatanaReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.INTERACT_CHAINSAW:
-				this.Play("interactChainsawReturn", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("interactChainsawReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			case HeroAnimation.AnimationType.REVOLVER_SHOOT:
-				this.Play("joeRevolverStop", WrapMode.ClampForever, new Action(this.AnimationDone));
+				this.Play("joeRevolverStop", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			default:
 				// TALK and the other states have no return clip, so the done handling runs
@@ -455,13 +455,7 @@ public class HeroAnimation : MonoBehaviour
 		}
 		if (Game.DEBUG_BUILD)
 		{
-			Debug.Log(string.Concat(new object[]
-			{
-				"(",
-				base.GetType(),
-				") - Play:",
-				animationToPlay
-			}));
+			Debug.Log("(" + GetType() + ") - Play:" + animationToPlay);
 		}
 		// Read the outgoing clip's time before the reset loop below zeroes every clip. The walk
 		// and run cases reuse it so the new loop continues at the same phase instead of restarting
@@ -638,7 +632,7 @@ public class HeroAnimation : MonoBehaviour
 		{
 			// The callback coroutine is started only when a callback is given. Looping clips pass
 			// none, so they never report completion.
-			base.StartCoroutine(this.anim.SetAnimationDoneCallback(animationToPlay, callback));
+			StartCoroutine(this.anim.SetAnimationDoneCallback(animationToPlay, callback));
 		}
 	}
 
