@@ -16,8 +16,8 @@ public class HeroAnimation : MonoBehaviour
 	private float lerpOutStartTime;
 	private float lerpInEndTime;
 	private float lerpCalculations;
-	private HeroAnimation.LerpType lerpState;
-	private HeroAnimation.AnimationType state;
+	private LerpType lerpState;
+	private AnimationType state;
 	private HeroController heroController;
 	private Animation anim;
 	private bool isWeightLerping;
@@ -28,7 +28,7 @@ public class HeroAnimation : MonoBehaviour
 	private float lerpDuration;
 	private AnimationState animationToWeightLerp;
 	private string currentAnimation = "idleNormal";
-	private HeroAnimation.HeroAnimationDone heroAnimationDoneCallback;
+	private HeroAnimationDone heroAnimationDoneCallback;
 
 	protected void Awake()
 	{
@@ -86,7 +86,7 @@ public class HeroAnimation : MonoBehaviour
 		}
 		else
 		{
-			this.SetAnimation(HeroAnimation.AnimationType.IDLE, null);
+			this.SetAnimation(AnimationType.IDLE, null);
 		}
 	}
 
@@ -104,7 +104,7 @@ public class HeroAnimation : MonoBehaviour
 		}
 	}
 
-	public HeroAnimation.AnimationType GetAnimation()
+	public AnimationType GetAnimation()
 	{
 		return this.state;
 	}
@@ -126,53 +126,53 @@ public class HeroAnimation : MonoBehaviour
 		switch (animation)
 		{
 		case "sickCough":
-			this.SetAnimation(HeroAnimation.AnimationType.SICK_COUGH, null);
+			this.SetAnimation(AnimationType.SICK_COUGH, null);
 			break;
 		case "sickWalk":
 			this.SetHeroSickness(blendPercent);
 			break;
 		case "pickupMiddle":
-			this.SetAnimation(HeroAnimation.AnimationType.PICKUP_MEDIUM, null);
+			this.SetAnimation(AnimationType.PICKUP_MEDIUM, null);
 			break;
 		case "talk":
-			this.SetAnimation(HeroAnimation.AnimationType.TALK, null);
+			this.SetAnimation(AnimationType.TALK, null);
 			break;
 		case "idle":
 		case "idleNormal":
-			this.SetAnimation(HeroAnimation.AnimationType.IDLE, null);
+			this.SetAnimation(AnimationType.IDLE, null);
 			break;
 		case "revolverStart":
-			this.SetAnimation(HeroAnimation.AnimationType.REVOLVER_SHOOT_START, null);
+			this.SetAnimation(AnimationType.REVOLVER_SHOOT_START, null);
 			break;
 		case "revolverShoot":
-			this.SetAnimation(HeroAnimation.AnimationType.REVOLVER_SHOOT, null);
+			this.SetAnimation(AnimationType.REVOLVER_SHOOT, null);
 			break;
 		case "joeLayDown":
-			this.SetAnimation(HeroAnimation.AnimationType.LAY_DOWN, null);
+			this.SetAnimation(AnimationType.LAY_DOWN, null);
 			break;
 		case "joeLayDownStandUp":
-			this.SetAnimation(HeroAnimation.AnimationType.LAY_DOWN_STAND_UP, null);
+			this.SetAnimation(AnimationType.LAY_DOWN_STAND_UP, null);
 			break;
 		case "joeDrinkingCocktail":
-			this.SetAnimation(HeroAnimation.AnimationType.DRINK_COCKTAIL, null);
+			this.SetAnimation(AnimationType.DRINK_COCKTAIL, null);
 			break;
 		case "joeCryoCrawl":
-			this.SetAnimation(HeroAnimation.AnimationType.CRYO_CRAWL, null);
+			this.SetAnimation(AnimationType.CRYO_CRAWL, null);
 			break;
 		case "joeCryoWater":
-			this.SetAnimation(HeroAnimation.AnimationType.CRYO_WATER, null);
+			this.SetAnimation(AnimationType.CRYO_WATER, null);
 			break;
 		case "interactMiddle":
-			this.SetAnimation(HeroAnimation.AnimationType.INTERACT_MEDIUM, null);
+			this.SetAnimation(AnimationType.INTERACT_MEDIUM, null);
 			break;
 		case "interactMiddleLow":
-			this.SetAnimation(HeroAnimation.AnimationType.INTERACT_MEDIUM_LOW, null);
+			this.SetAnimation(AnimationType.INTERACT_MEDIUM_LOW, null);
 			break;
 		case "joeCrouching":
-			this.SetAnimation(HeroAnimation.AnimationType.CROUCHING, null);
+			this.SetAnimation(AnimationType.CROUCHING, null);
 			break;
 		case "joeCrouchingReturn":
-			this.SetAnimation(HeroAnimation.AnimationType.CROUCHING_RETURN, null);
+			this.SetAnimation(AnimationType.CROUCHING_RETURN, null);
 			break;
 		case "joePickupTimeMachine":
 			this.Play("joePickupTimeMachine", WrapMode.ClampForever, this.AnimationDone);
@@ -193,201 +193,201 @@ public class HeroAnimation : MonoBehaviour
 		}
 	}
 
-	public void SetAnimation(HeroAnimation.AnimationType type, HeroAnimation.HeroAnimationDone callback = null)
+	public void SetAnimation(AnimationType type, HeroAnimationDone callback = null)
 	{
 		switch (type)
 		{
-		case HeroAnimation.AnimationType.IDLE:
+		case AnimationType.IDLE:
 			this.Play("idleNormal", WrapMode.Loop, null);
 			break;
-		case HeroAnimation.AnimationType.WALK:
+		case AnimationType.WALK:
 			// WALK plays something only from IDLE (through walkStart) or from RUN (straight into
 			// walk). From any other state no clip changes, but state still becomes WALK below.
-			if (this.state == HeroAnimation.AnimationType.IDLE)
+			if (this.state == AnimationType.IDLE)
 			{
 				this.heroAnimationDoneCallback = callback;
-				this.state = HeroAnimation.AnimationType.WALK_START;
+				this.state = AnimationType.WALK_START;
 				this.Play("walkStart", WrapMode.ClampForever, this.AnimationStartDone);
 				// Returning skips the assignments at the end, so state stays WALK_START until
 				// AnimationStartDone moves it to WALK, and the caller's callback is kept for that
 				// moment.
 				return;
 			}
-			if (this.state == HeroAnimation.AnimationType.RUN)
+			if (this.state == AnimationType.RUN)
 			{
 				this.Play("walk", WrapMode.Loop, null);
 			}
 			break;
-		case HeroAnimation.AnimationType.RUN:
-			if (this.state == HeroAnimation.AnimationType.IDLE)
+		case AnimationType.RUN:
+			if (this.state == AnimationType.IDLE)
 			{
 				this.Play("runStart", WrapMode.ClampForever, this.AnimationStartDone);
-				this.state = HeroAnimation.AnimationType.RUN_START;
+				this.state = AnimationType.RUN_START;
 				this.heroAnimationDoneCallback = callback;
 				return;
 			}
-			if (this.state == HeroAnimation.AnimationType.WALK || this.state == HeroAnimation.AnimationType.WALK_START)
+			if (this.state == AnimationType.WALK || this.state == AnimationType.WALK_START)
 			{
 				this.Play("run", WrapMode.Loop, null);
 			}
 			break;
-		case HeroAnimation.AnimationType.PICKUP_LOW:
+		case AnimationType.PICKUP_LOW:
 			this.Play("pickupLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.EXIT_LOW:
+		case AnimationType.EXIT_LOW:
 			this.Play("exitLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.PICKUP_DRAWER:
+		case AnimationType.PICKUP_DRAWER:
 			this.Play("pickupDrawer", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.PICKUP_CARD:
+		case AnimationType.PICKUP_CARD:
 			this.Play("pickupCard", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.PICKUP_MEDIUM_LOW:
+		case AnimationType.PICKUP_MEDIUM_LOW:
 			this.Play("pickupMiddleLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.PICKUP_MEDIUM:
+		case AnimationType.PICKUP_MEDIUM:
 			this.Play("pickupMiddle", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.PICKUP_HIGH:
+		case AnimationType.PICKUP_HIGH:
 			this.Play("pickupHigh", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.INTERACT_LOW:
+		case AnimationType.INTERACT_LOW:
 			this.Play("interactLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.INTERACT_DRAWER:
+		case AnimationType.INTERACT_DRAWER:
 			this.Play("interactDrawer", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.INTERACT_CARD:
+		case AnimationType.INTERACT_CARD:
 			this.Play("interactCard", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.INTERACT_MEDIUM_LOW:
+		case AnimationType.INTERACT_MEDIUM_LOW:
 			this.Play("interactMiddleLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.INTERACT_MEDIUM:
+		case AnimationType.INTERACT_MEDIUM:
 			this.Play("interactMiddle", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.INTERACT_HIGH:
+		case AnimationType.INTERACT_HIGH:
 			this.Play("interactHigh", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.LOOK_LOW:
+		case AnimationType.LOOK_LOW:
 			this.Play("lookLow", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.LOOK_MEDIUM:
+		case AnimationType.LOOK_MEDIUM:
 			this.Play("lookMiddle", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.LOOK_HIGH:
+		case AnimationType.LOOK_HIGH:
 			this.Play("lookHigh", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.TALK:
+		case AnimationType.TALK:
 			this.Play("talk", WrapMode.Loop, null);
 			break;
-		case HeroAnimation.AnimationType.WARP:
+		case AnimationType.WARP:
 			this.Play("warp", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.REVOLVER_SHOOT_START:
+		case AnimationType.REVOLVER_SHOOT_START:
 			this.Play("joeRevolverStart", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.REVOLVER_SHOOT_CYCLE:
+		case AnimationType.REVOLVER_SHOOT_CYCLE:
 			this.Play("joeRevolverCycle", WrapMode.Loop, null);
 			break;
-		case HeroAnimation.AnimationType.REVOLVER_SHOOT:
+		case AnimationType.REVOLVER_SHOOT:
 			this.Play("joeRevolverShoot", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.SICK_COUGH:
+		case AnimationType.SICK_COUGH:
 			this.anim.Blend("sickCough");
 			// The cough is blended on its own layer and returns at once. State and the pending
 			// callback stay as they were, so whatever action is running finishes normally
 			// underneath.
 			return;
-		case HeroAnimation.AnimationType.CRYO_CRAWL:
+		case AnimationType.CRYO_CRAWL:
 			this.Play("joeCryoCrawl", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.CRYO_IDLE:
+		case AnimationType.CRYO_IDLE:
 			this.Play("joeCryoIdle", WrapMode.Loop, null);
 			break;
-		case HeroAnimation.AnimationType.CRYO_WATER:
+		case AnimationType.CRYO_WATER:
 			this.Play("joeCryoWater", WrapMode.ClampForever, null);
 			break;
-		case HeroAnimation.AnimationType.LAY_DOWN_STAND_UP:
+		case AnimationType.LAY_DOWN_STAND_UP:
 			this.Play("joeLayDownStandUp", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.LAY_DOWN:
+		case AnimationType.LAY_DOWN:
 			this.Play("joeLayDown", WrapMode.Loop, null);
 			break;
-		case HeroAnimation.AnimationType.CROUCHING:
+		case AnimationType.CROUCHING:
 			this.Play("joeCrouching", WrapMode.Loop, null);
 			break;
-		case HeroAnimation.AnimationType.CROUCHING_RETURN:
+		case AnimationType.CROUCHING_RETURN:
 			this.Play("joeCrouchingReturn", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.INTERACT_KATANA:
+		case AnimationType.INTERACT_KATANA:
 			this.Play("interactKatana", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.INTERACT_CHAINSAW:
+		case AnimationType.INTERACT_CHAINSAW:
 			this.Play("interactChainsaw", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.DRINK_COCKTAIL:
+		case AnimationType.DRINK_COCKTAIL:
 			this.Play("joeDrinkingCocktail", WrapMode.ClampForever, this.AnimationDone);
 			break;
-		case HeroAnimation.AnimationType.RETURN_TO_IDLE:
+		case AnimationType.RETURN_TO_IDLE:
 			// RETURN_TO_IDLE picks the return clip from the action that just ended. Each return
 			// clip's completion then goes through AnimationDone with state RETURN_TO_IDLE, which
 			// falls to the default case and plays idle. States not listed here have no return clip.
 			switch (this.state)
 			{
-			case HeroAnimation.AnimationType.PICKUP_LOW:
+			case AnimationType.PICKUP_LOW:
 				this.Play("pickupLowReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.PICKUP_DRAWER:
+			case AnimationType.PICKUP_DRAWER:
 				this.Play("pickupDrawerReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.PICKUP_CARD:
+			case AnimationType.PICKUP_CARD:
 				this.Play("pickupCardReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.PICKUP_MEDIUM_LOW:
+			case AnimationType.PICKUP_MEDIUM_LOW:
 				this.Play("pickupMiddleLowReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.PICKUP_MEDIUM:
+			case AnimationType.PICKUP_MEDIUM:
 				this.Play("pickupMiddleReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.PICKUP_HIGH:
+			case AnimationType.PICKUP_HIGH:
 				this.Play("pickupHighReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.INTERACT_LOW:
+			case AnimationType.INTERACT_LOW:
 				this.Play("interactLowReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.INTERACT_DRAWER:
+			case AnimationType.INTERACT_DRAWER:
 				this.Play("interactDrawerReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.INTERACT_CARD:
+			case AnimationType.INTERACT_CARD:
 				this.Play("interactCardReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.INTERACT_MEDIUM_LOW:
+			case AnimationType.INTERACT_MEDIUM_LOW:
 				this.Play("interactMiddleLowReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.INTERACT_MEDIUM:
+			case AnimationType.INTERACT_MEDIUM:
 				this.Play("interactMiddleReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.INTERACT_HIGH:
+			case AnimationType.INTERACT_HIGH:
 				this.Play("interactHighReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.LOOK_LOW:
+			case AnimationType.LOOK_LOW:
 				this.Play("lookLowReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.LOOK_MEDIUM:
+			case AnimationType.LOOK_MEDIUM:
 				this.Play("lookMiddleReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.LOOK_HIGH:
+			case AnimationType.LOOK_HIGH:
 				this.Play("lookHighReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.INTERACT_KATANA:
+			case AnimationType.INTERACT_KATANA:
 				this.Play("interactKatanaReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.INTERACT_CHAINSAW:
+			case AnimationType.INTERACT_CHAINSAW:
 				this.Play("interactChainsawReturn", WrapMode.ClampForever, this.AnimationDone);
 				break;
-			case HeroAnimation.AnimationType.REVOLVER_SHOOT:
+			case AnimationType.REVOLVER_SHOOT:
 				this.Play("joeRevolverStop", WrapMode.ClampForever, this.AnimationDone);
 				break;
 			default:
@@ -500,14 +500,14 @@ public class HeroAnimation : MonoBehaviour
 			this.anim["sickWalk"].wrapMode = wrapMode;
 			// Walk keeps the run's phase only when coming from RUN; every other entry starts the
 			// walk cycle at 0.
-			this.anim["sickWalk"].time = ((this.state != HeroAnimation.AnimationType.RUN) ? 0f : time);
+			this.anim["sickWalk"].time = ((this.state != AnimationType.RUN) ? 0f : time);
 			this.anim["walk"].enabled = true;
 			this.anim["walk"].weight = 1f - this.sickBlend;
 			this.anim["walk"].wrapMode = wrapMode;
-			this.anim["walk"].time = ((this.state != HeroAnimation.AnimationType.RUN) ? 0f : time);
+			this.anim["walk"].time = ((this.state != AnimationType.RUN) ? 0f : time);
 			// Coming from a run, the run clip is kept enabled at its current time and faded from 1
 			// to 0 over 0.1 s, while walk takes over at the same phase.
-			if (this.state == HeroAnimation.AnimationType.RUN_START || this.state == HeroAnimation.AnimationType.RUN)
+			if (this.state == AnimationType.RUN_START || this.state == AnimationType.RUN)
 			{
 				this.anim[this.currentAnimation].enabled = true;
 				this.anim[this.currentAnimation].time = time;
@@ -524,24 +524,24 @@ public class HeroAnimation : MonoBehaviour
 			this.anim["sickWalk"].enabled = true;
 			this.anim["sickWalk"].weight = this.sickBlend;
 			this.anim["sickWalk"].wrapMode = wrapMode;
-			this.anim["sickWalk"].time = ((this.state != HeroAnimation.AnimationType.WALK_START) ? time : 0f);
+			this.anim["sickWalk"].time = ((this.state != AnimationType.WALK_START) ? time : 0f);
 			this.anim["walk"].enabled = true;
 			this.anim["walk"].weight = 1f - this.sickBlend;
 			this.anim["walk"].wrapMode = wrapMode;
-			this.anim["walk"].time = ((this.state != HeroAnimation.AnimationType.WALK_START) ? time : 0f);
+			this.anim["walk"].time = ((this.state != AnimationType.WALK_START) ? time : 0f);
 			this.anim[animationToPlay].enabled = true;
 			this.anim[animationToPlay].wrapMode = wrapMode;
 			// After runStart, the run clip comes in at full weight. From walk it fades in from 0
 			// over 0.1 s, starting at walk's time so the stride lines up. From walkStart
 			// everything restarts at 0.
-			if (this.state == HeroAnimation.AnimationType.RUN_START)
+			if (this.state == AnimationType.RUN_START)
 			{
 				this.anim[animationToPlay].weight = 1f;
 			}
 			else
 			{
 				this.anim[animationToPlay].weight = 0f;
-				this.anim[animationToPlay].time = ((this.state != HeroAnimation.AnimationType.WALK_START) ? time : 0f);
+				this.anim[animationToPlay].time = ((this.state != AnimationType.WALK_START) ? time : 0f);
 				this.lerpStartWeight = 0f;
 				this.lerpTargetWeight = 1f;
 				this.lerpStartTime = Time.time;
@@ -562,7 +562,7 @@ public class HeroAnimation : MonoBehaviour
 			this.anim[animationToPlay].enabled = true;
 			this.anim[animationToPlay].weight = 0f;
 			this.anim[animationToPlay].wrapMode = wrapMode;
-			this.lerpState = HeroAnimation.LerpType.ANIMATION_IN;
+			this.lerpState = LerpType.ANIMATION_IN;
 			this.lerpInEndTime = BLENDING_TIME;
 			this.isLerpingAnimations = true;
 			break;
@@ -586,7 +586,7 @@ public class HeroAnimation : MonoBehaviour
 			this.anim[animationToPlay].enabled = true;
 			this.anim[animationToPlay].weight = 0f;
 			this.anim[animationToPlay].wrapMode = wrapMode;
-			this.lerpState = HeroAnimation.LerpType.ANIMATION_IN;
+			this.lerpState = LerpType.ANIMATION_IN;
 			// Pickup, interact and look clips fade in over their first 0.3 s of clip time.
 			this.lerpInEndTime = BLENDING_TIME;
 			this.isLerpingAnimations = true;
@@ -614,7 +614,7 @@ public class HeroAnimation : MonoBehaviour
 		case "interactChainsawReturn":
 			this.anim[animationToPlay].enabled = true;
 			this.anim[animationToPlay].wrapMode = wrapMode;
-			this.lerpState = HeroAnimation.LerpType.ANIMATION_OUT;
+			this.lerpState = LerpType.ANIMATION_OUT;
 			// The fade-out starts 0.3 s (BLENDING_TIME) before the clip ends. For a 1.2 s clip,
 			// weight stays 1 until 0.9 s, is 0.5 at 1.05 s and is 0 at 1.2 s. A clip shorter than
 			// 0.3 s gets a negative start, so it is already fading from its first frame.
@@ -640,7 +640,7 @@ public class HeroAnimation : MonoBehaviour
 	{
 		// This ignores a walkStart or runStart completion that arrives after the hero has already
 		// switched to another state.
-		if (this.state == HeroAnimation.AnimationType.WALK_START || this.state == HeroAnimation.AnimationType.RUN_START)
+		if (this.state == AnimationType.WALK_START || this.state == AnimationType.RUN_START)
 		{
 			this.AnimationDone();
 		}
@@ -657,52 +657,52 @@ public class HeroAnimation : MonoBehaviour
 		}
 		switch (this.state)
 		{
-		case HeroAnimation.AnimationType.PICKUP_LOW:
-		case HeroAnimation.AnimationType.PICKUP_DRAWER:
-		case HeroAnimation.AnimationType.PICKUP_CARD:
-		case HeroAnimation.AnimationType.PICKUP_MEDIUM_LOW:
-		case HeroAnimation.AnimationType.PICKUP_MEDIUM:
-		case HeroAnimation.AnimationType.PICKUP_HIGH:
-		case HeroAnimation.AnimationType.INTERACT_LOW:
-		case HeroAnimation.AnimationType.INTERACT_DRAWER:
-		case HeroAnimation.AnimationType.INTERACT_CARD:
-		case HeroAnimation.AnimationType.INTERACT_MEDIUM_LOW:
-		case HeroAnimation.AnimationType.INTERACT_MEDIUM:
-		case HeroAnimation.AnimationType.INTERACT_HIGH:
-		case HeroAnimation.AnimationType.LOOK_LOW:
-		case HeroAnimation.AnimationType.LOOK_MEDIUM:
-		case HeroAnimation.AnimationType.LOOK_HIGH:
-		case HeroAnimation.AnimationType.SICK_COUGH:
-		case HeroAnimation.AnimationType.REVOLVER_SHOOT:
-		case HeroAnimation.AnimationType.INTERACT_KATANA:
-		case HeroAnimation.AnimationType.INTERACT_CHAINSAW:
-			this.SetAnimation(HeroAnimation.AnimationType.RETURN_TO_IDLE, null);
+		case AnimationType.PICKUP_LOW:
+		case AnimationType.PICKUP_DRAWER:
+		case AnimationType.PICKUP_CARD:
+		case AnimationType.PICKUP_MEDIUM_LOW:
+		case AnimationType.PICKUP_MEDIUM:
+		case AnimationType.PICKUP_HIGH:
+		case AnimationType.INTERACT_LOW:
+		case AnimationType.INTERACT_DRAWER:
+		case AnimationType.INTERACT_CARD:
+		case AnimationType.INTERACT_MEDIUM_LOW:
+		case AnimationType.INTERACT_MEDIUM:
+		case AnimationType.INTERACT_HIGH:
+		case AnimationType.LOOK_LOW:
+		case AnimationType.LOOK_MEDIUM:
+		case AnimationType.LOOK_HIGH:
+		case AnimationType.SICK_COUGH:
+		case AnimationType.REVOLVER_SHOOT:
+		case AnimationType.INTERACT_KATANA:
+		case AnimationType.INTERACT_CHAINSAW:
+			this.SetAnimation(AnimationType.RETURN_TO_IDLE, null);
 			break;
 		// Play is called while state is still WALK_START so that walk starts at time 0. Only then
 		// does state become WALK.
-		case HeroAnimation.AnimationType.WALK_START:
+		case AnimationType.WALK_START:
 			this.Play("walk", WrapMode.Loop, null);
-			this.state = HeroAnimation.AnimationType.WALK;
+			this.state = AnimationType.WALK;
 			break;
 		// The same order applies here: with state still RUN_START, Play brings run in at full
 		// weight before state becomes RUN.
-		case HeroAnimation.AnimationType.RUN_START:
+		case AnimationType.RUN_START:
 			this.Play("run", WrapMode.Loop, null);
-			this.state = HeroAnimation.AnimationType.RUN;
+			this.state = AnimationType.RUN;
 			break;
-		case HeroAnimation.AnimationType.REVOLVER_SHOOT_START:
-			this.SetAnimation(HeroAnimation.AnimationType.REVOLVER_SHOOT_CYCLE, null);
+		case AnimationType.REVOLVER_SHOOT_START:
+			this.SetAnimation(AnimationType.REVOLVER_SHOOT_CYCLE, null);
 			break;
-		case HeroAnimation.AnimationType.CRYO_CRAWL:
-			this.SetAnimation(HeroAnimation.AnimationType.CRYO_IDLE, null);
+		case AnimationType.CRYO_CRAWL:
+			this.SetAnimation(AnimationType.CRYO_IDLE, null);
 			break;
-		case HeroAnimation.AnimationType.IDLE:
-		case HeroAnimation.AnimationType.EXIT_LOW:
-		case HeroAnimation.AnimationType.WALK:
-		case HeroAnimation.AnimationType.RUN:
+		case AnimationType.IDLE:
+		case AnimationType.EXIT_LOW:
+		case AnimationType.WALK:
+		case AnimationType.RUN:
 			break;
 		default:
-			this.SetAnimation(HeroAnimation.AnimationType.IDLE, null);
+			this.SetAnimation(AnimationType.IDLE, null);
 			break;
 		}
 	}
@@ -723,14 +723,14 @@ public class HeroAnimation : MonoBehaviour
 	{
 		switch (this.lerpState)
 		{
-		case HeroAnimation.LerpType.ANIMATION_IN:
+		case LerpType.ANIMATION_IN:
 			// The fade-in is driven by the clip's own time, not wall time, so it follows the
 			// clip's speed. With lerpInEndTime 0.3, a clip at time 0.15 has weight 0.5, and from
 			// 0.3 on it has weight 1.
 			this.lerpCalculations = Mathf.Clamp01(this.anim[this.currentAnimation].time / this.lerpInEndTime);
 			this.anim[this.currentAnimation].weight = Mathf.Lerp(0f, 1f, this.lerpCalculations);
 			break;
-		case HeroAnimation.LerpType.ANIMATION_OUT:
+		case LerpType.ANIMATION_OUT:
 			// Until the fade-out point is reached, the weight is left at the 1 that Play set.
 			if (this.anim[this.currentAnimation].time >= this.lerpOutStartTime)
 			{
